@@ -1,0 +1,5 @@
+namespace MelviLix.Drivers
+{
+	// Debug Type
+	public enum DebugType { Bytes, ASCII, UTF8 }
+}

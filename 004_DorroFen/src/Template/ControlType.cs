@@ -1,0 +1,45 @@
+using System;
+using MelviLix.Attributes;
+using MelviLix.Data;
+using System.Windows.Forms;
+using FenbeTor.ConfigurationForms;
+using MelviLix;
+using MelviLix.Controls;
+using MelviLix.Plugin;
+using MelviLix.Interfaces;
+using MelviLix.NameSpace;
+using MelviLix.Helpers;
+using MelviLix.ShortcutMenu;
+using System.ServiceProcess;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.ComponentModel;
+using MelviLix.LogDetailPages;
+using Microsoft.Win32;
+using FenbeTor.Controls;
+using Ionic.Zip;
+
+namespace DorroFen.Template
+{
+    /// <summary>
+    /// Root template node for one control type. ThemeControls creates it with only its Type setting
+    /// filled in.
+    /// </summary>
+    [Serializable]
+    [NodeInfo(DisplayName = "Control Template", Icon = "DorroFen.Icons.Template.svg", Info = "Default control template.", ConfigPanel = "NORSAVANTheme.Config.ControlTemplatePanel, NORSAVANTheme", FolderNode = true, SystemNode = true, Movable = true, UnsortedNode = true)]
+    public class ControlType : ControlTemplate
+    {
+        /// <summary>
+        /// "Default" returns this node's own Control. Any other name is looked up among the child
+        /// nodes, and null comes back when there are no children.
+        /// </summary>
+        public IThemeControl GetControl(string templateName)
+        {
+            if (templateName == "Default") return Control;
+            foreach (NodeHost nh in Host.Nodes)
+            {
+                return ((ControlType)nh.NodeObject).GetControl(templateName);
+            }
+            return null;
+        }
+    }
+}

@@ -1,0 +1,29 @@
+using System;
+using System.ComponentModel;
+using System.Drawing.Design;
+using System.Windows.Forms.Design;
+using DorroFen.Config.Forms;
+
+namespace DorroFen.TypeEditors
+{
+    /// <summary>
+    /// Opens SunPositionForm modally. context.Instance must be a SettingsInfoGridAdapter or the
+    /// cast throws. The property value is returned unchanged.
+    /// </summary>
+    class SunPositionTypeEditor : UITypeEditor
+    {
+        public override UITypeEditorEditStyle GetEditStyle(ITypeDescriptorContext context)
+        {
+            return UITypeEditorEditStyle.Modal;
+        }
+
+        public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
+        {
+            SunPositionForm form = new SunPositionForm(((FenbeTor.SettingsAdapters.SettingsInfoGridAdapter)context.Instance).Host);
+
+            form.ShowDialog();
+
+            return value;
+        }
+    }
+}

@@ -1,0 +1,109 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Resources;
+using System.ServiceModel.Security;
+using MelviLix.Client;
+using MelviLix.Client.Common;
+using MelviLix.Client.Data;
+using MelviLix.Client.Panels;
+using MelviLix.Helpers.Instance;
+using System.Reflection;
+using System.Threading;
+
+namespace LorveVel.Connection
+{
+	public class Install : IConnection
+	{
+		protected WebClient WebService { get; set; }
+		private ConnectionProfile mProfile;
+		private Thread mConnectionThread;
+		private volatile bool mAborting;
+
+        readonly ResourceManager mResourceManager = new ResourceManager("LorveVel.Properties.Localization", Assembly.Load("LorveVel"));
+
+        public event ConnectionStatusDelegate SetConnectionStatus;
+
+		public event SetProgressBarDelegate SetProgressBar;
+
+		public event ConnectedDelegate Connected;
+
+		public override string ToString() { return "Install"; }
+
+		public void Connect(ConnectionProfile profile) 
+		{
+			mProfile = profile;
+			mConnectionThread = new Thread(ConnectThread) {CurrentUICulture = Thread.CurrentThread.CurrentCulture};
+			mConnectionThread.Start();
+            mAborting = false;
+		}
+
+		public void Disconnect()
+		{
+			if (mConnectionThread != null)
+			{
+				mAborting = true;
+				mConnectionThread.Abort();
+			}
+		}
+
+		public void WriteConnectionStatus(ConnectionStatusFormState state, string message)
+		{
+		}
+
+		public void ConnectThread()
+		{
+			try
+			{
+				SetConnectionStatus(ConnectionStatusFormState.Normal, mResourceManager.GetString("Connecting"));
+				mProfile.GetServerAddress();
+				SetConnectionStatus(ConnectionStatusFormState.Normal, mProfile.CurrentUrl);
+
+				WebService = new WebClient(mProfile);
+
+				string installPath = AssemblyInfo.GetApplicationDataPath();
+
+				SetConnectionStatus(ConnectionStatusFormState.Normal, mResourceManager.GetString("Downloading") + " " + AssemblyInfo.GetAssemblyTitle() + ".");
+
+				if (SetProgressBar != null)
+					SetProgressBar(10);
+
+				string msi = AssemblyInfo.GetAssemblyDescription() + "Setup.msi";
+				
+				Stream receiveStream = WebService.Install(msi);
+			  
+				using (Stream fs = File.Create(installPath + @"\" + msi))
+				{
+					byte[] bytes = new byte[4096];
+					int c;
+					while ((c = receiveStream.Read(bytes, 0, 4096)) > 0)
+					{
+						fs.Write(bytes, 0, c);
+					}
+				}
+				receiveStream.Close();
+				
+				if (SetProgressBar != null)
+					SetProgressBar(100);
+			  
+				Process.Start(installPath + @"\" + msi, "/qb UPDATING_AUTOMATICALLY=1");
+
+				Process.GetCurrentProcess().Kill();
+				
+			}
+			catch (SecurityNegotiationException)
+			{
+				SetConnectionStatus(ConnectionStatusFormState.Unathorized, "");
+			}
+			catch (ThreadAbortException)
+			{
+				
+			}
+			catch (Exception) 
+			{	
+				if (!mAborting)
+					SetConnectionStatus(ConnectionStatusFormState.ConnectionError, mResourceManager.GetString("ConnectionError") + " " + mProfile.CurrentUrl + ".");
+			}
+		}
+	}
+}
