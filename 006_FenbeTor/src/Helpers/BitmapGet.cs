@@ -20,7 +20,7 @@ namespace FenbeTor.Helpers
 
         public static Hashtable IconBuffer = new Hashtable();
 
-        public static Bitmap GetCommonIcon(string image, int size)
+        public static Bitmap GetCommonIcon(string image, int size = 0)
         {
             Bitmap result = null;
             if (image == "Spinner")
