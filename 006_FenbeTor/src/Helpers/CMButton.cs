@@ -181,7 +181,7 @@ namespace FenbeTor.Helpers
             var icon = mIcon;
             int iconSize = Math.Min(content.Height, content.Width);
             if (mOrientation == CMButtonOrientation.Vertical && !mCenterIcon && !string.IsNullOrEmpty(Text))
-                iconSize = Math.Min(iconSize, content.Height - Font.Height);
+                iconSize = Math.Min(iconSize, content.Height - Font.Height * (string.IsNullOrEmpty(mStatusText) ? 1 : 2));
             if (icon == null && !string.IsNullOrEmpty(mImageSvg) && iconSize > 0)
                 icon = BitmapGet.GetCommonIcon(mImageSvg, iconSize);
 
