@@ -693,23 +693,23 @@ namespace FenbeTor
 
             // The result depends on mShowTaskInputProperties, which is set only by
             // UpdateDevicesStyle. Any other filter value shows nothing.
-            if (this.mShowTaskInputProperties == MelviLix.Helpers.ShowFilter.ShowSelecableFunctions)
+            if (this.mShowTaskInputProperties == MelviLix.Helpers.ShowFilter.Functions)
             {
                 if (taskFunctions.Count > 0) { return true; }
             }
-            else if (this.mShowTaskInputProperties == MelviLix.Helpers.ShowFilter.ShowReadableProperties)
+            else if (this.mShowTaskInputProperties == MelviLix.Helpers.ShowFilter.ReadableProperties)
             {
                 if (taskReadableProperties.Count > 0) { return true; }
             }
-            else if (this.mShowTaskInputProperties == MelviLix.Helpers.ShowFilter.ShowWritableProperties)
+            else if (this.mShowTaskInputProperties == MelviLix.Helpers.ShowFilter.WritableProperties)
             {
                 if (taskWrittableProperties.Count > 0) { return true; }
             }
-            else if (this.mShowTaskInputProperties == MelviLix.Helpers.ShowFilter.ShowWritableAndReadableProperties)
+            else if (this.mShowTaskInputProperties == MelviLix.Helpers.ShowFilter.ReadableAndWritableProperties)
             {
                 if (taskReadableAndWritableProperties.Count > 0) { return true; }
             }
-            else if (this.mShowTaskInputProperties == MelviLix.Helpers.ShowFilter.ShowPropsAndFuncs)
+            else if (this.mShowTaskInputProperties == MelviLix.Helpers.ShowFilter.FunctionsAndWritableProperties)
             {
                 // This mode counts writable properties and functions. Readable-only properties do
                 // not qualify.

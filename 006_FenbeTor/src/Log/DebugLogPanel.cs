@@ -6,9 +6,6 @@ using System.Linq;
 using MelviLix;
 using MelviLix.Log.Filters;
 using MelviLix.Log.Data;
-using Config;
-using FenbeTor.UserControl;
-using FenbeTor.SkinHandler;
 using FenbeTor.Helpers;
 using System.Drawing;
 

@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Forms;
 using MelviLix;
-using MelviLix.CodeBlock;
 using MelviLix.Data;
 using MelviLix.Interfaces;
 using MelviLix.NameSpace;

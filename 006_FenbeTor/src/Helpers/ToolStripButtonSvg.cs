@@ -1,0 +1,17 @@
+using System.Windows.Forms;
+
+namespace FenbeTor.Helpers
+{
+    /// <summary>
+    /// Tool strip button whose image is the common icon named by ImageSvg.
+    /// </summary>
+    public class ToolStripButtonSvg : ToolStripButton
+    {
+        private string mImageSvg;
+
+        /// <summary>
+        /// Setting the name draws the icon with BitmapGet at 24 pixels; the strip scales it.
+        /// </summary>
+        public string ImageSvg { get { return mImageSvg; } set { mImageSvg = value; Image = BitmapGet.GetCommonIcon(value, 24); } }
+    }
+}
