@@ -1,0 +1,19 @@
+#!/usr/bin/env bash
+# Builds every part and runs all tests under Mono (WinForms under Xvfb); ends with one line "N passed, N failed".
+set -u
+cd "$(dirname "$0")/.."
+export MONO_IOMAP=all
+dotnet build norsaVan.slnx -nologo -v q -clp:ErrorsOnly || exit 1
+dotnet build tests/norsaVan.Tests.csproj -nologo -v q -clp:ErrorsOnly || exit 1
+runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
+out=tests/bin/Debug/results.xml
+xvfb-run -a mono "$runner" tests/bin/Debug/norsaVan.Tests.dll -noshadow -xml "$out"
+rc=$?
+python3 - "$out" <<'PY'
+import sys, xml.etree.ElementTree as ET
+t = p = f = 0
+for a in ET.parse(sys.argv[1]).getroot().iter("assembly"):
+    p += int(a.get("passed")); f += int(a.get("failed")) + int(a.get("errors", 0))
+print(f"{p} passed, {f} failed")
+PY
+exit $rc
