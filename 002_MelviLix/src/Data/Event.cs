@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.Serialization;
 using System.ComponentModel;
-using MelviLix.Enum;
 using MelviLix.Helpers;
 
 namespace MelviLix.Data

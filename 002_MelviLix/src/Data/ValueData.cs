@@ -7,7 +7,6 @@ using MelviLix.NameSpace;
 using MelviLix.References;
 using MelviLix.Plugin;
 using MelviLix.Interfaces;
-using MelviLix.Enum;
 using System.ComponentModel;
 using System.Globalization;
 using System.Web.Script.Serialization;

@@ -30,4 +30,19 @@ namespace MelviLix.Interfaces
 
         void Init();
     }
+
+    /// <summary>
+    /// Marks a general control, one not tied to a node type (NamespaceBrowser sets GeneralControl).
+    /// </summary>
+    public interface IThemeControlOther : IThemeControl
+    {
+    }
+
+    /// <summary>
+    /// Marks a control that builds its child controls itself; settings holding such child controls
+    /// are not registered as references.
+    /// </summary>
+    public interface IThemeControlAutomatic : IThemeControl
+    {
+    }
 }

@@ -23,7 +23,7 @@ namespace MelviLix.NORSAVANService
 
 		[OperationContract(Action = "http://tempuri.org/RegisterController", ReplyAction = "*")]
         [XmlSerializerFormat(SupportFaults = true)]       
-        License RegisterController(License license);
+        Data.License RegisterController(Data.License license);
 
 		[OperationContract(Action = "http://tempuri.org/RegisterController2", ReplyAction = "*")]
 		[XmlSerializerFormat(SupportFaults = true)]

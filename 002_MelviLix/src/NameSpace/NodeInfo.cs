@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using System.Reflection;
 using System.Drawing;
-using System.Data.SQLite;
 using MelviLix.Attributes;
 using MelviLix.Helpers;
 using System.ComponentModel;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Drawing;
-using System.Data.SQLite;
 using System.Web.Script.Serialization;
 
 using MelviLix.Attributes;

@@ -5,7 +5,6 @@ using MelviLix.Helpers;
 using MelviLix.Interfaces;
 using MelviLix.Data;
 using System.Drawing;
-using System.Data.SQLite;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Drawing.Design;
 

@@ -1,7 +1,6 @@
 using System;
 using MelviLix.Data;
 using MelviLix.Interfaces;
-using MelviLix.Objects.Logger;
 using MelviLix.Log.Data;
 
 namespace MelviLix.Log.Undo

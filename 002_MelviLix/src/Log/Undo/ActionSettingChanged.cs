@@ -1,6 +1,5 @@
 using MelviLix.Data;
 using MelviLix.Interfaces;
-using MelviLix.Objects.Logger;
 using MelviLix.Log.Data;
 
 namespace MelviLix.Log.Undo

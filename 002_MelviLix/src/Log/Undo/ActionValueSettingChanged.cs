@@ -1,8 +1,6 @@
 using System;
 using MelviLix.Data;
-using MelviLix.DatabaseIO;
 using MelviLix.Interfaces;
-using MelviLix.Objects.Logger;
 using MelviLix.Services;
 using MelviLix.Services.Params;
 using MelviLix.Log.Data;

@@ -1,6 +1,5 @@
 using MelviLix.Data;
 using MelviLix.Log.Data;
-using MelviLix.Log.Data.Actions;
 
 namespace MelviLix.Log.Undo
 {
