@@ -5,6 +5,7 @@ using MelviLix.Data;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Runtime.Serialization;
+using System.Runtime.Serialization.Formatters;
 using System.ServiceModel.Security;
 using MelviLix.Interfaces;
 
@@ -54,7 +55,7 @@ namespace MelviLix.Helpers
         public static void ConvertFromCM(NodeHost configuration)
         {
             NodeHost usersFolder = configuration.AddSubnode("Users", "DorroFen.Users, DorroFen");
-            NodeHost user = new NodeHost("User", "DorroFen.User, DorroFen", null);
+            NodeHost user = new NodeHost("User", "DorroFen.User, DorroFen");
             usersFolder.Nodes.Add(user);
             user.Settings = new List<SettingData>();
             user.Settings.Add(new SettingData("Privileges", UserType.Administrator));
