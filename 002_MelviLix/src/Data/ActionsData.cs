@@ -214,7 +214,7 @@ namespace MelviLix.Data
 	/// False means Android is disabled. Program and URL choose which Android field ToString
 	/// reports.
 	/// </summary>
-	public enum AndroidProgStartEnable { False, Program, URL };
+	public enum AndroidProgStartEnable { False, Program, URL, RUN_PROGRAM = Program, OPEN_URL = URL };
 
 	/// <summary>
 	/// Action data for showing a panel. PanelPath is not initialised, so ToString returns null

@@ -1027,7 +1027,7 @@ namespace MelviLix.Data
             return new ParameterTypeInfo[0];
         }
 
-        public object CallFunction(string functionName, object[] arguments = null)
+        public object CallFunction(string functionName, params object[] arguments)
         {
             if (arguments == null)
                 arguments = new object[] {};

@@ -6,7 +6,9 @@ namespace MelviLix.Data
     {
         Event,
         Alert,
-        Message
+        Message,
+        /// <summary>Name another version uses for Message: a mail from one user to another.</summary>
+        EMail = Message
     }
 
     /// <summary>

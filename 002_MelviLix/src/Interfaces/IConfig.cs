@@ -37,7 +37,7 @@ namespace MelviLix.Interfaces
         /// Arguments are passed as an untyped array, so their count and order must match what the
         /// named function expects.
         /// </summary>
-        object CallFunction(string objectName, string functionName, object[] arguments);
+        object CallFunction(string objectName, string functionName, params object[] arguments);
         NodeHost AddSubnode(NodeHost path, string name, string nodeType);
         /// <summary>
         /// The index gives the position among the existing subnodes of the target at which the copy

@@ -26,6 +26,17 @@ namespace MelviLix.Plugin
 		private NodeHost mHost;
 
 		#region Serialize
+		protected NodeBase()
+		{
+		}
+
+		/// <summary>
+		/// Reads nothing, the counterpart of GetObjectData; subclasses read their own state.
+		/// </summary>
+		protected NodeBase(SerializationInfo info, StreamingContext ctxt)
+		{
+		}
+
 		/// <summary>
 		/// Writes nothing by default. Subclasses override this to persist their state. Host is
 		/// never serialized.

@@ -7,6 +7,12 @@ namespace MelviLix.Log.Common
     {
         Event,
         Alert,
-        Error
+        Error,
+        /// <summary>Name another version uses for Event.</summary>
+        General = Event,
+        /// <summary>Name another version uses for Event: the one type that is not counted as an error.</summary>
+        Information = Event,
+        /// <summary>Name another version uses for Error.</summary>
+        Failure = Error
     }
 }
