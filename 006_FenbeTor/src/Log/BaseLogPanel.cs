@@ -34,7 +34,7 @@ namespace FenbeTor.Log
         private ToolStripLabel mLabelPage;
         private ToolStripButtonSvg mButtonNext;
         private DateTimePicker mEndDate;
-        private ToolStripTextBox mTextSearch;
+        private TextBox mTextSearch;
         private ToolStripButtonSvg mButtonClear;
 
         #endregion
@@ -56,12 +56,13 @@ namespace FenbeTor.Log
             mLabelPage = new ToolStripLabel("1");
             mButtonNext = new ToolStripButtonSvg { ImageSvg = "Right", Text = "Next", Enabled = false };
             // The check box of the picker turns the end date on; the whole chosen day is shown.
-            mEndDate = new DateTimePicker { ShowCheckBox = true, Checked = false, Format = DateTimePickerFormat.Short, Width = 120 };
-            mTextSearch = new ToolStripTextBox { Visible = EnableSearch, ToolTipText = "Search; separate alternatives with ';'" };
+            mEndDate = new DateTimePicker { ShowCheckBox = true, Checked = false, Format = DateTimePickerFormat.Short, Width = 130 };
+            mTextSearch = new TextBox { MinimumSize = new Size(150, 0) };
             mButtonClear = new ToolStripButtonSvg { ImageSvg = "Delete", Text = "Clear", Alignment = ToolStripItemAlignment.Right };
             mToolStrip = new ToolStrip { GripStyle = ToolStripGripStyle.Hidden, BackColor = Color.White, RenderMode = ToolStripRenderMode.System };
             mToolStrip.Items.AddRange(new ToolStripItem[] { mButtonRefresh, new ToolStripSeparator(), mButtonPrevious, mLabelPage, mButtonNext,
-                new ToolStripSeparator(), new ToolStripControlHost(mEndDate), mTextSearch, mButtonClear });
+                new ToolStripSeparator(), new ToolStripControlHost(mEndDate),
+                new ToolStripControlHost(mTextSearch) { Visible = EnableSearch, ToolTipText = "Search; separate alternatives with ';'" }, mButtonClear });
 
             mButtonRefresh.Click += (s, e) => LoadData();
             mButtonPrevious.Click += (s, e) => { mPage--; LoadData(); };
