@@ -6,8 +6,9 @@ using MelviLix.NameSpace;
 namespace FenbeTor.Helpers
 {
     /// <summary>
-    /// Orders the node type browser: node types before control types, folder types first, then
-    /// display names alphabetically, ignoring case.
+    /// Orders the node type browser: system types first, in the order the browser gives them
+    /// (General before Devices, Tasks, Themes), then folder types, other node types and control
+    /// types, each by display name alphabetically, ignoring case.
     /// </summary>
     public class NamespaceSorter : IComparer
     {
@@ -19,14 +20,20 @@ namespace FenbeTor.Helpers
             var nodeY = (TreeNode)y;
             int rankX = Rank(nodeX.Tag), rankY = Rank(nodeY.Tag);
             if (rankX != rankY) return rankX.CompareTo(rankY);
+            var parent = nodeX.Parent != null ? nodeX.Parent.Tag as NodeTypeInfo : null;
+            if (rankX == 0 && parent != null && NameSpaceBrowser != null)
+            {
+                var order = NameSpaceBrowser.GetAvailableSubObjectsWithFirstType(parent.Type);
+                return order.IndexOf((NodeTypeInfo)nodeX.Tag).CompareTo(order.IndexOf((NodeTypeInfo)nodeY.Tag));
+            }
             return string.Compare(nodeX.Text, nodeY.Text, StringComparison.OrdinalIgnoreCase);
         }
 
         private static int Rank(object tag)
         {
             var nti = tag as NodeTypeInfo;
-            if (nti != null) return nti.FolderNode ? 0 : 1;
-            return 2;
+            if (nti != null) return nti.SystemNode ? 0 : nti.FolderNode ? 1 : 2;
+            return 3;
         }
     }
 }

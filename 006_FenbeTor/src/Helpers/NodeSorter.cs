@@ -8,8 +8,9 @@ namespace FenbeTor.Helpers
 {
     /// <summary>
     /// Orders the configuration tree: under a parent whose type is an UnsortedNode the children
-    /// keep their order in the configuration (so Move Up/Down shows); elsewhere folder nodes come
-    /// first, then names alphabetically, ignoring case.
+    /// keep their order in the configuration (so Move Up/Down shows), and so do system nodes
+    /// (General before Devices, Tasks, Themes), which come first; then folder nodes, then names
+    /// alphabetically, ignoring case.
     /// </summary>
     public class NodeSorter : IComparer
     {
@@ -22,8 +23,11 @@ namespace FenbeTor.Helpers
             if (hostX == null || hostY == null) return string.Compare(((TreeNode)x).Text, ((TreeNode)y).Text, StringComparison.OrdinalIgnoreCase);
 
             var parent = hostX.Parent;
-            if (parent != null && parent == hostY.Parent && TypeInfo(parent) != null && TypeInfo(parent).UnsortedNode)
+            bool systemX = TypeInfo(hostX) != null && TypeInfo(hostX).SystemNode;
+            bool systemY = TypeInfo(hostY) != null && TypeInfo(hostY).SystemNode;
+            if (parent != null && parent == hostY.Parent && ((systemX && systemY) || (TypeInfo(parent) != null && TypeInfo(parent).UnsortedNode)))
                 return parent.Nodes.IndexOf(hostX).CompareTo(parent.Nodes.IndexOf(hostY));
+            if (systemX != systemY) return systemX ? -1 : 1;
 
             bool folderX = TypeInfo(hostX) != null && TypeInfo(hostX).FolderNode;
             bool folderY = TypeInfo(hostY) != null && TypeInfo(hostY).FolderNode;
