@@ -19,7 +19,7 @@ namespace MelviLix.References
 	[Serializable]
 	public abstract class ReferenceBase : IReference, ISerializable
 	{
-		public abstract event Data.CMObjectPropertyChangedDelagate PropertyChanged;
+		public abstract event CMObjectPropertyChangedDelagate PropertyChanged;
 
 		public abstract void ObjectValueChanged(string path, string objectProperty, object data);
 
