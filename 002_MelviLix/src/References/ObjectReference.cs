@@ -1,6 +1,6 @@
 using System;
 using System.Runtime.Serialization;
-using System.Threading.Tasks;
+using System.Threading;
 using System.Web.Script.Serialization;
 using MelviLix.Data;
 using MelviLix.Helpers;
@@ -84,7 +84,7 @@ namespace MelviLix.References
         /// </summary>
         public void ExecuteFunctionNewThread()
         {
-            Task.Run(() => ExecuteFunction());
+            new Thread(() => ExecuteFunction()).Start();
         }
 
         /// <summary>

@@ -48,8 +48,9 @@ namespace MelviLix.References
         #region Methods
 
         /// <summary>
-        /// A template name selects that template of the value's control type; an empty name keeps
-        /// the current one. Either way the reference is then resolved against the value's host.
+        /// A template name selects the template of that TemplateName under the node of the
+        /// value's control type ("Default" is that node itself); an empty name keeps the current
+        /// one. Either way the reference is then resolved against the value's host.
         /// </summary>
         public void Init(ValueData valueData, string templateName)
         {
@@ -58,7 +59,11 @@ namespace MelviLix.References
                 if (!string.IsNullOrEmpty(templateName))
                 {
                     var typeHost = valueData.Host.ControlTemplatesHost.Nodes.Find(x => (string)x.GetSetting("Type") == valueData.Controls);
-                    ObjectName = typeHost.Path + "\\" + templateName;
+                    if (templateName != "Default")
+                        typeHost = typeHost.Nodes.Find(x => (string)x.GetSetting("TemplateName") == templateName);
+                    // Dropped so that ObjectName yields the new path rather than the old link's.
+                    ReferencedHost = null;
+                    ObjectName = typeHost.Path;
                 }
                 Init(valueData.Host);
             }
