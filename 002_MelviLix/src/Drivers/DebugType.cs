@@ -1,5 +1,5 @@
 namespace MelviLix.Drivers
 {
 	// Debug Type
-	public enum DebugType { Bytes, ASCII, UTF8 }
+	public enum DebugType { Bytes, Ascii, UTF8 }
 }

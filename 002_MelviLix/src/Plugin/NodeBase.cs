@@ -144,7 +144,7 @@ namespace MelviLix.Plugin
 					case DebugType.Bytes:
 						Host.Server.ServerLog.LogMessage(new DebugLog(type, Host.Path, msg, BitConverter.ToString(data, 0)));
 						break;
-					case DebugType.ASCII:
+					case DebugType.Ascii:
 						Host.Server.ServerLog.LogMessage(new DebugLog(type, Host.Path, msg, Encoding.ASCII.GetString(data)));
 						break;
 					case DebugType.UTF8:

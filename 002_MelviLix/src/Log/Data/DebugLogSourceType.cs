@@ -8,6 +8,7 @@ namespace MelviLix.Log.Data
 		Write,
 		Read,
 		Info,
-		Exception
+		Exception,
+		Serial
 	}
 }
