@@ -10,8 +10,8 @@ namespace MelviLix.Drivers
     /// Base of the device drivers: a send queue and the connection state. SendCommand queues an
     /// item; one item goes out at a time through BaseSend, and the next one only after Resume,
     /// which OnSent calls by default (a driver that waits for a reply overrides OnSent and calls
-    /// Resume itself). A failure calls Reconnect, which clears the queue and connects again after
-    /// five seconds; after Disconnect, Reconnect does nothing.
+    /// Resume itself). A failure calls Reconnect, which connects again after five seconds and then
+    /// sends what is still queued; after Disconnect, which clears the queue, Reconnect does nothing.
     /// </summary>
     public abstract class DriverBase
     {
@@ -65,7 +65,7 @@ namespace MelviLix.Drivers
             }
             mDevice.WriteDebug(DebugLogSourceType.Info, "Connect", "Connected.");
             OnConnected();
-            Resume(0);
+            SendIfIdle();
         }
 
         /// <summary>
@@ -74,7 +74,11 @@ namespace MelviLix.Drivers
         public virtual void Disconnect()
         {
             mReconnectTimer.Change(Timeout.Infinite, Timeout.Infinite);
-            lock (mQueue) mDisconnected = true;
+            lock (mQueue)
+            {
+                mDisconnected = true;
+                mQueue.Clear();
+            }
             Drop("Disconnect");
         }
 
@@ -124,13 +128,8 @@ namespace MelviLix.Drivers
         /// </summary>
         public void SendCommand(QueueItem item)
         {
-            lock (mQueue)
-            {
-                mQueue.Enqueue(item);
-                if (mSending || !mConnected) return;
-                mSending = true;
-            }
-            mSendTimer.Change(0, Timeout.Infinite);
+            lock (mQueue) mQueue.Enqueue(item);
+            SendIfIdle();
         }
 
         /// <summary>
@@ -162,6 +161,19 @@ namespace MelviLix.Drivers
         #endregion
 
         #region Private Methods
+        /// <summary>
+        /// Starts sending unless an item is out already.
+        /// </summary>
+        private void SendIfIdle()
+        {
+            lock (mQueue)
+            {
+                if (mSending || !mConnected || mQueue.Count == 0) return;
+                mSending = true;
+            }
+            mSendTimer.Change(0, Timeout.Infinite);
+        }
+
         private void SendNext()
         {
             QueueItem item;
@@ -193,7 +205,6 @@ namespace MelviLix.Drivers
                 wasConnected = mConnected;
                 mConnected = false;
                 mSending = false;
-                mQueue.Clear();
             }
             mSendTimer.Change(Timeout.Infinite, Timeout.Infinite);
             // A write that failed half way must not block the next connection.
