@@ -10,7 +10,6 @@ using MelviLix.Data;
 using MelviLix.Helpers;
 using CalvaVel.Properties;
 using CalvaVel.Helpers;
-using DorroFen;
 using MelviLix.Services;
 
 namespace CalvaVel.Data
@@ -175,7 +174,7 @@ namespace CalvaVel.Data
         {
             try
             {
-                var url = DorroFen.Building.BridgeUrl;
+                var url = BridgeUrl.Url;
 
                 using (var client = new MelviLix.NORSAVANService.NORSAVANServiceSoapClient(
                                         BridgeUrl.GetBinding(3), new EndpointAddress(url + "WebService/NORSAVANService.asmx")))

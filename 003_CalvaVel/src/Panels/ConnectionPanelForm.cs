@@ -13,7 +13,11 @@ namespace CalvaVel.Panels
 		UpdatePlugins,
 		Confirmation,
 		Error,
-		Close
+		Close,
+		Normal,
+		DifferentVersion,
+		ConnectionError,
+		Unathorized
 	}
 
 	public interface IConnectionPanelForm
@@ -27,5 +31,6 @@ namespace CalvaVel.Panels
 		IConnectionPanelForm GetAboutPanel();
 		void Close();
 		bool Reconnect { set; get; }
+		void OnConnected(IConnection downloadClass, Data.ConnectionProfile currentProfile);
 	}
 }

@@ -153,7 +153,7 @@ namespace CalvaVel.Panels
 				this.label1.Text = "";
 				ConnectionComplete?.Invoke();				
 			}
-			else if (state == ConnectionStatusFormState.Error)
+			else if (state == ConnectionStatusFormState.Error || state == ConnectionStatusFormState.ConnectionError)
 			{
 				cmButtonConfirm.Visible = true;				
 				StartReconnect();
@@ -162,7 +162,7 @@ namespace CalvaVel.Panels
 			{
 				ShowLoginPanel();								
 			}			
-			else if (state == ConnectionStatusFormState.DownloadNewVersion)
+			else if (state == ConnectionStatusFormState.DownloadNewVersion || state == ConnectionStatusFormState.DifferentVersion)
 			{
 				mAutoInstallTimeout = 30;
 				mAutoInstallTimer.Start();

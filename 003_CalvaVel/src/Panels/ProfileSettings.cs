@@ -6,7 +6,6 @@ using MelviLix.NORSAVANService;
 using MelviLix.Helpers;
 using CalvaVel.Data;
 using CalvaVel.Helpers;
-using DorroFen;
 
 namespace CalvaVel.Panels
 {
@@ -106,7 +105,7 @@ namespace CalvaVel.Panels
         {
           // The service path is appended to the bridge URL with no separator added, so the bridge
           // URL must already end with one.
-          using ( NORSAVANServiceSoapClient binding = new NORSAVANServiceSoapClient( BridgeUrl.GetBinding( 5 ), new System.ServiceModel.EndpointAddress( Building.BridgeUrl + "WebService/NORSAVANService.asmx" ) ) )
+          using ( NORSAVANServiceSoapClient binding = new NORSAVANServiceSoapClient( BridgeUrl.GetBinding( 5 ), new System.ServiceModel.EndpointAddress( BridgeUrl.Url + "WebService/NORSAVANService.asmx" ) ) )
           {
             Controllers2 controllers = binding.GetController( textBoxAccessID.Text );
             currentProfile.AccessID = controllers.AccessID;
