@@ -13,10 +13,10 @@ using System.Runtime.Serialization;
 using System.Text;
 using System.Windows.Forms;
 using MelviLix;
-using MelviLix.Client;
-using MelviLix.Client.Common;
-using MelviLix.Client.Data;
-using MelviLix.Client.Helpers;
+using CalvaVel;
+using CalvaVel.Data;
+using CalvaVel.Helpers;
+using CalvaVel.Panels;
 using MelviLix.Helpers;
 using MelviLix.Helpers.Hardware;
 using MelviLix.Helpers.Instance;
@@ -24,7 +24,7 @@ using MelviLix.Helpers.Serialization;
 using Microsoft.Win32;
 using NuGet.Versioning;
 
-public class ClientForm : Form, UICommon.Common.IConnectionPanelHost, UICommon.Common.IInstall
+public class ClientForm : Form, IConnectionPanelHost, IInstall
 {
   private const int WM_SYSCOMMAND = 0x0112;
   private const int SC_MONITORPOWER = 0xF170;
@@ -61,7 +61,7 @@ public class ClientForm : Form, UICommon.Common.IConnectionPanelHost, UICommon.C
   private Panels.AppSettingsPanel mAppSettingsPanel;
 
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
-  public Panels.ConnectionPanel ConnectionPanel { get; set; }
+  public ProfilePanel ConnectionPanel { get; set; }
 
   private TouchPreventPanel mTouchPreventPanel;
 
@@ -70,7 +70,7 @@ public class ClientForm : Form, UICommon.Common.IConnectionPanelHost, UICommon.C
 
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
   public SemanticVersion ServerVersion { get; set; }
-  public string AppName => GlobalVariables.AssemblyDescription;
+  public string AppName => AssemblyInfo.GetAssemblyDescription();
 
   private string mClientSettingsPath;
   private string mClientSettingsPathBin;
@@ -80,7 +80,7 @@ public class ClientForm : Form, UICommon.Common.IConnectionPanelHost, UICommon.C
 
   public ClientForm(params string[] args)
   {
-    ApplicationDataPath = GlobalVariables.ApplicationDataPath;
+    ApplicationDataPath = AssemblyInfo.GetApplicationDataPath();
     var settingsPath = Path.Combine(ApplicationDataPath, "LorveVelSettings");
     mClientSettingsPathBin = settingsPath + ".bin";
 
@@ -254,7 +254,7 @@ public class ClientForm : Form, UICommon.Common.IConnectionPanelHost, UICommon.C
       Settings.Bounds = new Rectangle(new Point(0, 0), new Size(1280, 720));
     }
 
-    if (!UICommon.Helpers.PointOnScreen.ThisPointIsOnOneOfTheConnectedScreens(Settings.Bounds.Location))
+    if (!PointOnScreen.ThisPointIsOnOneOfTheConnectedScreens(Settings.Bounds.Location))
     {
       Rectangle r = new Rectangle(0, 0, Settings.Bounds.Width, Settings.Bounds.Height);
       Settings.Bounds = r;
@@ -301,7 +301,7 @@ public class ClientForm : Form, UICommon.Common.IConnectionPanelHost, UICommon.C
 
     Controls.Add(mainPanel);
 
-    Text = GlobalVariables.AssemblyTitle;
+    Text = AssemblyInfo.GetAssemblyTitle();
 
     if (null != _mClientLoginClass)
     {
@@ -329,9 +329,9 @@ public class ClientForm : Form, UICommon.Common.IConnectionPanelHost, UICommon.C
     _mClientLoginClass.Client = this;
     _mClientLoginClass.DeviceName = Settings.DeviceName;
 
-    UICommon.Connection.Install client = new UICommon.Connection.Install(this);
+    Install client = new Install(this);
     bool instant = instantConnect;
-    ConnectionPanel = new Panels.ConnectionPanel(_mClientLoginClass, client, this, CurrentProfile, instant, reconnecting);
+    ConnectionPanel = new ProfilePanel(_mClientLoginClass, client, this, CurrentProfile, instant, reconnecting);
 
     ConnectionPanel.Width = mainPanel.Width;
     ConnectionPanel.Height = mainPanel.Height;
@@ -341,9 +341,9 @@ public class ClientForm : Form, UICommon.Common.IConnectionPanelHost, UICommon.C
   }
 
 
-  public delegate void OnConnectedDelegate(UICommon.Common.IConnection downloadClass, ConnectionProfile curentProfile);
+  public delegate void OnConnectedDelegate(IConnection downloadClass, ConnectionProfile curentProfile);
 
-  public void OnConnected(UICommon.Common.IConnection downloadClass, ConnectionProfile currentProfile)
+  public void OnConnected(IConnection downloadClass, ConnectionProfile currentProfile)
   {
     if (InvokeRequired)
     {
@@ -353,7 +353,7 @@ public class ClientForm : Form, UICommon.Common.IConnectionPanelHost, UICommon.C
     }
 
     WebService = ((ClientLogin)downloadClass).WebClient;
-    Text = currentProfile + " - " + GlobalVariables.AssemblyTitle;
+    Text = currentProfile + " - " + AssemblyInfo.GetAssemblyTitle();
 
     ConnectionPanel.SaveSettings();
 
@@ -374,7 +374,7 @@ public class ClientForm : Form, UICommon.Common.IConnectionPanelHost, UICommon.C
 
   public void ShowKeyboard()
   {
-    UICommon.Helpers.OnScreenKeyboard.ShowOsk();
+    OnScreenKeyboard.ShowOsk();
   }
 
   public void Translate()
@@ -400,14 +400,14 @@ public class ClientForm : Form, UICommon.Common.IConnectionPanelHost, UICommon.C
     ConnectionPanel.AddProfile();
   }
 
-  public UICommon.Common.IConnectionPanelForm GetSettingsPanel()
+  public IConnectionPanelForm GetSettingsPanel()
   {
     return new Panels.AppSettingsPanel(this);
   }
 
-  public UICommon.Common.IConnectionPanelForm GetAboutPanel()
+  public IConnectionPanelForm GetAboutPanel()
   {
-    return new UICommon.Panels.AboutPanel(this);
+    return new AboutPanel(this);
   }
 
   public void ToggleFullScreen()
@@ -437,7 +437,7 @@ public class ClientForm : Form, UICommon.Common.IConnectionPanelHost, UICommon.C
 
   #endregion
 
-  void UICommon.Common.IConnectionPanelHost.Close()
+  void IConnectionPanelHost.Close()
   {
     Close();
   }

@@ -1,6 +1,5 @@
 namespace LorveVel
 {
-  using MelviLix.Client.Common;
   using Microsoft.Win32;
   using System;
   using System.Windows.Forms;

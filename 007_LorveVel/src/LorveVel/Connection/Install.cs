@@ -3,12 +3,10 @@ using System.Diagnostics;
 using System.IO;
 using System.Resources;
 using System.ServiceModel.Security;
-using MelviLix.Client;
-using MelviLix.Client.Common;
-using MelviLix.Client.Data;
-using MelviLix.Client.Panels;
-using MelviLix.Helpers.Instance;
-using System.Reflection;
+using CalvaVel;
+using CalvaVel.Data;
+using CalvaVel.Panels;
+using MelviLix.Helpers;
 using System.Threading;
 
 namespace LorveVel.Connection
@@ -20,7 +18,17 @@ namespace LorveVel.Connection
 		private Thread mConnectionThread;
 		private volatile bool mAborting;
 
-        readonly ResourceManager mResourceManager = new ResourceManager("LorveVel.Properties.Localization", Assembly.Load("LorveVel"));
+		private readonly IInstall mHost;
+
+		ResourceManager mResourceManager => mHost.ResourceManager;
+
+		/// <summary>
+		/// The host gives the download folder, the installer's name and the status texts.
+		/// </summary>
+		public Install(IInstall host)
+		{
+			mHost = host;
+		}
 
         public event ConnectionStatusDelegate SetConnectionStatus;
 
@@ -61,14 +69,14 @@ namespace LorveVel.Connection
 
 				WebService = new WebClient(mProfile);
 
-				string installPath = AssemblyInfo.GetApplicationDataPath();
+				string installPath = mHost.ApplicationDataPath;
 
 				SetConnectionStatus(ConnectionStatusFormState.Normal, mResourceManager.GetString("Downloading") + " " + AssemblyInfo.GetAssemblyTitle() + ".");
 
 				if (SetProgressBar != null)
 					SetProgressBar(10);
 
-				string msi = AssemblyInfo.GetAssemblyDescription() + "Setup.msi";
+				string msi = mHost.AppName + "Setup.msi";
 				
 				Stream receiveStream = WebService.Install(msi);
 			  

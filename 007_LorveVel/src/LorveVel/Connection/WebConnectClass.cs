@@ -1,11 +1,10 @@
 using System;
 using System.Resources;
 using System.ServiceModel.Security;
-using MelviLix.Client;
-using MelviLix.Client.Common;
-using MelviLix.Client.Data;
-using MelviLix.Client.Panels;
-using MelviLix.Helpers.Instance;
+using CalvaVel;
+using CalvaVel.Data;
+using CalvaVel.Panels;
+using MelviLix.Helpers;
 using MelviLix.Services.Params;
 using MelviLix.Services.Result;
 using System.Reflection;
@@ -13,9 +12,11 @@ using System.Threading;
 
 namespace LorveVel.Connection
 {
-	public class WebConnectClass : IConnection
+	public class ClientLogin : IConnection
 	{
 		public WebClient WebService { get; set; }
+		public WebClient WebClient => WebService;
+		public IInstall Client { get; set; }
 		private ConnectionProfile mProfile;
 		private Thread mConnectionThread;
 		private volatile bool mAborting;
@@ -69,7 +70,7 @@ namespace LorveVel.Connection
 				
 				WebService = new WebClient(mProfile);
 
-				if (VersionComparer.VersionNewer(WebService.GetServerVersion(), 
+				if (VersionComparer.ServerVersionNewer(WebService.GetServerVersion(), 
 					AssemblyInfo.GetInstalledVersion()))
 				{
 					SetConnectionStatus(ConnectionStatusFormState.DifferentVersion,

@@ -1,9 +1,6 @@
 using System;
 using System.Windows.Forms;
 using System.Drawing;
-using UICommon.ToolsAndUtilities;
-using UICommon.MainApp;
-using MelviLix.Constants;
 
 namespace LorveVel.Helpers
 {
@@ -27,34 +24,34 @@ namespace LorveVel.Helpers
             InitializeComponent();
         }
 
-        private UICommon.Controls.CMButton button1;
-        private UICommon.Controls.CMButton button2;
-        private UICommon.Controls.CMButton button3;
-        private UICommon.Controls.CMButton button4;
-        private UICommon.Controls.CMButton button5;
-        private UICommon.Controls.CMButton button6;
-        private UICommon.Controls.CMButton button7;
-        private UICommon.Controls.CMButton button8;
-        private UICommon.Controls.CMButton button9;
-        private UICommon.Controls.CMButton button0;
-        private UICommon.Controls.CMButton buttonC;
+        private FenbeTor.Helpers.CMButton button1;
+        private FenbeTor.Helpers.CMButton button2;
+        private FenbeTor.Helpers.CMButton button3;
+        private FenbeTor.Helpers.CMButton button4;
+        private FenbeTor.Helpers.CMButton button5;
+        private FenbeTor.Helpers.CMButton button6;
+        private FenbeTor.Helpers.CMButton button7;
+        private FenbeTor.Helpers.CMButton button8;
+        private FenbeTor.Helpers.CMButton button9;
+        private FenbeTor.Helpers.CMButton button0;
+        private FenbeTor.Helpers.CMButton buttonC;
         private Label labelStatus;
 
         private void InitializeComponent()
         {
             this.labelStatus = new System.Windows.Forms.Label();
             this.tableLayoutPanel1 = new System.Windows.Forms.TableLayoutPanel();
-            this.buttonC = new UICommon.Controls.CMButton();
-            this.button0 = new UICommon.Controls.CMButton();
-            this.button9 = new UICommon.Controls.CMButton();
-            this.button8 = new UICommon.Controls.CMButton();
-            this.button7 = new UICommon.Controls.CMButton();
-            this.button6 = new UICommon.Controls.CMButton();
-            this.button5 = new UICommon.Controls.CMButton();
-            this.button4 = new UICommon.Controls.CMButton();
-            this.button3 = new UICommon.Controls.CMButton();
-            this.button2 = new UICommon.Controls.CMButton();
-            this.button1 = new UICommon.Controls.CMButton();
+            this.buttonC = new FenbeTor.Helpers.CMButton();
+            this.button0 = new FenbeTor.Helpers.CMButton();
+            this.button9 = new FenbeTor.Helpers.CMButton();
+            this.button8 = new FenbeTor.Helpers.CMButton();
+            this.button7 = new FenbeTor.Helpers.CMButton();
+            this.button6 = new FenbeTor.Helpers.CMButton();
+            this.button5 = new FenbeTor.Helpers.CMButton();
+            this.button4 = new FenbeTor.Helpers.CMButton();
+            this.button3 = new FenbeTor.Helpers.CMButton();
+            this.button2 = new FenbeTor.Helpers.CMButton();
+            this.button1 = new FenbeTor.Helpers.CMButton();
             this.tableLayoutPanel1.SuspendLayout();
             this.SuspendLayout();
 
@@ -127,7 +124,7 @@ namespace LorveVel.Helpers
             this.buttonC.Location = new System.Drawing.Point(201, 241);
             this.buttonC.Margin = new System.Windows.Forms.Padding(1);
             this.buttonC.Name = "buttonC";
-            this.buttonC.Orientation = UICommon.Controls.CMButtonOrientation.Left;
+            this.buttonC.Orientation = FenbeTor.Helpers.CMButtonOrientation.Left;
             this.buttonC.Roundness = 5;
             this.buttonC.ShowSettingsButton = false;
             this.buttonC.ShowStatusLight = false;
@@ -162,7 +159,7 @@ namespace LorveVel.Helpers
             this.button0.Location = new System.Drawing.Point(101, 241);
             this.button0.Margin = new System.Windows.Forms.Padding(1);
             this.button0.Name = "button0";
-            this.button0.Orientation = UICommon.Controls.CMButtonOrientation.Left;
+            this.button0.Orientation = FenbeTor.Helpers.CMButtonOrientation.Left;
             this.button0.Roundness = 5;
             this.button0.ShowSettingsButton = false;
             this.button0.ShowStatusLight = false;
@@ -197,7 +194,7 @@ namespace LorveVel.Helpers
             this.button9.Location = new System.Drawing.Point(201, 181);
             this.button9.Margin = new System.Windows.Forms.Padding(1);
             this.button9.Name = "button9";
-            this.button9.Orientation = UICommon.Controls.CMButtonOrientation.Left;
+            this.button9.Orientation = FenbeTor.Helpers.CMButtonOrientation.Left;
             this.button9.Roundness = 5;
             this.button9.ShowSettingsButton = false;
             this.button9.ShowStatusLight = false;
@@ -232,7 +229,7 @@ namespace LorveVel.Helpers
             this.button8.Location = new System.Drawing.Point(101, 181);
             this.button8.Margin = new System.Windows.Forms.Padding(1);
             this.button8.Name = "button8";
-            this.button8.Orientation = UICommon.Controls.CMButtonOrientation.Left;
+            this.button8.Orientation = FenbeTor.Helpers.CMButtonOrientation.Left;
             this.button8.Roundness = 5;
             this.button8.ShowSettingsButton = false;
             this.button8.ShowStatusLight = false;
@@ -267,7 +264,7 @@ namespace LorveVel.Helpers
             this.button7.Location = new System.Drawing.Point(1, 181);
             this.button7.Margin = new System.Windows.Forms.Padding(1);
             this.button7.Name = "button7";
-            this.button7.Orientation = UICommon.Controls.CMButtonOrientation.Left;
+            this.button7.Orientation = FenbeTor.Helpers.CMButtonOrientation.Left;
             this.button7.Roundness = 5;
             this.button7.ShowSettingsButton = false;
             this.button7.ShowStatusLight = false;
@@ -302,7 +299,7 @@ namespace LorveVel.Helpers
             this.button6.Location = new System.Drawing.Point(201, 121);
             this.button6.Margin = new System.Windows.Forms.Padding(1);
             this.button6.Name = "button6";
-            this.button6.Orientation = UICommon.Controls.CMButtonOrientation.Left;
+            this.button6.Orientation = FenbeTor.Helpers.CMButtonOrientation.Left;
             this.button6.Roundness = 5;
             this.button6.ShowSettingsButton = false;
             this.button6.ShowStatusLight = false;
@@ -337,7 +334,7 @@ namespace LorveVel.Helpers
             this.button5.Location = new System.Drawing.Point(101, 121);
             this.button5.Margin = new System.Windows.Forms.Padding(1);
             this.button5.Name = "button5";
-            this.button5.Orientation = UICommon.Controls.CMButtonOrientation.Left;
+            this.button5.Orientation = FenbeTor.Helpers.CMButtonOrientation.Left;
             this.button5.Roundness = 5;
             this.button5.ShowSettingsButton = false;
             this.button5.ShowStatusLight = false;
@@ -372,7 +369,7 @@ namespace LorveVel.Helpers
             this.button4.Location = new System.Drawing.Point(1, 121);
             this.button4.Margin = new System.Windows.Forms.Padding(1);
             this.button4.Name = "button4";
-            this.button4.Orientation = UICommon.Controls.CMButtonOrientation.Left;
+            this.button4.Orientation = FenbeTor.Helpers.CMButtonOrientation.Left;
             this.button4.Roundness = 5;
             this.button4.ShowSettingsButton = false;
             this.button4.ShowStatusLight = false;
@@ -407,7 +404,7 @@ namespace LorveVel.Helpers
             this.button3.Location = new System.Drawing.Point(201, 61);
             this.button3.Margin = new System.Windows.Forms.Padding(1);
             this.button3.Name = "button3";
-            this.button3.Orientation = UICommon.Controls.CMButtonOrientation.Left;
+            this.button3.Orientation = FenbeTor.Helpers.CMButtonOrientation.Left;
             this.button3.Roundness = 5;
             this.button3.ShowSettingsButton = false;
             this.button3.ShowStatusLight = false;
@@ -442,7 +439,7 @@ namespace LorveVel.Helpers
             this.button2.Location = new System.Drawing.Point(101, 61);
             this.button2.Margin = new System.Windows.Forms.Padding(1);
             this.button2.Name = "button2";
-            this.button2.Orientation = UICommon.Controls.CMButtonOrientation.Left;
+            this.button2.Orientation = FenbeTor.Helpers.CMButtonOrientation.Left;
             this.button2.Roundness = 5;
             this.button2.ShowSettingsButton = false;
             this.button2.ShowStatusLight = false;
@@ -477,7 +474,7 @@ namespace LorveVel.Helpers
             this.button1.Location = new System.Drawing.Point(1, 61);
             this.button1.Margin = new System.Windows.Forms.Padding(1);
             this.button1.Name = "button1";
-            this.button1.Orientation = UICommon.Controls.CMButtonOrientation.Left;
+            this.button1.Orientation = FenbeTor.Helpers.CMButtonOrientation.Left;
             this.button1.Roundness = 5;
             this.button1.ShowSettingsButton = false;
             this.button1.ShowStatusLight = false;
