@@ -2,14 +2,11 @@ using System;
 using System.ComponentModel;
 using MelviLix;
 using MelviLix.Attributes;
-using MelviLix.Back;
 using MelviLix.Log.Common;
 using MelviLix.Obsolete;
 using MelviLix.Plugin;
 using MelviLix.References;
 using MelviLix.Data;
-using MelviLix.Interfready;
-using MelviLix.EditorUtilities;
 
 namespace DorroFen {
   [Serializable]

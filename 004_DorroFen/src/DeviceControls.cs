@@ -3,14 +3,11 @@ using System.Runtime.Serialization;
 using System.ComponentModel;
 using MelviLix;
 using MelviLix.Attributes;
-using MelviLix.Back;
 using MelviLix.Log.Common;
 using MelviLix.Obsolete;
 using MelviLix.Plugin;
 using MelviLix.References;
 using MelviLix.Data;
-using MelviLix.Interfready;
-using MelviLix.EditorUtilities;
 
 namespace DorroFen {
 /// <summary>

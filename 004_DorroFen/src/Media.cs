@@ -3,21 +3,16 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using MelviLix;
 using MelviLix.Attributes;
-using MelviLix.Math;
-using MelviLix.Back;
 using MelviLix.Log.Common;
 using MelviLix.Obsolete;
 using MelviLix.Plugin;
 using MelviLix.References;
 using MelviLix.Data;
-using MelviLix.Interfready;
 using DorroFen.Helpers;
 using DorroFen.MediaFile;
 using Ionic.Zip;
 using System.IO;
 using System.Reflection;
-using MelviLix.Configurations;
-using MelviLix.EditorUtilities;
 
 namespace DorroFen {
   [Serializable]

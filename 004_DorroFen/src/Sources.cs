@@ -2,17 +2,14 @@ using System;
 using System.Runtime.Serialization;
 using System.ComponentModel;
 using MelviLix;
-using MelviLix.Interfready;
 using MelviLix.References;
 using MelviLix.Plugin;
 using MelviLix.Attributes;
 using MelviLix.ValueTypes;
 using DorroFen.Helpers;
-using MelviLix.EditorUtilities;
 using MelviLix.Obsolete;
 using MelviLix.Log.Common;
 using MelviLix.Data;
-using MelviLix.Controllers;
 
 namespace DorroFen {
   /// <summary>

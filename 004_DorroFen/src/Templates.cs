@@ -2,19 +2,15 @@ using System;
 using System.ComponentModel;
 using MelviLix;
 using MelviLix.Attributes;
-using MelviLix.Back;
-using MelviLix.Math;
 using MelviLix.Log.Common;
 using MelviLix.Obsolete;
 using MelviLix.Plugin;
 using MelviLix.References;
 using MelviLix.Data;
-using MelviLix.Interfready;
 using System.Reflection;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;
 using MelviLix.Helpers;
-using MelviLix.EditorUtilities;
 
 namespace DorroFen {
   [Serializable]

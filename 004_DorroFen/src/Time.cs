@@ -8,7 +8,6 @@ using System.Web.Script.Serialization;
 using MelviLix;
 using MelviLix.Attributes;
 using MelviLix.Data;
-using MelviLix.Enumerators;
 using MelviLix.Helpers;
 using MelviLix.Helpers.Database;
 using MelviLix.Interfaces;

@@ -8,7 +8,6 @@ using MelviLix.Attributes;
 using MelviLix.Plugin;
 using MelviLix.ValueTypes;
 using DorroFen.ClientDevices;
-using MelviLix.Enumerators;
 using MelviLix.References;
 using System.IO;
 using System.Data;

@@ -2,15 +2,12 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Mail;
-using MelviLix.FolderTree;
 using MelviLix.References;
 using MelviLix.Data;
 using System.Drawing.Design;
 using MelviLix.Helpers;
-using MelviLix.Configuration;
 using MelviLix;
 using System.Runtime.Serialization;
-using MelviLix.Security;
 
 namespace DorroFen.Helpers
 {

@@ -9,11 +9,9 @@ using MelviLix.Helpers;
 using MelviLix.Plugin;
 using MelviLix.NameSpace;
 using MelviLix;
-using MelviLix.ConfigurationHelpers;
 using MelviLix.Data.NodeTemplates;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
-using MelviLix.Controls;
 
 namespace DorroFen.Helpers
 {

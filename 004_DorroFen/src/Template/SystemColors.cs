@@ -3,21 +3,16 @@ using System.Collections.Generic;
 using MelviLix.Attributes;
 using MelviLix.Data;
 using System.Windows.Forms;
-using FenbeTor.ConfigurationForms;
 using MelviLix;
-using MelviLix.Controls;
 using MelviLix.Plugin;
 using MelviLix.Interfaces;
 using MelviLix.NameSpace;
 using MelviLix.Helpers;
-using MelviLix.ShortcutMenu;
 using System.ServiceProcess;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 using System.ComponentModel;
-using MelviLix.LogDetailPages;
 using Microsoft.Win32;
-using FenbeTor.Controls;
 using Ionic.Zip;
 
 namespace DorroFen.Template

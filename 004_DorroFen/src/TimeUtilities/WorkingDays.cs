@@ -1,7 +1,6 @@
 using System;
 using MelviLix.Attributes;
 using System.Drawing.Design;
-using MelviLix.ConfigurationHelpers;
 using System.Xml.Serialization;
 using MelviLix.Helpers;
 
