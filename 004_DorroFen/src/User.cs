@@ -763,7 +763,7 @@ namespace DorroFen
             // offset.
             lf.Limit = mDisplayRows;
             
-            List<DevicesLog> msgs = bld.GetDeviceLog(logName, lf);
+            List<DevicesLog> msgs = bld.GetDeviceLog(logName, lf).Cast<DevicesLog>().ToList();
             foreach (DevicesLog dev in msgs)
             {
                 NodeHost device = Host.MainNode.GetNode(dev.Device);
