@@ -25,14 +25,15 @@ namespace DorroFen.Template
     {
         /// <summary>
         /// "Default" returns this node's own Control. Any other name is looked up among the child
-        /// nodes, and null comes back when there are no children.
+        /// templates by TemplateName, and null comes back when none matches.
         /// </summary>
         public IThemeControl GetControl(string templateName)
         {
             if (templateName == "Default") return Control;
             foreach (NodeHost nh in Host.Nodes)
             {
-                return ((ControlType)nh.NodeObject).GetControl(templateName);
+                if (((ControlTemplate)nh.NodeObject).TemplateName == templateName)
+                    return ((ControlTemplate)nh.NodeObject).Control;
             }
             return null;
         }

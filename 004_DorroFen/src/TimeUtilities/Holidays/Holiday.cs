@@ -97,8 +97,9 @@ namespace DorroFen.TimeUtilities.Holidays
         /// <summary>
         /// Sets Date to the Date of the first holiday whose Name equals HolidayName, shifted by
         /// DaysAfterHoliday, which may be negative. If no name matches, Date keeps its previous
-        /// value. The referenced holiday must come earlier in the list, or its Date is still the
-        /// previous run's.
+        /// value. The referenced holiday is worked out from startingDate less DaysAfterHoliday, so
+        /// one already past (Easter on Easter Monday) is not rolled on to next year; its own Date
+        /// is left as it was.
         /// </summary>
         public void HolidayDaysAfterHolidayCalculate(DateTime startingDate, List<Holiday> holidays)
         {
@@ -106,7 +107,11 @@ namespace DorroFen.TimeUtilities.Holidays
 
             if (holiday != null)
             {
+                var date = holiday.Date;
+                if (holiday.Type != HolidayType.DaysAfterHoliday)
+                    holiday.Calculate(startingDate.AddDays(-DaysAfterHoliday), holidays);
                 Date = holiday.Date.AddDays(DaysAfterHoliday);
+                holiday.Date = date;
             }
         }
 
