@@ -50,12 +50,36 @@ namespace NORSAVANGoogleSmartHome
 
 			var client = new HttpClient()
 			{
-				BaseAddress = new Uri("https://www.automation-cloud.example/")
+				// NORSAVAN_CLOUD_URL, when set, points the post elsewhere (e.g. http://127.0.0.1:8080/).
+				BaseAddress = new Uri(Environment.GetEnvironmentVariable("NORSAVAN_CLOUD_URL") ?? "https://www.automation-cloud.example/")
 			};
 
 			// The returned task is not awaited, so the call returns before the post completes and
 			// any failure is never seen here.
 			var response = client.PostAsync("api/GoogleSmartHome/SyncRequest", new StringContent(JsonConvert.SerializeObject(obj), System.Text.Encoding.UTF8, "application/json"));
+		}
+
+		/// <summary>
+		/// Entry point for all Google requests. Sync carries the devices-node name in Value, Query
+		/// the device ids and Execute its ExecuteDetails; Execute answers with the states of the
+		/// devices it changed. Values read from JSON are converted to those types.
+		/// </summary>
+		public object GoogleSmartHomeRequest(NORSAVANCommand command)
+		{
+			if (command.Type == CommandType.Sync)
+			{
+				return new SyncResponse() { Devices = GetDevices(Convert.ToString(command.Value)), AgendUserId = AgentId };
+			}
+			else if (command.Type == CommandType.Query)
+			{
+				return QueryDevices(JToken.FromObject(command.Value).ToObject<List<string>>());
+			}
+			else
+			{
+				ExecuteDetails details = JToken.FromObject(command.Value).ToObject<ExecuteDetails>();
+				Execute(details);
+				return QueryDevices(details.Ids);
+			}
 		}
 
 		/// <summary>
@@ -68,9 +92,12 @@ namespace NORSAVANGoogleSmartHome
 			{
 				foreach (var item in details.Values)
 				{
-					// GetDevice returns null for an unknown id, and the trait access below then
-					// throws.
+					// An unknown id is skipped, so it is also missing from the states returned.
 					Device d = GetDevice(id);
+					if (d == null)
+					{
+						continue;
+					}
 
 					if (item.Reference == References.OnOff)
 					{
@@ -132,6 +159,7 @@ namespace NORSAVANGoogleSmartHome
 								break;
 							}
 						}
+						d.ThermostatModeReference.Value = e;
 					}
 					else if (item.Reference == References.ThermostatSetpoint)
 					{
@@ -159,6 +187,7 @@ namespace NORSAVANGoogleSmartHome
 								break;
 							}
 						}
+						d.FanSpeedTrait.Value = e;
 					}
 					else if (item.Reference == References.TemperatureControl)
 					{
