@@ -8,7 +8,6 @@ using MelviLix.Attributes;
 using MelviLix.Plugin;
 using MelviLix.ValueTypes;
 using DorroFen.ClientDevices;
-using MelviLix.Enumerators;
 using MelviLix.References;
 using System.IO;
 using System.Data;
@@ -764,7 +763,7 @@ namespace DorroFen
             // offset.
             lf.Limit = mDisplayRows;
             
-            List<DevicesLog> msgs = bld.GetDeviceLog(logName, lf);
+            List<DevicesLog> msgs = bld.GetDeviceLog(logName, lf).Cast<DevicesLog>().ToList();
             foreach (DevicesLog dev in msgs)
             {
                 NodeHost device = Host.MainNode.GetNode(dev.Device);

@@ -2,20 +2,15 @@ using System;
 using MelviLix.Attributes;
 using MelviLix.Data;
 using System.Windows.Forms;
-using FenbeTor.ConfigurationForms;
 using MelviLix;
-using MelviLix.Controls;
 using MelviLix.Plugin;
 using MelviLix.Interfaces;
 using MelviLix.NameSpace;
 using MelviLix.Helpers;
-using MelviLix.ShortcutMenu;
 using System.ServiceProcess;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.ComponentModel;
-using MelviLix.LogDetailPages;
 using Microsoft.Win32;
-using FenbeTor.Controls;
 using Ionic.Zip;
 
 namespace DorroFen.Template
@@ -30,14 +25,15 @@ namespace DorroFen.Template
     {
         /// <summary>
         /// "Default" returns this node's own Control. Any other name is looked up among the child
-        /// nodes, and null comes back when there are no children.
+        /// templates by TemplateName, and null comes back when none matches.
         /// </summary>
         public IThemeControl GetControl(string templateName)
         {
             if (templateName == "Default") return Control;
             foreach (NodeHost nh in Host.Nodes)
             {
-                return ((ControlType)nh.NodeObject).GetControl(templateName);
+                if (((ControlTemplate)nh.NodeObject).TemplateName == templateName)
+                    return ((ControlTemplate)nh.NodeObject).Control;
             }
             return null;
         }
