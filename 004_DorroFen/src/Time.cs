@@ -9,7 +9,6 @@ using MelviLix;
 using MelviLix.Attributes;
 using MelviLix.Data;
 using MelviLix.Helpers;
-using MelviLix.Helpers.Database;
 using MelviLix.Interfaces;
 using MelviLix.Plugin;
 using MelviLix.Services.Params;

@@ -19,8 +19,6 @@ using MelviLix.Log.Filters;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Globalization;
-using DorroFen.TypeEditors;
-using MelviLix.Data.SqlValue;
 using MelviLix.Helpers;
 using System.Web;
 using NORSAVANAlexa;

@@ -9,7 +9,6 @@ using MelviLix.Helpers;
 using MelviLix.Plugin;
 using MelviLix.NameSpace;
 using MelviLix;
-using MelviLix.Data.NodeTemplates;
 using System.Runtime.Serialization;
 using System.Windows.Forms;
 
