@@ -1,4 +1,4 @@
-// Writes NORSAVANDefault.Templates.norsavan, the empty template tree: the Templates node with its Theme and
+// Writes NORSAVANDefault.Templates.norsavan, the empty template tree: the Templates node with its Controls and
 // Colors folders and nothing in them. Run from this folder after building 004:
 //   mcs TemplatesGenerator.cs -r:../../004_DorroFen/bin/Debug/MelviLix.dll -out:/tmp/TemplatesGenerator.exe
 //   MONO_PATH=../../004_DorroFen/bin/Debug mono /tmp/TemplatesGenerator.exe
@@ -12,7 +12,7 @@ class TemplatesGenerator
     static void Main()
     {
         var templates = new NodeHost("Templates", "DorroFen.Templates, DorroFen", new List<SettingData>());
-        templates.Nodes.Add(new NodeHost("Theme", "DorroFen.Template.ThemeControls, DorroFen", new List<SettingData>()));
+        templates.Nodes.Add(new NodeHost("Controls", "DorroFen.Template.ThemeControls, DorroFen", new List<SettingData>()));
         templates.Nodes.Add(new NodeHost("Colors", "DorroFen.Template.SystemColors, DorroFen", new List<SettingData>()));
         using (var stream = File.Create("NORSAVANDefault.Templates.norsavan"))
             new BinaryFormatter().Serialize(stream, templates);
