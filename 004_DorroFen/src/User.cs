@@ -140,7 +140,11 @@ namespace DorroFen
             
             // An account with no username logs in with its node name.
             if (string.IsNullOrEmpty(Username))
+            {
                 Username = Host.Name;
+                // Published so the setting, which the username validator reads, holds it too.
+                Host.PropertyChanged("Username", Username);
+            }
 
             // Replaces the empty list created in Initialize with the events saved for this node.
             Events = (List<Event>)Host.GetSavedValue("Events", new List<Event>());
