@@ -26,7 +26,8 @@ namespace DorroFen.Validators
 
 		public bool Validate(object component, object value, NodeHost configuration)
 		{
-			if (Users.AdministratorExistsEnabledValidator(configuration.UsersHost, (NodeHost)component))
+			// Enabling always passes, as making a user an administrator does in PriviligesValidator.
+			if ((bool)value || Users.AdministratorExistsEnabledValidator(configuration.UsersHost, (NodeHost)component))
 				return true;
 			mMessage = "There must be at least one Administrator enabled.";
 			return false;
