@@ -284,8 +284,12 @@ namespace DorroFen.TimeUtilities.Holidays
 
             DateTime dt = new DateTime(startingDate.Year, m, d);
 
+            while (dt.DayOfWeek.Equals(DayOfWeek.Saturday) || dt.DayOfWeek.Equals(DayOfWeek.Sunday))
+                dt = dt.AddDays(1);
+
+            // Compared after the move, so the Monday after a weekend date is still this year's.
             if (dt < startingDate)
-                dt = dt.AddYears(1);
+                dt = new DateTime(startingDate.Year + 1, m, d);
 
             while (dt.DayOfWeek.Equals(DayOfWeek.Saturday) || dt.DayOfWeek.Equals(DayOfWeek.Sunday))
                 dt = dt.AddDays(1);
