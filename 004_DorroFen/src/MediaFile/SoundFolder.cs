@@ -105,8 +105,11 @@ namespace DorroFen.MediaFile
                     if ((h.NodeObject as SoundFolder) != null)
                     {
 						if (System.IO.Path.GetFileName(dir) == h.Name)
-						exists = true;
-
+						{
+							exists = true;
+							// Existing folder nodes are rescanned too, as in ImageFolder.
+							BuildImagesFromSubDir(h, dir);
+						}
 					}
 				}
 				if (!exists)
