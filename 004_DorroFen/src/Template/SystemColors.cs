@@ -122,8 +122,8 @@ namespace DorroFen.Template
         [FunctionInfo(Hidden = true)]
         public void SetSystemColor(string path, MelviLix.Drawing.Color value)
         {
-            // An unknown path is ignored without error.
-            NodeHost colorNode = Host.GetNode(path);
+            // An unknown path is ignored without error. The path is the full one GetSystemColors gives.
+            NodeHost colorNode = Host.MainNode.GetNode(path);
             if (colorNode != null)
             {
                 colorNode.SetSetting("Color", value);
