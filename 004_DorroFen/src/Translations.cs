@@ -48,7 +48,7 @@ namespace DorroFen
             if (translations.Length == 0)
             {
                 DataRow row = TranslationData.Rows.Add();
-                row["path"] = path;
+                row["path"] = path + "; ";
                 row["text"] = text;
             }
             else
