@@ -582,7 +582,8 @@ namespace DorroFen
                 string line;
                 while ((line = reader.ReadLine()) != null)
                 {
-                    if (line.Contains("NTP="))
+                    // Only a set NTP= line; "#NTP=" (as SetTimeServer writes for Default) and FallbackNTP= are not.
+                    if (line.StartsWith("NTP="))
                     {
                         return StringExtract(line, "NTP=");
                     }
