@@ -13,7 +13,7 @@ python3 - "$out" <<'PY'
 import sys, xml.etree.ElementTree as ET
 t = p = f = 0
 for a in ET.parse(sys.argv[1]).getroot().iter("assembly"):
-    p += int(a.get("passed")); f += int(a.get("failed")) + int(a.get("errors", 0))
+    p += int(a.get("passed", 0)); f += int(a.get("failed", 0)) + int(a.get("errors", 0))
 print(f"{p} passed, {f} failed")
 PY
 exit $rc
