@@ -2,7 +2,6 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Threading;
 using Mono.Unix;
 using Mono.Unix.Native;
 
@@ -35,10 +34,8 @@ namespace NORSAVANServer
             server.Start(port, dataPath);
             Console.WriteLine("Listening on http://127.0.0.1:" + port + "/, data in " + dataPath + ". Ctrl+C or SIGTERM stops.");
 
-            ManualResetEvent stop = new ManualResetEvent(false);
-            Console.CancelKeyPress += (s, e) => { e.Cancel = true; stop.Set(); };
-            new Thread(() => { new UnixSignal(Signum.SIGTERM).WaitOne(); stop.Set(); }) { IsBackground = true }.Start();
-            stop.WaitOne();
+            // Ctrl+C (SIGINT) and SIGTERM, caught through Mono.Posix: the runtime here is Mono.
+            UnixSignal.WaitAny(new[] { new UnixSignal(Signum.SIGINT), new UnixSignal(Signum.SIGTERM) });
 
             server.Stop();
             Console.WriteLine("Stopped.");
