@@ -122,6 +122,8 @@ namespace CalvaVel.Panels
 		public void Translate()
 		{
 			cmButtonAdd.Text = mResourceManager.GetString("Add");
+			cmButtonSettings.Text = mResourceManager.GetString("Settings");
+			cmButtonAbout.Text = mResourceManager.GetString("About");
 			mConnectionStatus.Translate();
 			mProfileSettings.Translate();
 		}
@@ -241,8 +243,8 @@ namespace CalvaVel.Panels
 			labelTitle = new Label();
 			cmButtonLogo = NewButton("cmButtonLogo", "LogoC", DockStyle.Left, 40, null);
 			cmButtonAdd = NewButton("cmButtonAdd", "Add", DockStyle.Right, 140, cmButtonAdd_Click);
-			cmButtonSettings = NewButton("cmButtonSettings", "Settings", DockStyle.Right, 40, cmButtonSettings_Click);
-			cmButtonAbout = NewButton("cmButtonAbout", "Info", DockStyle.Right, 40, cmButtonAbout_Click);
+			cmButtonSettings = NewButton("cmButtonSettings", "Settings", DockStyle.Right, 110, cmButtonSettings_Click);
+			cmButtonAbout = NewButton("cmButtonAbout", "Info", DockStyle.Right, 100, cmButtonAbout_Click);
 			panelMain = new Panel();
 			panelFrame = new CMFrame();
 			profileListBox = new ProfileListBox();
