@@ -277,7 +277,9 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
       form.Close();
     }
 
-    Application.Exit();
+    // Application.Exit closes this form again (on Mono it raises FormClosing once more).
+    if (e.CloseReason != CloseReason.ApplicationExitCall)
+      Application.Exit();
   }
 
   public delegate void ShowConnectionPanelDelegate(bool instantConnect, bool reconnecting);
