@@ -148,6 +148,7 @@ namespace CalvaVel.Panels
 			Name = "ServerFindForm";
 			StartPosition = FormStartPosition.CenterParent;
 			panelButtons.ResumeLayout(false);
+			panelButtons.PerformLayout();
 			ResumeLayout(false);
 		}
 	}

@@ -173,6 +173,7 @@ namespace LorveVel.Panels
             panelFrame.ResumeLayout(false);
             panelFrame.PerformLayout();
             panelButtons.ResumeLayout(false);
+            panelButtons.PerformLayout();
             ResumeLayout(false);
         }
     }
