@@ -182,7 +182,6 @@ namespace CalvaVel.Panels
 		public void ShowProfiles()
 		{
 			profileListBox.Items = mSettings.ProfileList;
-			profileListBox.SelectedItem = mSettings.CurrentProfile;
 			ShowControl(panelList);
 		}
 
