@@ -62,6 +62,7 @@ namespace NORSAVANServer
                 { "GET Install", (c, a) => File.OpenRead(System.IO.Path.Combine(ServerPath, System.IO.Path.GetFileName(a))) },
                 { "GET Logout", (c, a) => Logout(c) },
                 { "POST Login", (c, a) => Login(c, Read<LoginParams>(c)) },
+                { "POST Voice", (c, a) => VoiceRoutes.Answer(Configuration, c, a) },
                 { "POST CallFunction", (c, a) => Web(() => CallFunction(Read<CallFunctionParams>(c))) },
                 { "POST SetValue", (c, a) => Web(() => SetValue(Read<SetValueParams>(c))) },
                 { "POST GetValue", (c, a) => GetValue(Read<GetValueParams>(c)) }
