@@ -87,8 +87,8 @@ namespace NORSAVANAlexa
         /// <summary>
         /// Turns the request value into the bound value's type. An enum value (thermostat mode,
         /// input) takes the option whose text equals the requested name, ignoring case, and is
-        /// written back whole. Values read from JSON (long, objects) are converted to the property
-        /// type; int and double are left to SetValue.
+        /// written back whole. Values read from JSON (long, text such as a colour, objects) are
+        /// converted to the property type; int and double are left to SetValue.
         /// </summary>
         private object GetRequestValue(ValueReference valueReference, object value)
         {
@@ -101,7 +101,7 @@ namespace NORSAVANAlexa
                 }
                 return norsavanEnum;
             }
-            if (value is JToken || value is long)
+            if (value is JToken || value is long || value is string)
             {
                 return JToken.FromObject(value).ToObject(valueReference.PropertyType);
             }
