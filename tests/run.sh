@@ -3,6 +3,7 @@
 set -u
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
+export XDG_CONFIG_HOME=$(mktemp -d)  # the client's app data folder: never the real one
 dotnet build norsaVan.slnx -nologo -v q -clp:ErrorsOnly || exit 1
 dotnet build tests/norsaVan.Tests.csproj -nologo -v q -clp:ErrorsOnly || exit 1
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
