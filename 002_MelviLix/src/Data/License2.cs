@@ -284,7 +284,12 @@ namespace MelviLix.Data
 			
 
 			using(RSACryptoServiceProvider rsa = new RSACryptoServiceProvider()){
-				rsa.ImportCspBlob(key);
+				// A key that cannot be read verifies nothing.
+				try{
+					rsa.ImportCspBlob(key);
+				}catch(Exception){
+					return false;
+				}
 
 				using(SHA1 sha = SHA1.Create()){
 					if(this.Signature == null){
