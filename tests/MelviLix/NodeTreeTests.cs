@@ -60,7 +60,7 @@ namespace MelviLixTests
                 loaded.Init(srv, srv.Dir);
                 loaded.Init();
                 Assert.True(((Lamp)loaded.GetNode("Home\\Lamp").NodeObject).On);
-                Assert.False(stale.Exists && Directory.Exists(stale.FullName));
+                Assert.False(Directory.Exists(stale.FullName));
             }
         }
 
