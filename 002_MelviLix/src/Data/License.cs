@@ -594,9 +594,16 @@ namespace MelviLix.Data
             using (RSACryptoServiceProvider provider = new RSACryptoServiceProvider())
             {
                 byte[] key = new byte[] { /* RSA public key blob placeholder */ };
-                // The blob must be in the key-blob format ImportCspBlob reads, or it throws
-                // CryptographicException.
-                provider.ImportCspBlob(key);
+                // The blob must be in the key-blob format ImportCspBlob reads; a key that cannot be
+                // read verifies nothing.
+                try
+                {
+                    provider.ImportCspBlob(key);
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
 
                 using (SHA1 sha1 = SHA1.Create())
                 {
