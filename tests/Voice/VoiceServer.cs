@@ -6,7 +6,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
-
 using MelviLix.Attributes;
 using MelviLix.Data;
 using MelviLix.Plugin;
@@ -19,12 +18,12 @@ using NORSAVANAlexa.Common;
 using NORSAVANGoogleSmartHome;
 using NORSAVANServer;
 
-// The test assembly is a plugin DLL too, so the stand-in catalogues VoiceDevice from it.
-[assembly: PluginAssembly]
-
 namespace VoiceTests
 {
-    /// <summary>A device with a value of each type the references take, and a function.</summary>
+    /// <summary>
+    /// A device with a value of each type the references take, and a function. The test assembly is
+    /// a plugin DLL (tests/MelviLix/TestServer.cs), so the stand-in catalogues it.
+    /// </summary>
     public class VoiceDevice : NodeBase
     {
         public int Plays;
