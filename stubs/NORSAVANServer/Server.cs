@@ -149,6 +149,7 @@ namespace NORSAVANServer
 
         public void Stop()
         {
+            mListener.Stop();
             mListener.Close();
             mSaveTimer.Dispose();
 
