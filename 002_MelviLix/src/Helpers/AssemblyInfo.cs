@@ -34,8 +34,14 @@ namespace MelviLix.Helpers
         /// </summary>
         public static string GetAssemblyWebsiteName() => (GetAttribute<AssemblyWebsite>() ?? new AssemblyWebsite()).WebsiteName;
 
+        /// <summary>
+        /// The entry assembly's website URL; the environment variable NORSAVAN_WEBSITE_URL, when
+        /// set, takes its place (runs point it at the cloud bridge stand-in on 127.0.0.1).
+        /// </summary>
         public static string GetAssemblyWebsiteUrl(bool debug)
         {
+            var url = Environment.GetEnvironmentVariable("NORSAVAN_WEBSITE_URL");
+            if (!String.IsNullOrEmpty(url)) return url;
             var website = GetAttribute<AssemblyWebsite>() ?? new AssemblyWebsite();
             return debug ? website.WebsiteUrlDebug : website.WebsiteUrl;
         }
