@@ -177,7 +177,7 @@ namespace DorroFen.Drivers
                     // Each part is sent as the command line, then its text ended with Ctrl+Z
                     // (0x1A), which follows the modem's "> " prompt.
                     EnqueueCommand(new GSMQueueObject("SendSMS", "AT+CMGS=\"" + recipient + "\"", new SMSQueueObject { Number = recipient, Text = messagePart }));
-                    EnqueueCommand(new GSMQueueObject("Ctrl+Z", messagePart + "\x001A"));
+                    EnqueueCommand(new GSMQueueObject("Ctrl+Z", messagePart + "\x001A", new SMSQueueObject { Number = recipient, Text = messagePart }));
                 }
             }
         }
