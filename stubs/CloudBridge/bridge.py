@@ -26,7 +26,7 @@ def xml(fields):
 def answer(op, args):
     if op.startswith("Send"):
         if not find("ID", args.get("controllerID", "")) or find("ID", args["controllerID"]).get("MachineID") != args.get("hardwareID"):
-            return xml([("Success", False), ("Status", "Controller %s is not registered." % args.get("controllerID"))])
+            return xml([("Success", False), ("Status", "Controller %s (%s) is not registered." % (args.get("controllerID"), args.get("hardwareID")))])
         print(" | ".join([op] + [args.get(k, "") for k in ("to", "gcmToken", "subject", "messsage") if k in args]), flush=True)
         return xml([("Success", True), ("Status", "Sent")])
     c = find("AccessID", args.get("accessID", ""))
