@@ -58,5 +58,32 @@ namespace MessagingTests
                 Assert.Null(bridge.Line("SendNotificationiOS", 0));
             }
         }
+    
+        [Fact]
+        public void SmsGoesOutInPartsAndIncomingSmsAndCallsAreHandled()
+        {
+            string port = Path.Combine(Path.GetTempPath(), "ttyGSM-" + Guid.NewGuid().ToString("N"));
+            using (var modem = new StandIn("GSMModem/gsmmodem.py", port))
+            using (var home = new MessagingHome())
+            {
+                home.User.SetSetting("GSMNumber", "+38641123123");
+                home.Start("EnableSMS", true, "COMPort", port, "LogSentMessages", true);
+                Assert.True(StandIn.Wait(() => home.Node.Connected, 20));
+                Assert.True(StandIn.Wait(() => home.Node.SignalStrength == 50, 10));
+
+                string text = new string('a', 159) + new string('b', 159) + "cc";
+                home.Node.SendSMS("+38640999999", text);
+                Assert.NotNull(home.Message("[SMSMessage] >cc< [SuccessfullySent] +38640999999."));
+                Assert.Equal(new[] { "TEXT " + new string('a', 159), "TEXT " + new string('b', 159), "TEXT cc" }, modem.Lines.FindAll(l => l.StartsWith("TEXT ")));
+
+                modem.Send("sms +38641123123 Lights ON");
+                Assert.True(StandIn.Wait(() => ((DorroFen.User)home.User.NodeObject).ReceivedSMS == "lights on", 10));
+                Assert.NotNull(modem.Line("AT+CMGD=1"));
+
+                modem.Send("call +38641123123");
+                Assert.NotNull(home.Message("[IncomingCallReceivedFrom] +38641123123."));
+                Assert.NotNull(modem.Line("ATH"));
+            }
+        }
     }
 }
