@@ -77,6 +77,13 @@ namespace MessagingTests
             return bridge;
         }
 
+        /// <summary>The GSM modem on a new pseudo-terminal pair; port is the program's end.</summary>
+        public static StandIn Modem(out string port)
+        {
+            port = Path.Combine(Path.GetTempPath(), "ttyGSM-" + Guid.NewGuid().ToString("N"));
+            return new StandIn("GSMModem/gsmmodem.py", port);
+        }
+
         public static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

@@ -60,21 +60,20 @@ namespace MessagingTests
         }
     
         [Fact]
-        public void SmsGoesOutInPartsAndIncomingSmsAndCallsAreHandled()
+        public void SmsGoesOutAndIncomingSmsAndCallsAreHandled()
         {
-            string port = Path.Combine(Path.GetTempPath(), "ttyGSM-" + Guid.NewGuid().ToString("N"));
-            using (var modem = new StandIn("GSMModem/gsmmodem.py", port))
+            string port;
+            using (var modem = StandIn.Modem(out port))
             using (var home = new MessagingHome())
             {
                 home.User.SetSetting("GSMNumber", "+38641123123");
                 home.Start("EnableSMS", true, "COMPort", port, "LogSentMessages", true);
-                Assert.True(StandIn.Wait(() => home.Node.Connected, 20));
-                Assert.True(StandIn.Wait(() => home.Node.SignalStrength == 50, 10));
+                Assert.True(StandIn.Wait(() => home.Node.Connected && home.Node.SignalStrength == 50 && home.Node.SIMPresent, 20));
 
-                string text = new string('a', 159) + new string('b', 159) + "cc";
-                home.Node.SendSMS("+38640999999", text);
-                Assert.NotNull(home.Message("[SMSMessage] >cc< [SuccessfullySent] +38640999999."));
-                Assert.Equal(new[] { "TEXT " + new string('a', 159), "TEXT " + new string('b', 159), "TEXT cc" }, modem.Lines.FindAll(l => l.StartsWith("TEXT ")));
+                home.Node.SendSMS("+38640999999", "Door open");
+                Assert.NotNull(home.Message("[SMSMessage] >Door open< [SuccessfullySent] +38640999999."));
+                Assert.NotNull(modem.Line("AT+CMGS=\"+38640999999\""));
+                Assert.NotNull(modem.Line("TEXT Door open"));
 
                 modem.Send("sms +38641123123 Lights ON");
                 Assert.True(StandIn.Wait(() => ((DorroFen.User)home.User.NodeObject).ReceivedSMS == "lights on", 10));
@@ -83,6 +82,99 @@ namespace MessagingTests
                 modem.Send("call +38641123123");
                 Assert.NotNull(home.Message("[IncomingCallReceivedFrom] +38641123123."));
                 Assert.NotNull(modem.Line("ATH"));
+            }
+        }
+
+        [Fact]
+        public void AlertIsForwardedToEmailSmsAndPushAsTheUserAsks()
+        {
+            string port;
+            using (var bridge = StandIn.Bridge("[{\"ID\": 7, \"MachineID\": \"M7\", \"AccessID\": \"A7\"}]"))
+            using (var modem = StandIn.Modem(out port))
+            using (var home = new MessagingHome())
+            {
+                home.User.SetSetting("EmailAddress", "ann@example.org");
+                home.User.SetSetting("GSMNumber", "+38641123123");
+                home.Start("EnableSMS", true, "COMPort", port);
+                Assert.True(StandIn.Wait(() => home.Node.Connected, 20));
+                var user = (DorroFen.User)home.User.NodeObject;
+                user.SetClientDevice("127.0.0.1", "phone", "Android", "tokenA");
+                user.SetClientDevice("127.0.0.1", "pad", "iOS", "tokenI");
+
+                user.SendAlert(new MelviLix.ValueTypes.CMString("Smoke"));
+                Assert.NotNull(bridge.Line("SendEmail | ann@example.org | Alert | Smoke"));
+                Assert.NotNull(bridge.Line("SendNotificationAndroid | tokenA | Smoke"));
+                Assert.NotNull(bridge.Line("SendNotificationiOS | tokenI | Smoke"));
+                Assert.NotNull(modem.Line("TEXT Smoke"));
+            }
+        }
+
+        [Fact]
+        public void LongSmsIsCutInto159CharacterParts()
+        {
+            string port;
+            using (var modem = StandIn.Modem(out port))
+            using (var home = new MessagingHome().Start("EnableSMS", true, "COMPort", port))
+            {
+                Assert.True(StandIn.Wait(() => home.Node.Connected, 20));
+                home.Node.SendSMS("+1", new string('a', 159) + new string('b', 159) + new string('c', 82));
+                home.Node.SendSMS("+2", new string('d', 159) + "e");
+                home.Node.SendSMS("+3", new string('f', 159) + "\r\n");
+                Assert.NotNull(modem.Line("TEXT f"));
+                Assert.Equal(new[] { "a159", "b159", "c82", "d159", "e1", "f159" },
+                    modem.Lines.FindAll(l => l.StartsWith("TEXT ")).ConvertAll(l => l[5] + (l.Length - 5).ToString()));
+            }
+        }
+
+        [Fact]
+        public void IncomingSmsReachesOnlyUsersWithExactlyThatNumber()
+        {
+            using (var home = new MessagingHome())
+            {
+                var other = home.User.Parent.AddSubnode("Bob", "DorroFen.User, DorroFen");
+                home.User.SetSetting("GSMNumber", "+38641123123");
+                other.SetSetting("GSMNumber", "041123123");
+                home.Start();
+                ((DorroFen.Users)home.User.Parent.NodeObject).OnGSMModemIncomingSMS("+38641123123", "Heat ON");
+                Assert.Equal("heat on", ((DorroFen.User)home.User.NodeObject).ReceivedSMS);
+                Assert.Equal("", ((DorroFen.User)other.NodeObject).ReceivedSMS);
+            }
+        }
+
+        [Fact]
+        public void SignalStrengthIsScaledToPercentAndNoSignalMarksItLost()
+        {
+            using (var home = new MessagingHome().Start())
+            {
+                var modem = new DorroFen.Drivers.GSMModemDriver(home.Node);
+                modem.ProcessCommand("+CSQ: 15,99\r\n");
+                Assert.Equal(50, home.Node.SignalStrength);
+                modem.ProcessCommand("+CSQ: 20,99\r\n");
+                Assert.Equal(67, home.Node.SignalStrength);
+                modem.ProcessCommand("+CSQ: 99,99\r\n");
+                Assert.Equal(new object[] { 0, true }, new object[] { home.Node.SignalStrength, home.Node.SignalLost });
+                Assert.NotNull(home.Message("[GSMSignalLost]", 0));
+                modem.ProcessCommand("+CSQ: 24,99\r\n");
+                Assert.Equal(new object[] { 80, false }, new object[] { home.Node.SignalStrength, home.Node.SignalLost });
+                Assert.NotNull(home.Message("[GSMSignalOK]", 0));
+            }
+        }
+
+        [Fact]
+        public void ModemThatStopsAnsweringFailsTheSmsAndIsReconnected()
+        {
+            string port;
+            using (var modem = StandIn.Modem(out port))
+            using (var home = new MessagingHome().Start("EnableSMS", true, "COMPort", port))
+            {
+                Assert.True(StandIn.Wait(() => home.Node.Connected && home.Node.SignalStrength == 50, 20));
+                modem.Send("mute 1");
+                home.Node.SendSMS("+1", "lost");
+                Assert.NotNull(home.Message("[CannotSendSMS]>lost< [To] +1.", 10));
+                Assert.True(StandIn.Wait(() => !home.Node.Connected, 5));
+                modem.Send("mute 0");
+                Assert.True(StandIn.Wait(() => home.Node.Connected, 30));
+                Assert.Equal(2, modem.Lines.FindAll(l => l == "ATZ").Count);
             }
         }
     }
