@@ -314,6 +314,7 @@ namespace DorroFen
                 return;
 
             mSIMPresent = isSIMPresent;
+            Host.PropertyChanged("SIMPresent", mSIMPresent);
             if (!mSIMPresent)
                 Host.Exception("[SIMCard]", null);
         }

@@ -177,5 +177,21 @@ namespace MessagingTests
                 Assert.Equal(2, modem.Lines.FindAll(l => l == "ATZ").Count);
             }
         }
+    
+        [Fact]
+        public void MissingSimIsReportedAndClearedWhenTheModemHasOne()
+        {
+            string port;
+            using (var modem = StandIn.Modem(out port))
+            using (var home = new MessagingHome())
+            {
+                modem.Send("sim 0");
+                home.Start("EnableSMS", true, "COMPort", port);
+                Assert.NotNull(home.Message("[SIMCard]", 20));
+                Assert.False(home.Node.SIMPresent);
+                modem.Send("sim 1");
+                Assert.True(StandIn.Wait(() => home.Node.Connected && home.Node.SIMPresent, 20));
+            }
+        }
     }
 }

@@ -250,7 +250,10 @@ namespace DorroFen.Drivers
                 Resume();
             }
             else if (command == "+CPIN: READY\r\n")
+            {
+                mDevice.OnSIMPresent(true);
                 mDevice.ConnectionEstablished();
+            }
             else if (command.Contains("ERROR"))
             {
                 if (mLastQueueItem != null)
