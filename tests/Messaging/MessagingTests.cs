@@ -30,7 +30,7 @@ namespace MessagingTests
             }
             Directory.Delete(box, true);
         }
-    
+
         [Fact]
         public void EmailWithoutSmtpGoesToTheBridgeWhichRefusesTheUnregisteredController()
         {
@@ -58,7 +58,7 @@ namespace MessagingTests
                 Assert.Null(bridge.Line("SendNotificationiOS", 0));
             }
         }
-    
+
         [Fact]
         public void SmsGoesOutAndIncomingSmsAndCallsAreHandled()
         {
@@ -177,7 +177,7 @@ namespace MessagingTests
                 Assert.Equal(2, modem.Lines.FindAll(l => l == "ATZ").Count);
             }
         }
-    
+
         [Fact]
         public void MissingSimIsReportedAndClearedWhenTheModemHasOne()
         {
