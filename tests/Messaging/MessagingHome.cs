@@ -59,7 +59,7 @@ namespace MessagingTests
         public void Dispose()
         {
             mProcess.StandardInput.Close();
-            if (!mProcess.WaitForExit(3000))
+            if (!mProcess.WaitForExit(1000))
                 mProcess.Kill();
         }
 
