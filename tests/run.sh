@@ -8,7 +8,9 @@ dotnet build norsaVan.slnx -nologo -v q -clp:ErrorsOnly || exit 1
 dotnet build tests/norsaVan.Tests.csproj -nologo -v q -clp:ErrorsOnly || exit 1
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 out=tests/bin/Debug/results.xml
-xvfb-run -a mono "$runner" tests/bin/Debug/norsaVan.Tests.dll -noshadow -xml "$out"
+# Mono opens the modem stand-in's pseudo-terminal only with the pty library (stubs/ptyserial)
+gcc -shared -fPIC -o tests/bin/Debug/libptyserial.so stubs/ptyserial/ptyserial.c -ldl || exit 1
+LD_PRELOAD=$PWD/tests/bin/Debug/libptyserial.so xvfb-run -a mono "$runner" tests/bin/Debug/norsaVan.Tests.dll -noshadow -xml "$out"
 rc=$?
 python3 - "$out" <<'PY'
 import sys, xml.etree.ElementTree as ET
