@@ -100,8 +100,8 @@ namespace DorroFenTests
 
                 // Reading the timeline gives the page oldest first and marks it seen.
                 var page = (List<Event>)user.CallFunction("GetTimeline", 0);
-                Assert.Equal(new[] { EventType.Alert, EventType.Event, EventType.EMail, EventType.EMail }, page.Select(e => e.MessageType));
-                Assert.Equal(new[] { "Fire", "Door", "a\r\nb", "c" }, page.Select(e => e.Message));
+                Assert.Equal(new[] { "Alert Fire", "Event Door", "EMail a\r\nb", "EMail c" },
+                    page.Select(e => (e.MessageType == EventType.EMail ? "EMail" : e.MessageType.ToString()) + " " + e.Message));
                 Assert.Equal("Ann", page[3].FromDisplay);
                 Assert.Equal(new object[] { 0, 0 }, new[] { user.GetValue("NewAlerts"), user.GetValue("NewMail") });
                 Assert.Equal(new[] { "Everyone True", "User True" }, ann.Events.Select(e => e.To + " " + e.Seen));
