@@ -24,6 +24,9 @@ namespace DorroFenTests
         {
             var dir = Path.GetDirectoryName(typeof(StandIn).Assembly.Location);
             var bin = Path.GetFullPath(Path.Combine(dir, "..", "..", "..", "stubs", "fakebin"));
+            // Without the fakes the real reboot, systemctl and timedatectl would run.
+            if (!File.Exists(Path.Combine(bin, "reboot")))
+                throw new FileNotFoundException("stubs/fakebin must come first on PATH", bin);
             Environment.SetEnvironmentVariable("PATH", bin + ":" + Environment.GetEnvironmentVariable("PATH"));
         }
 
