@@ -1,0 +1,134 @@
+// Plain stand-in for the configurator program (NORSAVANConfig), which is not in the repository.
+using System;
+using System.IO;
+using MelviLix.Data;
+using MelviLix.Helpers;
+using MelviLix.Interfaces;
+using MelviLix.Log;
+using MelviLix.Log.Common;
+using MelviLix.Log.Data;
+using MelviLix.NameSpace;
+using MelviLix.Network;
+
+namespace NORSAVANConfig
+{
+    /// <summary>
+    /// The Building the configurator edits, held in its own process: loaded from a saved building
+    /// file or made new, given its node objects (Init, not started) and a server log in the data
+    /// folder. Licence, updates and network stay plain.
+    /// </summary>
+    public class LocalServer : IServer
+    {
+        private readonly string mDataPath;
+
+        /// <param name="dataPath">Folder of the log (Log.db) and of the nodes' data.</param>
+        /// <param name="buildingFile">Saved building file; null or missing makes a new Building.</param>
+        public LocalServer(string dataPath, string buildingFile)
+        {
+            mDataPath = dataPath;
+            Directory.CreateDirectory(dataPath);
+            ServerLog = new SQLiteServerLog();
+            ServerLog.CreateLogDatabase(dataPath, "Data Source=" + Path.Combine(dataPath, "Log.db") + ";Version=3;", this);
+
+            NameSpaceBrowser = new NamespaceBrowser();
+            NameSpaceBrowser.LoadPluginsServer(ServerPath);
+
+            if (buildingFile != null && File.Exists(buildingFile))
+                Configuration = ConfigurationHelper.LoadFrom(this, buildingFile, false);
+            if (Configuration == null)
+                Configuration = NewBuilding();
+            Configuration.Init(this, dataPath);
+            Configuration.Init();
+        }
+
+        /// <summary>
+        /// A new configuration as ConfigurationHelper lays it out: General (Users with one
+        /// administrator User/Pass, Messaging, Translations, Templates, Files, Time, Sun, Web), then
+        /// Devices, Tasks, Themes.
+        /// </summary>
+        private static NodeHost NewBuilding()
+        {
+            NodeHost building = new NodeHost("Building", "DorroFen.Building, DorroFen");
+            NodeHost general = Add(building, "General", "General");
+            NodeHost user = Add(Add(general, "Users", "Users"), "User", "User");
+            user.Settings = new System.Collections.Generic.List<SettingData> { new SettingData("Privileges", UserType.Administrator), new SettingData("Username", "User"), new SettingData("Password", "Pass") };
+            Add(general, "Messaging", "Messaging");
+            Add(general, "Translations", "Translations");
+            Add(general, "Templates", "Templates");
+            Add(general, "Files", "Media");
+            Add(general, "Time", "Time");
+            Add(general, "Sun", "Sun");
+            Add(general, "Web", "Sources");
+            Add(building, "Devices", "Devices");
+            Add(building, "Tasks", "Tasks");
+            Add(building, "Themes", "Themes");
+            return building;
+        }
+
+        private static NodeHost Add(NodeHost parent, string name, string type)
+        {
+            NodeHost node = new NodeHost(name, "DorroFen." + type + ", DorroFen");
+            parent.Nodes.Add(node);
+            return node;
+        }
+
+        #region IServer
+
+        public NamespaceBrowser NameSpaceBrowser { get; set; }
+
+        public NodeHost Configuration { get; set; }
+
+        public SQLiteServerLog ServerLog { get; set; }
+
+        public NetworkSettings NetworkSettings { get; set; }
+
+        public string BuildingPath
+        {
+            get { return Path.Combine(mDataPath, "Building.norsavan"); }
+        }
+
+        /// <summary>
+        /// The folder of the exe, where the plugins are.
+        /// </summary>
+        public string ServerPath
+        {
+            get { return AppDomain.CurrentDomain.BaseDirectory; }
+        }
+
+        public License2 License
+        {
+            get { return null; }
+        }
+
+        public void LogDeviceMessage(MessageType type, string assembly, string device, string message, Exception ex)
+        {
+            ServerLog.LogMessage(new DevicesLog(type, assembly, device, ex == null ? message : message + " " + ex.Message));
+        }
+
+        public void LogUserMessage(UserLogSourceType type, string user, string message)
+        {
+            ServerLog.LogMessage(new UsersLog(type, user, message));
+        }
+
+        public void LogConfigMessage(AdminLogSourceType type, string user, string message)
+        {
+            ServerLog.LogMessage(new AdminLog(type, user, message));
+        }
+
+        public string GetCurrentDeviceName()
+        {
+            return "NORSAVANConfig";
+        }
+
+        public void RestartConfiguration() { throw new NotSupportedException(); }
+        public UpdateData GetUpdates() { throw new NotSupportedException(); }
+        public UpdateData RefreshUpdates() { throw new NotSupportedException(); }
+        public void UpdateSystem() { throw new NotSupportedException(); }
+        public License2 GetLicense() { throw new NotSupportedException(); }
+        public License2 RefreshLicense() { throw new NotSupportedException(); }
+        public void InstallBeta() { throw new NotSupportedException(); }
+        public void CheckDateTime() { }
+
+        #endregion
+    }
+}
