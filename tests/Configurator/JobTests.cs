@@ -1,11 +1,17 @@
 // The jobs of issue 8, each through the controls as the NORSAVANConfig stand-in joins them.
 using System;
+using System.Diagnostics;
 using System.Drawing;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using FenbeTor;
 using FenbeTor.Forms;
+using FenbeTor.Log;
 using MelviLix.Data;
+using MelviLix.Log.Common;
+using MelviLix.Log.Data;
+using MelviLix.Log.Filters;
 using MelviLix.References;
 using Xunit;
 
@@ -61,6 +67,60 @@ namespace ConfiguratorTests
                 tree.GoFwd();
                 Assert.Equal("General\\Users\\User", tree.GetSelectedObject().Path);
                 Assert.Equal(Names(form.ServerNode("Devices")), Names(form.Configuration.GetNode("Devices")));
+            }
+        }
+
+        [Fact]
+        public void TypeBrowserListsTheTypesUnderBuilding()
+        {
+            using (var form = Ui.Open())
+            {
+                var root = form.TypeTree.Nodes.Cast<TreeNode>().Single();
+                Assert.Equal("Building", root.Text);
+                Assert.Equal(new[] { "General", "Devices", "Tasks", "Themes" }, root.Nodes.Cast<TreeNode>().Select(n => n.Text));
+                Assert.Equal(new[] { "Users", "Messaging", "Translations", "Templates", "Files", "Time", "Sun", "Sources" }, root.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
+                form.TypeTree.SelectNodeWithType("DorroFen.User, DorroFen");
+                Assert.Equal("Users", form.TypeTree.SelectedNode.Parent.Text);
+            }
+        }
+
+        [Fact]
+        public void LogPanelsShowPageSearchAndClear()
+        {
+            using (var form = Ui.Open())
+            {
+                var log = form.Server.ServerLog;
+                for (int i = 0; i < 60; i++)
+                    log.LogMessage(new DevicesLog(MessageType.Event, "norsaVan.Tests", i < 3 ? "Kitchen" : "Hall", "M" + i));
+                log.LogMessage(new AdminLog(AdminLogSourceType.Rename, "admin", "Renamed"));
+                log.LogMessage(new UsersLog(UserLogSourceType.Login, "anna", "In"));
+                log.LogMessage(new MonitorLog(MonitorLogSourceType.SetValue, "Hall\\Lamp", "On", "True"));
+                log.LogMessage(new DebugLog(DebugLogSourceType.Serial, "Hall\\Lamp", "Write", "01"));
+                // The rows are written after a delay that returns on this (the form's) thread.
+                var sw = Stopwatch.StartNew();
+                while (log.GetLogMessages("Debug", new LogFilter { CurrentPage = 1 }).Count == 0 && sw.ElapsedMilliseconds < 30000)
+                {
+                    Application.DoEvents();
+                    Thread.Sleep(100);
+                }
+
+                foreach (var panel in form.LogPanels)
+                {
+                    form.Pages.SelectedTab = (TabPage)panel.Parent;
+                    Assert.Equal(panel is DevicesLogPanel ? 50 : 1, panel.Grid.Rows.Count);
+                }
+                var devices = form.LogPanels.OfType<DevicesLogPanel>().Single();
+                form.Pages.SelectedTab = (TabPage)devices.Parent;
+                var items = Ui.Find<ToolStrip>(devices).Items.Cast<ToolStripItem>();
+                items.Single(i => i.Text == "Next").PerformClick();
+                Assert.Equal("M9", devices.Grid.Rows[0].Cells["Message"].Value);
+                var search = items.OfType<ToolStripControlHost>().Select(h => h.Control).OfType<TextBox>().Single();
+                search.Text = "kitchen";
+                Ui.Raise(search, "OnKeyDown", new KeyEventArgs(Keys.Enter));
+                Assert.Equal(new object[] { "M2", "M1", "M0" }, devices.Grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Message"].Value));
+                Ui.Answer(items.Single(i => i.Text == "Clear").PerformClick, Ui.Press(DialogResult.Yes));
+                Assert.Equal(0, devices.Grid.Rows.Count);
+                Assert.Empty(log.GetLogMessages("Devices", new LogFilter { CurrentPage = 1 }));
             }
         }
     }
