@@ -74,11 +74,12 @@ namespace FenbeTor.SettingsAdapters
 
     /// <summary>
     /// Every descriptor reads from its own SettingData, so the owner returned here is only
-    /// informational.
+    /// informational to them; but Mono's PropertyGrid hands it to type editors as
+    /// context.Instance, where they look for this adapter.
     /// </summary>
     public object GetPropertyOwner(PropertyDescriptor pd)
     {
-      return SettingList;
+      return this;
     }
 
     public AttributeCollection GetAttributes()
