@@ -26,5 +26,6 @@ class Handler(BaseHTTPRequestHandler):
         self.end_headers()
         self.wfile.write(body)
 
+server = HTTPServer(("127.0.0.1", port), Handler)
 print("geocode stand-in on http://127.0.0.1:%d/ with %d places" % (port, len(places)), flush=True)
-HTTPServer(("127.0.0.1", port), Handler).serve_forever()
+server.serve_forever()

@@ -1,13 +1,20 @@
 // The jobs of issue 8, each through the controls as the NORSAVANConfig stand-in joins them.
 using System;
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
+using System.Drawing.Design;
+using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using FenbeTor;
 using FenbeTor.Forms;
 using FenbeTor.Log;
+using FenbeTor.SettingsAdapters;
 using MelviLix.Data;
 using MelviLix.Log.Common;
 using MelviLix.Log.Data;
@@ -121,6 +128,47 @@ namespace ConfiguratorTests
                 Ui.Answer(items.Single(i => i.Text == "Clear").PerformClick, Ui.Press(DialogResult.Yes));
                 Assert.Equal(0, devices.Grid.Rows.Count);
                 Assert.Empty(log.GetLogMessages("Devices", new LogFilter { CurrentPage = 1 }));
+            }
+        }
+
+        [Fact]
+        public void SettingsGridFiltersMasksAndEditsWithTheTypeEditors()
+        {
+            using (var form = Ui.Open())
+            {
+                form.Tree.SelectPath("General\\Messaging");
+                Assert.DoesNotContain("COM Port", Ui.Rows(form.Grid).Select(r => r.Label));
+                Ui.Row(form.Grid, "Enable SMS").PropertyDescriptor.SetValue(form.Grid.SelectedObject, true);
+                string[] ports = null;
+                Ui.Edit(form.Grid, "COM Port", c => ports = ((ListBox)c).Items.Cast<string>().ToArray());
+                Assert.Equal((List<string>)form.ServerNode("Building").CallFunction("GetCOMPorts"), ports);
+
+                form.Tree.SelectPath("General\\Users\\User");
+                Assert.Contains(PasswordPropertyTextAttribute.Yes, Ui.Row(form.Grid, "Password").PropertyDescriptor.Attributes.Cast<Attribute>());
+
+                var places = Path.GetTempFileName();
+                File.WriteAllText(places, "Vienna, Austria\t48.2082\t16.3738\nVienna, Virginia\t38.9012\t-77.2653\n");
+                var free = new TcpListener(IPAddress.Loopback, 0);
+                free.Start();
+                int port = ((IPEndPoint)free.LocalEndpoint).Port;
+                free.Stop();
+                var script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "stubs", "geocode", "geocode.py");
+                using (var geocode = Process.Start(new ProcessStartInfo("python3", $"\"{script}\" {port} \"{places}\"") { UseShellExecute = false, RedirectStandardOutput = true }))
+                {
+                    geocode.StandardOutput.ReadLine();
+                    Environment.SetEnvironmentVariable("NORSAVAN_GEOCODE_URL", "http://127.0.0.1:" + port + "/");
+                    form.Tree.SelectPath("General\\Sun");
+                    Ui.Answer(() => Ui.Edit(form.Grid, "Latitude"), f =>
+                    {
+                        Ui.Find<TextBox>(f).Text = "austria";
+                        Ui.Find<Button>(f, b => b.Text == "Search").PerformClick();
+                        Ui.Find<Button>(f, b => b.Text == "OK").PerformClick();
+                    });
+                    geocode.Kill();
+                }
+                var sun = form.ServerNode("General\\Sun");
+                Assert.Equal(new object[] { 48.2082, 16.3738 }, new[] { sun.GetSetting("Latitude"), sun.GetSetting("Longitude") });
+                Assert.Equal(48.2082, Ui.Row(form.Grid, "Latitude").Value);
             }
         }
     }

@@ -1,10 +1,13 @@
 // Helpers of the configurator tests: the NORSAVANConfig stand-in on a new Building, answers to its dialogs.
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
+using System.Drawing.Design;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
+using System.Windows.Forms.Design;
 using NORSAVANConfig;
 using Xunit;
 
@@ -21,7 +24,7 @@ namespace ConfiguratorTests
             return form;
         }
 
-        /// <summary>Runs action; each dialog that opens meanwhile goes to the next answer, and every answer must be used.</summary>
+        /// <summary>Runs action; each dialog that opens meanwhile goes to the next answer; there must be one dialog an answer.</summary>
         public static List<Form> Answer(Action action, params Action<Form>[] answers)
         {
             var dialogs = new List<Form>();
@@ -32,10 +35,11 @@ namespace ConfiguratorTests
                 timer.Tick += (s, e) =>
                 {
                     var dialog = Application.OpenForms.Cast<Form>().LastOrDefault(f => !seen.Contains(f) && f.Visible);
-                    if (dialog == null || next >= answers.Length) return;
+                    if (dialog == null) return;
                     seen.Add(dialog);
                     dialogs.Add(dialog);
-                    answers[next++](dialog);
+                    // A dialog more than expected is cancelled, and counted so the test fails.
+                    if (next < answers.Length) answers[next++](dialog); else { next++; dialog.DialogResult = DialogResult.Cancel; }
                 };
                 timer.Start();
                 action();
@@ -52,5 +56,32 @@ namespace ConfiguratorTests
         /// <summary>Raises a protected event method of a control, e.g. OnDragDrop, as Windows Forms would.</summary>
         public static void Raise(Control control, string method, EventArgs e) =>
             typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
+
+        /// <summary>The grid's property rows.</summary>
+        public static GridItem[] Rows(PropertyGrid grid)
+        {
+            var item = grid.SelectedGridItem;
+            while (item.Parent != null) item = item.Parent;
+            return item.GridItems.Cast<GridItem>().SelectMany(c => c.GridItems.Cast<GridItem>()).ToArray();
+        }
+
+        public static GridItem Row(PropertyGrid grid, string label) => Rows(grid).Single(i => i.Label == label);
+
+        /// <summary>Edits a row with its type editor, as the grid does; the editor's drop-down goes to dropDown.</summary>
+        public static object Edit(PropertyGrid grid, string label, Action<Control> dropDown = null)
+        {
+            var row = Row(grid, label);
+            return ((UITypeEditor)row.PropertyDescriptor.GetEditor(typeof(UITypeEditor))).EditValue((ITypeDescriptorContext)row, new EditorService { DropDown = dropDown }, row.Value);
+        }
+    }
+
+    /// <summary>The grid's drop-down for a type editor.</summary>
+    internal class EditorService : IServiceProvider, IWindowsFormsEditorService
+    {
+        public Action<Control> DropDown;
+        public object GetService(Type type) => type == typeof(IWindowsFormsEditorService) ? this : null;
+        public void DropDownControl(Control control) => DropDown(control);
+        public void CloseDropDown() { }
+        public DialogResult ShowDialog(Form dialog) => dialog.ShowDialog();
     }
 }
