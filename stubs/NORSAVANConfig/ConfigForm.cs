@@ -151,6 +151,22 @@ namespace NORSAVANConfig
             return copy;
         }
 
+        /// <summary>
+        /// What crosses the web service: a serialized copy, so the configurator never shares an
+        /// object with the Building.
+        /// </summary>
+        private static object Copy(object value)
+        {
+            if (value == null) return null;
+            using (MemoryStream stream = new MemoryStream())
+            {
+                BinaryFormatter formatter = new BinaryFormatter();
+                formatter.Serialize(stream, value);
+                stream.Position = 0;
+                return formatter.Deserialize(stream);
+            }
+        }
+
         #endregion
 
         #region IConfigMain
@@ -183,7 +199,7 @@ namespace NORSAVANConfig
 
         public object SetSetting(NodeHost target, string propertyName, object recData)
         {
-            object value = ServerNode(target.Path).SetSetting(propertyName, recData);
+            object value = Copy(ServerNode(target.Path).SetSetting(propertyName, Copy(recData)));
             SettingData setting = target.Settings.FirstOrDefault(s => s.Name == propertyName);
             if (setting != null) setting.Value = value;
             return value;
@@ -192,12 +208,12 @@ namespace NORSAVANConfig
         public object GetProperty(string deviceName, string deviceProperty)
         {
             NodeHost node = ServerNode(deviceName);
-            return node.Settings.Any(s => s.Name == deviceProperty) ? node.GetSetting(deviceProperty) : node.GetValue(deviceProperty);
+            return Copy(node.Settings.Any(s => s.Name == deviceProperty) ? node.GetSetting(deviceProperty) : node.GetValue(deviceProperty));
         }
 
         public object CallFunction(string objectName, string functionName, params object[] arguments)
         {
-            return ServerNode(objectName).CallFunction(functionName, arguments);
+            return Copy(ServerNode(objectName).CallFunction(functionName, (object[])Copy(arguments)));
         }
 
         public NodeHost AddSubnode(NodeHost path, string name, string nodeType)

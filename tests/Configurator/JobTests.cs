@@ -4,7 +4,8 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Drawing;
-using System.Drawing.Design;
+using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -14,7 +15,8 @@ using System.Windows.Forms;
 using FenbeTor;
 using FenbeTor.Forms;
 using FenbeTor.Log;
-using FenbeTor.SettingsAdapters;
+using DorroFen.Config;
+using DorroFen.Config.Translations;
 using MelviLix.Data;
 using MelviLix.Log.Common;
 using MelviLix.Log.Data;
@@ -169,6 +171,39 @@ namespace ConfiguratorTests
                 var sun = form.ServerNode("General\\Sun");
                 Assert.Equal(new object[] { 48.2082, 16.3738 }, new[] { sun.GetSetting("Latitude"), sun.GetSetting("Longitude") });
                 Assert.Equal(48.2082, Ui.Row(form.Grid, "Latitude").Value);
+            }
+        }
+
+        [Fact]
+        public void TranslationsPanelAddsLanguagesEditsExportsAndImports()
+        {
+            using (var form = Ui.Open())
+            {
+                form.ServerNode("General\\Translations").CallFunction("RegisterTranslationString", "Devices", "Hello");
+                DataTable Table() => (DataTable)form.ServerNode("General\\Translations").GetSetting("TranslationData");
+                form.Tree.SelectPath("General\\Translations");
+                var panel = Ui.Find<TranslationsPanel>(form.PanelPage);
+                var buttons = Ui.Find<ToolStrip>(panel).Items.Cast<ToolStripItem>();
+                Ui.Answer(buttons.Single(b => b.Text == "Languages").PerformClick, f =>
+                {
+                    var list = Ui.Find<ListBox>(f);
+                    list.SetSelected(list.Items.Cast<CultureInfo>().ToList().FindIndex(c => c.Name == "de"), true);
+                    ((CreateLanguageTableForm)f).AcceptButton.PerformClick();
+                });
+                Assert.Contains("de", Table().Columns.Cast<DataColumn>().Select(c => c.ColumnName));
+
+                Ui.Find<DataGridView>(panel).Rows[0].Cells["de"].Value = "Hallo";
+                form.Tree.SelectPath("General");
+                Assert.Equal("Hallo", Table().Rows[0]["de"]);
+
+                form.Tree.SelectPath("General\\Translations");
+                panel = Ui.Find<TranslationsPanel>(form.PanelPage);
+                buttons = Ui.Find<ToolStrip>(panel).Items.Cast<ToolStripItem>();
+                var file = Path.ChangeExtension(Path.GetTempFileName(), ".xml");
+                Ui.Answer(buttons.Single(b => b.Text == "Export").PerformClick, Ui.File(file));
+                File.WriteAllText(file, File.ReadAllText(file).Replace("Hallo", "Servus"));
+                Ui.Answer(buttons.Single(b => b.Text == "Import").PerformClick, Ui.File(file));
+                Assert.Equal("Servus", Table().Rows[0]["de"]);
             }
         }
     }

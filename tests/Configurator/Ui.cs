@@ -50,6 +50,13 @@ namespace ConfiguratorTests
 
         public static Action<Form> Press(DialogResult result) => f => f.DialogResult = result;
 
+        /// <summary>Answers Mono's file dialog with a file name.</summary>
+        public static Action<Form> File(string path) => f =>
+        {
+            f.Controls.OfType<ComboBox>().Last(c => c.GetType() == typeof(ComboBox)).Text = path;
+            ((Button)f.AcceptButton).PerformClick();
+        };
+
         public static T Find<T>(Control root, Func<T, bool> match = null) where T : Control =>
             root.Controls.OfType<T>().FirstOrDefault(c => match == null || match(c)) ?? root.Controls.Cast<Control>().Select(c => Find(c, match)).FirstOrDefault(c => c != null);
 
