@@ -10,11 +10,14 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using FenbeTor;
 using FenbeTor.Forms;
 using FenbeTor.Log;
+using LorveVel;
+using CalvaVel.Data;
 using DorroFen.Config;
 using DorroFen.Config.Translations;
 using MelviLix.Data;
@@ -22,6 +25,7 @@ using MelviLix.Log.Common;
 using MelviLix.Log.Data;
 using MelviLix.Log.Filters;
 using MelviLix.References;
+using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace ConfiguratorTests
@@ -205,6 +209,33 @@ namespace ConfiguratorTests
                 Ui.Answer(buttons.Single(b => b.Text == "Import").PerformClick, Ui.File(file));
                 Assert.Equal("Servus", Table().Rows[0]["de"]);
             }
+        }
+
+        [Fact]
+        public void ClientOpensTheConfiguratorWithItsProfile()
+        {
+            var profile = new ConnectionProfile(true) { Name = "Site " + Guid.NewGuid().ToString("N") };
+            using (var client = new ClientForm())
+                client.OpenConfigurator(profile);
+
+            // The started configurator, found by its command line with the profile.
+            string[] command = null;
+            var sw = Stopwatch.StartNew();
+            while (command == null && sw.ElapsedMilliseconds < 10000)
+            {
+                Thread.Sleep(100);
+                command = Directory.GetDirectories("/proc").Select(CommandLine).FirstOrDefault(c => c.Any(a => a.EndsWith("/NORSAVANConfig.exe"))
+                    && c.Any(a => a.StartsWith("-profile:") && JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(a.Substring(9))))["Name"].ToString() == profile.Name));
+            }
+            Assert.NotNull(command);
+            Process.GetProcessById(int.Parse(command[0])).Kill();
+        }
+
+        /// <summary>Process id, then the arguments, of a /proc entry.</summary>
+        static string[] CommandLine(string dir)
+        {
+            try { return new[] { Path.GetFileName(dir) }.Concat(File.ReadAllText(dir + "/cmdline").Split('\0')).ToArray(); }
+            catch (Exception) { return new string[0]; }
         }
     }
 }
