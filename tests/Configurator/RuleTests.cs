@@ -114,15 +114,16 @@ namespace ConfiguratorTests
 
                 Ui.Answer(() => properties["Username"].SetValue(adapter, ""), Ui.Press(DialogResult.OK));
                 Assert.Equal("User", Saved("Username"));
-                properties["Username"].SetValue(adapter, "anna");
+                // The accepted values go through without a dialog.
+                Ui.Answer(() => properties["Username"].SetValue(adapter, "anna"));
                 Assert.Equal(new object[] { "anna", "anna" }, new[] { Saved("Username"), properties["Username"].GetValue(adapter) });
 
                 var firstName = adapter.SettingList.Single(s => s.Name == "FirstName");
                 firstName.Validator = typeof(TrimValidator).AssemblyQualifiedName;
-                properties["FirstName"].SetValue(adapter, "  Anna ");
+                Ui.Answer(() => properties["FirstName"].SetValue(adapter, "  Anna "));
                 Assert.Equal("Anna", Saved("FirstName"));
                 firstName.Validator = "No.Such.Validator, Nowhere";
-                properties["FirstName"].SetValue(adapter, "  Bob ");
+                Ui.Answer(() => properties["FirstName"].SetValue(adapter, "  Bob "));
                 Assert.Equal("  Bob ", Saved("FirstName"));
             }
         }
@@ -130,7 +131,7 @@ namespace ConfiguratorTests
         [Fact]
         public void LogPanelsSearchTheirOwnFieldForAnyTermIgnoringCase()
         {
-            var filter = new LogFilter(false, DateTime.Now, "KITCHEN; anna", 1);
+            var filter = new LogFilter(false, DateTime.Now, "KITCHEN; AnNa", 1);
             var rows = new Dictionary<BaseLogPanel, LogDataCommon[]>
             {
                 { new DevicesLogPanel(), new LogDataCommon[] { new DevicesLog(MessageType.Event, "A", "Home\\Kitchen", "x"), new DevicesLog(MessageType.Event, "A", "Hall", "kitchen") } },
