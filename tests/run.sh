@@ -3,17 +3,20 @@
 set -u
 cd "$(dirname "$0")/.."
 export MONO_IOMAP=all
+export XDG_CONFIG_HOME=$(mktemp -d)  # the client's app data folder: never the real one
 dotnet build norsaVan.slnx -nologo -v q -clp:ErrorsOnly || exit 1
 dotnet build tests/norsaVan.Tests.csproj -nologo -v q -clp:ErrorsOnly || exit 1
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 out=tests/bin/Debug/results.xml
-xvfb-run -a mono "$runner" tests/bin/Debug/norsaVan.Tests.dll -noshadow -xml "$out"
+# Mono opens the modem stand-in's pseudo-terminal only with the pty library (stubs/ptyserial)
+gcc -shared -fPIC -o tests/bin/Debug/libptyserial.so stubs/ptyserial/ptyserial.c -ldl || exit 1
+LD_PRELOAD=$PWD/tests/bin/Debug/libptyserial.so xvfb-run -a mono "$runner" tests/bin/Debug/norsaVan.Tests.dll -noshadow -xml "$out"
 rc=$?
 python3 - "$out" <<'PY'
 import sys, xml.etree.ElementTree as ET
 t = p = f = 0
 for a in ET.parse(sys.argv[1]).getroot().iter("assembly"):
-    p += int(a.get("passed")); f += int(a.get("failed")) + int(a.get("errors", 0))
+    p += int(a.get("passed", 0)); f += int(a.get("failed", 0)) + int(a.get("errors", 0))
 print(f"{p} passed, {f} failed")
 PY
 exit $rc

@@ -177,7 +177,7 @@ namespace DorroFen.Drivers
                     // Each part is sent as the command line, then its text ended with Ctrl+Z
                     // (0x1A), which follows the modem's "> " prompt.
                     EnqueueCommand(new GSMQueueObject("SendSMS", "AT+CMGS=\"" + recipient + "\"", new SMSQueueObject { Number = recipient, Text = messagePart }));
-                    EnqueueCommand(new GSMQueueObject("Ctrl+Z", messagePart + "\x001A"));
+                    EnqueueCommand(new GSMQueueObject("Ctrl+Z", messagePart + "\x001A", new SMSQueueObject { Number = recipient, Text = messagePart }));
                 }
             }
         }
@@ -250,7 +250,10 @@ namespace DorroFen.Drivers
                 Resume();
             }
             else if (command == "+CPIN: READY\r\n")
+            {
+                mDevice.OnSIMPresent(true);
                 mDevice.ConnectionEstablished();
+            }
             else if (command.Contains("ERROR"))
             {
                 if (mLastQueueItem != null)
