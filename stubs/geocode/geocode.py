@@ -1,14 +1,14 @@
-#!/usr/bin/env python3
+#!/usr/bin/python3
 # Stand-in for the outside address lookup (geocoding) service that DorroFen's SunPositionForm asks
 # (its URL in NORSAVAN_GEOCODE_URL). Answers GET /?address=TEXT on 127.0.0.1 with the places of a
 # table whose name contains TEXT (ignoring case), as {"results": [{"formatted_address", "geometry":
-# {"location": {"lat", "lng"}}}]}.
-# Start: python3 geocode.py PORT PLACES   (PLACES: a file of lines "name<TAB>latitude<TAB>longitude")
+# {"location": {"lat", "lng"}}}]}. First stdout line: "geocode stand-in on http://127.0.0.1:PORT/".
+# Use: /usr/bin/python3 stubs/geocode/geocode.py <port, 0 for a free one> <places: lines "name<TAB>latitude<TAB>longitude">
 import json, sys
 from http.server import BaseHTTPRequestHandler, HTTPServer
 from urllib.parse import urlparse, parse_qs
 
-port, places = int(sys.argv[1]), []
+places = []
 with open(sys.argv[2], encoding="utf-8") as f:
     for line in f:
         if line.strip():
@@ -26,6 +26,6 @@ class Handler(BaseHTTPRequestHandler):
         self.end_headers()
         self.wfile.write(body)
 
-server = HTTPServer(("127.0.0.1", port), Handler)
-print("geocode stand-in on http://127.0.0.1:%d/ with %d places" % (port, len(places)), flush=True)
+server = HTTPServer(("127.0.0.1", int(sys.argv[1])), Handler)
+print("geocode stand-in on http://127.0.0.1:%d/ with %d places" % (server.server_address[1], len(places)), flush=True)
 server.serve_forever()

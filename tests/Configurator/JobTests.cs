@@ -2,33 +2,31 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.Data;
 using System.Diagnostics;
 using System.Drawing;
-using System.Data;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using System.Windows.Forms;
+using CalvaVel.Data;
+using DorroFen.Config;
+using DorroFen.Config.Translations;
 using FenbeTor;
 using FenbeTor.Forms;
 using FenbeTor.Log;
 using LorveVel;
-using CalvaVel.Data;
-using DorroFen.Config;
-using DorroFen.Config.Translations;
 using MelviLix.Data;
 using MelviLix.Log.Common;
 using MelviLix.Log.Data;
 using MelviLix.Log.Filters;
 using MelviLix.References;
+using MessagingTests;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
-namespace ConfiguratorTests
+namespace norsaVan.Tests.Configurator
 {
     public class JobTests
     {
@@ -110,12 +108,7 @@ namespace ConfiguratorTests
                 log.LogMessage(new MonitorLog(MonitorLogSourceType.SetValue, "Hall\\Lamp", "On", "True"));
                 log.LogMessage(new DebugLog(DebugLogSourceType.Serial, "Hall\\Lamp", "Write", "01"));
                 // The rows are written after a delay that returns on this (the form's) thread.
-                var sw = Stopwatch.StartNew();
-                while (log.GetLogMessages("Debug", new LogFilter { CurrentPage = 1 }).Count == 0 && sw.ElapsedMilliseconds < 30000)
-                {
-                    Application.DoEvents();
-                    Thread.Sleep(100);
-                }
+                StandIn.Wait(() => { Application.DoEvents(); return log.GetLogMessages("Debug", new LogFilter { CurrentPage = 1 }).Count > 0; }, 30);
 
                 foreach (var panel in form.LogPanels)
                 {
@@ -154,15 +147,9 @@ namespace ConfiguratorTests
 
                 var places = Path.GetTempFileName();
                 File.WriteAllText(places, "Vienna, Austria\t48.2082\t16.3738\nVienna, Virginia\t38.9012\t-77.2653\n");
-                var free = new TcpListener(IPAddress.Loopback, 0);
-                free.Start();
-                int port = ((IPEndPoint)free.LocalEndpoint).Port;
-                free.Stop();
-                var script = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "stubs", "geocode", "geocode.py");
-                using (var geocode = Process.Start(new ProcessStartInfo("python3", $"\"{script}\" {port} \"{places}\"") { UseShellExecute = false, RedirectStandardOutput = true }))
+                using (var geocode = new StandIn("geocode/geocode.py", "0", places))
                 {
-                    geocode.StandardOutput.ReadLine();
-                    Environment.SetEnvironmentVariable("NORSAVAN_GEOCODE_URL", "http://127.0.0.1:" + port + "/");
+                    Environment.SetEnvironmentVariable("NORSAVAN_GEOCODE_URL", geocode.Lines[0].Split(' ')[3]);
                     form.Tree.SelectPath("General\\Sun");
                     Ui.Answer(() => Ui.Edit(form.Grid, "Latitude"), f =>
                     {
@@ -170,7 +157,6 @@ namespace ConfiguratorTests
                         Ui.Find<Button>(f, b => b.Text == "Search").PerformClick();
                         Ui.Find<Button>(f, b => b.Text == "OK").PerformClick();
                     });
-                    geocode.Kill();
                 }
                 var sun = form.ServerNode("General\\Sun");
                 Assert.Equal(new object[] { 48.2082, 16.3738 }, new[] { sun.GetSetting("Latitude"), sun.GetSetting("Longitude") });
@@ -214,19 +200,16 @@ namespace ConfiguratorTests
         [Fact]
         public void ClientOpensTheConfiguratorWithItsProfile()
         {
+            // The client's app data folder: a temp one, as in the client's tests.
+            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "norsaVanTests" + Process.GetCurrentProcess().Id));
             var profile = new ConnectionProfile(true) { Name = "Site " + Guid.NewGuid().ToString("N") };
             using (var client = new ClientForm())
                 client.OpenConfigurator(profile);
 
             // The started configurator, found by its command line with the profile.
             string[] command = null;
-            var sw = Stopwatch.StartNew();
-            while (command == null && sw.ElapsedMilliseconds < 10000)
-            {
-                Thread.Sleep(100);
-                command = Directory.GetDirectories("/proc").Select(CommandLine).FirstOrDefault(c => c.Any(a => a.EndsWith("/NORSAVANConfig.exe"))
-                    && c.Any(a => a.StartsWith("-profile:") && JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(a.Substring(9))))["Name"].ToString() == profile.Name));
-            }
+            StandIn.Wait(() => (command = Directory.GetDirectories("/proc").Select(CommandLine).FirstOrDefault(c => c.Any(a => a.EndsWith("/NORSAVANConfig.exe"))
+                && c.Any(a => a.StartsWith("-profile:") && JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(a.Substring(9))))["Name"].ToString() == profile.Name))) != null, 10);
             Assert.NotNull(command);
             Process.GetProcessById(int.Parse(command[0])).Kill();
         }

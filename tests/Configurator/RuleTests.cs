@@ -16,7 +16,7 @@ using MelviLix.NameSpace;
 using MelviLix.Validators;
 using Xunit;
 
-namespace ConfiguratorTests
+namespace norsaVan.Tests.Configurator
 {
     /// <summary>Trims the value, and accepts only a value without surrounding spaces.</summary>
     public class TrimValidator : IAutoCorrectAttribute, IValidationAttribute

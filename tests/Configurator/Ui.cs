@@ -11,7 +11,7 @@ using System.Windows.Forms.Design;
 using NORSAVANConfig;
 using Xunit;
 
-namespace ConfiguratorTests
+namespace norsaVan.Tests.Configurator
 {
     internal static class Ui
     {
