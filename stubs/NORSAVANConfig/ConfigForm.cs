@@ -400,10 +400,10 @@ namespace NORSAVANConfig
             this.Controls.Add(this.mSplit);
             this.Controls.Add(this.mToolStrip);
             this.Controls.Add(this.mStatusStrip);
-            this.mSplit.SplitterDistance = 300;
             this.Name = "ConfigForm";
             this.ResumeLayout(false);
             this.PerformLayout();
+            this.mSplit.SplitterDistance = 300;
         }
     }
 }
