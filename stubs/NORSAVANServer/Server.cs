@@ -138,6 +138,9 @@ namespace NORSAVANServer
             Configuration.Init(this, dataPath);
             Configuration.Init();
             Configuration.Start();
+            // As the server does: the media library mirrors its folders and the template tree is filled, once the nodes run.
+            ((DorroFen.Media)Configuration.Nodes[0].Nodes.Find(x => x.NodeObject is DorroFen.Media).NodeObject).InitMedia(false);
+            ((DorroFen.Templates)Configuration.TemplatesHost.NodeObject).InitTemplates();
 
             mSaveTimer = new Timer(x => { CheckDateTime(); Configuration.SaveChangedValues(); }, null, 60000, 60000);
 

@@ -20,7 +20,6 @@ namespace DorroFenTests
             {
                 var files = s.B.FilesHost;
                 var media = (Media)files.NodeObject;
-                media.InitMedia(false);
                 var root = Path.Combine(s.B.BuildingFilePath, "Media");
                 Directory.CreateDirectory(Path.Combine(root, "Images", "Logos"));
                 Directory.CreateDirectory(Path.Combine(root, "Sounds", "Alarms"));
@@ -48,7 +47,6 @@ namespace DorroFenTests
         {
             using (var s = new StandIn())
             {
-                ((Templates)s.B.TemplatesHost.NodeObject).InitTemplates();
                 Assert.Equal(new[] { "Controls", "Colors" }, s.B.TemplatesHost.Nodes.Select(n => n.Name));
                 s.B.ColorsHost.AddSubnode("Accent", typeof(SystemColor));
                 var colors = (List<MelviLix.Drawing.SystemColor>)s.B.ColorsHost.CallFunction("GetSystemColors");
