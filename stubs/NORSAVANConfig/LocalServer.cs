@@ -36,40 +36,9 @@ namespace NORSAVANConfig
             if (buildingFile != null && File.Exists(buildingFile))
                 Configuration = ConfigurationHelper.LoadFrom(this, buildingFile, false);
             if (Configuration == null)
-                Configuration = NewBuilding();
+                Configuration = NORSAVANServer.Server.NewBuilding();
             Configuration.Init(this, dataPath);
             Configuration.Init();
-        }
-
-        /// <summary>
-        /// A new configuration as ConfigurationHelper lays it out: General (Users with one
-        /// administrator User/Pass, Messaging, Translations, Templates, Files, Time, Sun, Web), then
-        /// Devices, Tasks, Themes.
-        /// </summary>
-        private static NodeHost NewBuilding()
-        {
-            NodeHost building = new NodeHost("Building", "DorroFen.Building, DorroFen");
-            NodeHost general = Add(building, "General", "General");
-            NodeHost user = Add(Add(general, "Users", "Users"), "User", "User");
-            user.Settings = new System.Collections.Generic.List<SettingData> { new SettingData("Privileges", UserType.Administrator), new SettingData("Username", "User"), new SettingData("Password", "Pass") };
-            Add(general, "Messaging", "Messaging");
-            Add(general, "Translations", "Translations");
-            Add(general, "Templates", "Templates");
-            Add(general, "Files", "Media");
-            Add(general, "Time", "Time");
-            Add(general, "Sun", "Sun");
-            Add(general, "Web", "Sources");
-            Add(building, "Devices", "Devices");
-            Add(building, "Tasks", "Tasks");
-            Add(building, "Themes", "Themes");
-            return building;
-        }
-
-        private static NodeHost Add(NodeHost parent, string name, string type)
-        {
-            NodeHost node = new NodeHost(name, "DorroFen." + type + ", DorroFen");
-            parent.Nodes.Add(node);
-            return node;
         }
 
         #region IServer

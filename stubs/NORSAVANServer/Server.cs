@@ -166,7 +166,7 @@ namespace NORSAVANServer
         /// <summary>
         /// The layout NodeHost expects by index: [0] General, [1] Devices, [2] Tasks, [3] Themes.
         /// </summary>
-        private static NodeHost NewBuilding()
+        public static NodeHost NewBuilding()
         {
             NodeHost building = new NodeHost("Building", "DorroFen.Building, DorroFen");
             NodeHost general = Add(building, "General", "General");
