@@ -83,6 +83,7 @@ namespace LorveVel.Connection
 			        DeviceName = DeviceName,
 			        Password = mProfile.Password,
 			        UserName = mProfile.UserName,
+			        OS = "Windows",
 			        PreventSession = true
 			    };
 
