@@ -80,7 +80,7 @@ namespace LorveVel.Connection
 				
 				Stream receiveStream = WebService.Install(msi);
 			  
-				using (Stream fs = File.Create(installPath + @"\" + msi))
+				using (Stream fs = File.Create(Path.Combine(installPath, msi)))
 				{
 					byte[] bytes = new byte[4096];
 					int c;
@@ -94,9 +94,13 @@ namespace LorveVel.Connection
 				if (SetProgressBar != null)
 					SetProgressBar(100);
 			  
-				Process.Start(installPath + @"\" + msi, "/qb UPDATING_AUTOMATICALLY=1");
+				// msiexec is Windows-only: on Mono the installer is only downloaded.
+				if (!OS.Mono)
+				{
+					Process.Start(Path.Combine(installPath, msi), "/qb UPDATING_AUTOMATICALLY=1");
 
-				Process.GetCurrentProcess().Kill();
+					Process.GetCurrentProcess().Kill();
+				}
 				
 			}
 			catch (SecurityNegotiationException)
