@@ -23,12 +23,17 @@ namespace CalvaVel.Panels
 		private CMButton cmButtonClose;
 		private Label labelInfo;
 
-		public AboutPanel(IInstall install)
+		/// <summary>
+		/// serverVersion, once known from a login, is shown under the installed version.
+		/// </summary>
+		public AboutPanel(IInstall install, string serverVersion = null)
 		{
 			mInstall = install;
 			InitializeComponent();
 			labelTitle.Text = mResourceManager.GetString("About");
 			labelInfo.Text = AssemblyInfo.GetAssemblyTitle() + "\n\n" + mInstall.AppName + " " + mResourceManager.GetString("Version") + " " + AssemblyInfo.GetInstalledVersion();
+			if (serverVersion != null)
+				labelInfo.Text += "\n" + mResourceManager.GetString("ServerVersion") + " " + serverVersion;
 		}
 
 		public void ShowPanel(ProfilePanel host)

@@ -355,6 +355,8 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
     }
 
     WebService = ((ClientLogin)downloadClass).WebClient;
+    NuGetVersion.TryParse(((ClientLogin)downloadClass).LoginData.ServerVersion, out var serverVersion);
+    ServerVersion = serverVersion;
     Text = currentProfile + " - " + AssemblyInfo.GetAssemblyTitle();
 
     ConnectionPanel.SaveSettings();
@@ -409,7 +411,7 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
 
   public IConnectionPanelForm GetAboutPanel()
   {
-    return new AboutPanel(this);
+    return new AboutPanel(this, ServerVersion?.ToString());
   }
 
   public void ToggleFullScreen()
