@@ -6,6 +6,7 @@ using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Net;
+using System.Net.Sockets;
 using System.Runtime.Serialization;
 using System.Text;
 using System.Threading;
@@ -44,6 +45,7 @@ namespace NORSAVANServer
         private readonly Dictionary<string, Func<HttpListenerContext, string, object>> mRoutes;
         private NetworkSettings mNetworkSettings;
         private HttpListener mListener;
+        private UdpClient mDiscovery;
         private Timer mSaveTimer;
         private DateTime mLastCheckTime = DateTime.Now;
         private string mDataPath;
@@ -144,11 +146,15 @@ namespace NORSAVANServer
             mListener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             mListener.Start();
             new Thread(Listen) { IsBackground = true }.Start();
+
+            mDiscovery = new UdpClient(new IPEndPoint(IPAddress.Loopback, ServerDiscoveryCommon.REQUESTPORT));
+            new Thread(AnswerDiscovery) { IsBackground = true }.Start();
         }
 
         public void Stop()
         {
             mListener.Close();
+            mDiscovery.Close();
             mSaveTimer.Dispose();
 
             Configuration.Abort();
@@ -275,6 +281,36 @@ namespace NORSAVANServer
         public string GetCurrentDeviceName()
         {
             return mCurrentDevice;
+        }
+
+        #endregion
+
+        #region LAN discovery
+
+        /// <summary>
+        /// Answers ServerDiscoveryCommon requests (on 127.0.0.1 only) with RESPONSEIDENTIFIER and
+        /// the Building's name, sent to the asker's RESPONSEPORT.
+        /// </summary>
+        private void AnswerDiscovery()
+        {
+            try
+            {
+                while (true)
+                {
+                    IPEndPoint from = new IPEndPoint(IPAddress.Any, 0);
+                    byte[] request = mDiscovery.Receive(ref from);
+                    if (request.Length < 4 || ServerDiscoveryCommon.ReadIntFromByteArray(request, 0) != ServerDiscoveryCommon.REQUESTIDENTIFIER)
+                        continue;
+                    byte[] name = ServerDiscoveryCommon.ObjectToByteArray(Configuration.Name);
+                    byte[] answer = new byte[4 + name.Length];
+                    ServerDiscoveryCommon.WriteIntToByteArray(answer, 0, ServerDiscoveryCommon.RESPONSEIDENTIFIER);
+                    name.CopyTo(answer, 4);
+                    mDiscovery.Send(answer, answer.Length, new IPEndPoint(from.Address, ServerDiscoveryCommon.RESPONSEPORT));
+                }
+            }
+            catch (Exception)
+            {
+            }
         }
 
         #endregion
