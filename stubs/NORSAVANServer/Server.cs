@@ -86,6 +86,12 @@ namespace NORSAVANServer
             set { mLicense.AccessID = value; }
         }
 
+        /// <summary>
+        /// While set, Login answers "ConfigurationLoading", as the server does while it loads its
+        /// configuration; RestartConfiguration sets it for its run.
+        /// </summary>
+        public bool ConfigurationLoading { get; set; }
+
         public string BuildingPath => System.IO.Path.Combine(mDataPath, "Building.norsavan");
 
         public string ServerPath => System.IO.Path.GetDirectoryName(typeof(Server).Assembly.Location);
@@ -222,11 +228,13 @@ namespace NORSAVANServer
 
         public void RestartConfiguration()
         {
+            ConfigurationLoading = true;
             Configuration.Abort();
             Configuration.Stop();
             Configuration.Init(this, mDataPath);
             Configuration.Init();
             Configuration.Start();
+            ConfigurationLoading = false;
         }
 
         /// <summary>
@@ -436,6 +444,9 @@ namespace NORSAVANServer
         /// </summary>
         private LoginResult Login(HttpListenerContext context, LoginParams data)
         {
+            if (ConfigurationLoading)
+                return new LoginResult { Status = "ConfigurationLoading", ServerVersion = Version };
+
             foreach (NodeHost host in Configuration.UsersHost.Nodes)
             {
                 User user = host.NodeObject as User;
