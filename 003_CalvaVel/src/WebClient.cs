@@ -48,6 +48,14 @@ namespace CalvaVel
 			return Send("GET", "Install/" + Uri.EscapeDataString(path), null).GetResponseStream();
 		}
 
+		/// <summary>
+		/// The controller's access ID as a JSON stream (GetAccessID); the caller closes the stream.
+		/// </summary>
+		public Stream GetAccessID()
+		{
+			return Send("GET", "GetAccessID", null).GetResponseStream();
+		}
+
 		private T Call<T>(string method, string route, object body)
 		{
 			using (var response = Send(method, route, body))

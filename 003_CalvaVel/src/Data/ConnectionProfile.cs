@@ -205,7 +205,8 @@ namespace CalvaVel.Data
         {
             try
             {
-                var proxy = CMClientBindings.GetWebProxy(LocalAddress, null);
+                // Mono's WCF web client cannot read a raw Stream reply: plain HTTP (WebClient) asks.
+                var proxy = new WebClient(new ConnectionProfile(true) { CurrentUrl = LocalAddress });
                 using (var stream = proxy.GetAccessID())
                 {
                     var accessID = (string)JSSer.DeserializeStream(stream, typeof(string));
