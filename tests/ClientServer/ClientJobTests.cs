@@ -1,6 +1,7 @@
 // Issue 7: the client's server jobs, each from the client's start (ClientForm as Program.Main makes it)
 // against the server stand-in on a free 127.0.0.1 port.
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using CalvaVel;
@@ -9,6 +10,7 @@ using CalvaVel.Panels;
 using DorroFen.ClientDevices;
 using LorveVel.Connection;
 using LorveVel.Panels;
+using MessagingTests;
 using MelviLix.NameSpace;
 using Xunit;
 using static ClientServerTests.ClientHome;
@@ -60,6 +62,66 @@ namespace ClientServerTests
                     steps.Where(s => s != ConnectionStatusFormState.Normal).ToArray());
                 var device = home.Server.Configuration.GetNode(@"General\Users\User").Nodes.Select(n => n.NodeObject).OfType<WindowsClient>().Single();
                 Assert.Equal(form.Settings.DeviceName, device.DeviceName);
+            }
+        }
+
+        [Fact]
+        public void NewerServerVersionDownloadsTheInstaller()
+        {
+            using (var home = new ClientHome())
+            {
+                home.StartServer("99.0.0");
+                var form = home.Start(home.ProfileArg());
+                string msi = form.AppName + "Setup.msi", offered = Path.Combine(home.Server.ServerPath, msi);
+                File.WriteAllText(offered, "installer " + home.Port);
+                try
+                {
+                    var status = Get<ConnectionStatus>(form.ConnectionPanel, "mConnectionStatus");
+                    var install = Get<Control>(status, "cmButtonInstall");
+                    Assert.True(Until(() => install.Text.EndsWith("(29)")));
+                    Assert.Equal(ConnectionStatusFormState.DifferentVersion, status.State);
+
+                    Click(status, "cmButtonInstall");
+                    string downloaded = Path.Combine(form.ApplicationDataPath, msi);
+                    Assert.True(Until(() => File.Exists(downloaded) && File.ReadAllText(downloaded) == "installer " + home.Port));
+                }
+                finally
+                {
+                    File.Delete(offered);
+                }
+            }
+        }
+
+        [Fact]
+        public void AccessIDProfileConnectsToTheResolvedAddress()
+        {
+            using (var home = new ClientHome())
+            using (StandIn.Bridge("[{\"ID\": 7, \"AccessID\": \"ABC123\", \"ServerName\": \"Home\", \"PublicAddress\": \"" + home.Url + "\", \"LocalAddress\": \"" + home.Url + "\"}]"))
+            {
+                home.StartServer(accessID: "ABC123");
+                var form = home.Start();
+                form.AddProfile();
+                var settings = Get<ProfileSettings>(form.ConnectionPanel, "mProfileSettings");
+                var accessID = Get<TextBox>(settings, "textBoxAccessID");
+                Get<CheckBox>(settings, "checkBoxManual").Checked = false;
+                Get<TextBox>(settings, "textBoxPassword").Text = "Pass";
+                accessID.Text = "NOPE";
+                string shown = null;
+                Dialog(() => Click(settings, "cmButtonOK"), box => { shown = Get<string>(box, "msgbox_text"); box.Close(); return true; });
+                Assert.Equal("Access ID not found.", shown);
+
+                accessID.Text = "ABC123";
+                Click(settings, "cmButtonOK");
+                var profile = Get<ProfileListBox>(form.ConnectionPanel, "profileListBox").Items.Single();
+                Assert.Equal("Home", profile.Name);
+
+                // A stale address is resolved anew; 127.0.0.1 is no LAN address of this machine, so the
+                // public one is used, and the LAN address answers its access ID.
+                profile.ServerUrl = "http://127.0.0.1:" + StandIn.FreePort() + "/";
+                form.ConnectionPanel.Connect(profile);
+                Assert.True(Until(() => form.CurrentProfile != null));
+                Assert.Equal(home.Url, form.CurrentProfile.CurrentUrl);
+                Assert.True(profile.CheckAccessID());
             }
         }
     }
