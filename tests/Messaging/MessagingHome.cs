@@ -59,7 +59,7 @@ namespace MessagingTests
         public void Dispose()
         {
             mProcess.StandardInput.Close();
-            if (!mProcess.WaitForExit(3000))
+            if (!mProcess.WaitForExit(1000))
                 mProcess.Kill();
         }
 
@@ -75,6 +75,13 @@ namespace MessagingTests
             File.Delete(file);
             Environment.SetEnvironmentVariable("NORSAVAN_WEBSITE_URL", bridge.Lines[0].Substring(bridge.Lines[0].IndexOf("http")));
             return bridge;
+        }
+
+        /// <summary>The GSM modem on a new pseudo-terminal pair; port is the program's end.</summary>
+        public static StandIn Modem(out string port)
+        {
+            port = Path.Combine(Path.GetTempPath(), "ttyGSM-" + Guid.NewGuid().ToString("N"));
+            return new StandIn("GSMModem/gsmmodem.py", port);
         }
 
         public static int FreePort()
