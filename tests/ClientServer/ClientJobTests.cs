@@ -3,6 +3,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Windows.Forms;
 using CalvaVel;
 using CalvaVel.Helpers;
@@ -122,6 +123,29 @@ namespace ClientServerTests
                 Assert.True(Until(() => form.CurrentProfile != null));
                 Assert.Equal(home.Url, form.CurrentProfile.CurrentUrl);
                 Assert.True(profile.CheckAccessID());
+            }
+        }
+
+        [Fact]
+        public void FindListsTheServerAndFillsTheAddress()
+        {
+            using (var home = new ClientHome())
+            {
+                ServerFindForm.Target = IPAddress.Loopback;
+                home.StartServer();
+                home.Start().AddProfile();
+                var settings = Get<ProfileSettings>(home.Form.ConnectionPanel, "mProfileSettings");
+                Get<CheckBox>(settings, "checkBoxManual").Checked = true;
+                Dialog(() => Click(settings, "linkLabelFind"), find =>
+                {
+                    var list = Get<ListBox>(find, "listBoxServers");
+                    if (list.Items.Count == 0) return false;
+                    list.SelectedIndex = 0;
+                    Click(find, "cmButtonOK");
+                    return true;
+                });
+                Assert.Equal("Building", Get<TextBox>(settings, "textBoxServerName").Text);
+                Assert.Equal("https://127.0.0.1/", Get<TextBox>(settings, "textBoxServerAddress").Text);
             }
         }
     }
