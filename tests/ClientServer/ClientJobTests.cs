@@ -1,18 +1,23 @@
 // Issue 7: the client's server jobs, each from the client's start (ClientForm as Program.Main makes it)
 // against the server stand-in on a free 127.0.0.1 port.
+using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using System.Windows.Forms;
 using CalvaVel;
+using CalvaVel.Data;
 using CalvaVel.Helpers;
 using CalvaVel.Panels;
 using DorroFen.ClientDevices;
 using LorveVel.Connection;
 using LorveVel.Panels;
 using MessagingTests;
-using MelviLix.NameSpace;
+using MelviLix.Helpers;
+using MelviLix.Helpers.Serialization;
 using Xunit;
 using static ClientServerTests.ClientHome;
 
@@ -20,6 +25,12 @@ namespace ClientServerTests
 {
     public class ClientJobTests
     {
+        static string Read(string file)
+        {
+            try { return File.ReadAllText(file); }
+            catch (Exception) { return ""; }
+        }
+
         [Fact]
         public void ManualProfileLogsInAfterDownServerAndWrongPassword()
         {
@@ -146,6 +157,49 @@ namespace ClientServerTests
                 });
                 Assert.Equal("Building", Get<TextBox>(settings, "textBoxServerName").Text);
                 Assert.Equal("https://127.0.0.1/", Get<TextBox>(settings, "textBoxServerAddress").Text);
+            }
+        }
+
+        [Fact]
+        public void SettingsAboutWindowActionsAndConfigurator()
+        {
+            using (var home = new ClientHome())
+            {
+                home.StartServer("0.9.8");
+                var form = home.Start();
+                var panel = form.ConnectionPanel;
+                Click(panel, "cmButtonSettings");
+                var appSettings = (AppSettingsPanel)panel.Controls[0];
+                Get<TextBox>(appSettings, "textBoxDeviceName").Text = "Kitchen";
+                Get<CheckBox>(appSettings, "checkBoxFullScreen").Checked = true;
+                Click(appSettings, "cmButtonOK");
+                Assert.Equal(new object[] { "Kitchen", true, FormBorderStyle.None, true },
+                    new object[] { form.Settings.DeviceName, form.Settings.FullScreen, form.FormBorderStyle, File.Exists(Path.Combine(form.ApplicationDataPath, "LorveVelSettings.bin")) });
+
+                // No on-screen keyboard nor monitor power call here, and no window manager under Xvfb to
+                // iconify the window: all three only must not fail.
+                form.ShowKeyboard();
+                form.TurnOffMonitor();
+                form.Minimize();
+
+                panel.Connect(home.Profile());
+                Assert.True(Until(() => form.CurrentProfile != null));
+                form.GetAboutPanel().ShowPanel(panel);
+                var about = Get<Label>(panel.Controls[0], "labelInfo").Text;
+                Assert.Contains(form.AppName + " Version " + AssemblyInfo.GetInstalledVersion(), about);
+                Assert.EndsWith("Server version 0.9.8", about);
+
+                // The configurator stand-in beside the client, started with the profile.
+                form.OpenConfigurator();
+                string pid = null, profile = null;
+                Assert.True(Until(() => Directory.GetDirectories("/proc").Any(d =>
+                {
+                    var args = Read(Path.Combine(d, "cmdline")).Split('\0');
+                    pid = Path.GetFileName(d);
+                    return (profile = args.FirstOrDefault(x => x.StartsWith("-profile:"))) != null && args.Any(x => x.EndsWith("NORSAVANConfig.exe"));
+                })));
+                Process.GetProcessById(int.Parse(pid)).Kill();
+                Assert.Equal(home.Url, NorsavanSerializer.Deserialize<ConnectionProfile>(Encoding.UTF8.GetString(Convert.FromBase64String(profile.Substring(9)))).ServerUrl);
             }
         }
     }
