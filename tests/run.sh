@@ -8,10 +8,12 @@ dotnet build norsaVan.slnx -nologo -v q -clp:ErrorsOnly || exit 1
 dotnet build tests/norsaVan.Tests.csproj -nologo -v q -clp:ErrorsOnly || exit 1
 runner=$(ls ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net472/xunit.console.exe)
 out=tests/bin/Debug/results.xml
+rm -f "$out"
 # Mono opens the modem stand-in's pseudo-terminal only with the pty library (stubs/ptyserial)
 gcc -shared -fPIC -o tests/bin/Debug/libptyserial.so stubs/ptyserial/ptyserial.c -ldl || exit 1
 LD_PRELOAD=$PWD/tests/bin/Debug/libptyserial.so xvfb-run -a mono "$runner" tests/bin/Debug/norsaVan.Tests.dll -noshadow -xml "$out"
 rc=$?
+[ -f "$out" ] || { echo "0 passed, 1 failed"; exit 1; }
 python3 - "$out" <<'PY'
 import sys, xml.etree.ElementTree as ET
 t = p = f = 0
