@@ -11,8 +11,8 @@ out=tests/bin/Debug/results.xml
 rm -f "$out"
 # Mono opens the modem stand-in's pseudo-terminal only with the pty library (stubs/ptyserial)
 gcc -shared -fPIC -o tests/bin/Debug/libptyserial.so stubs/ptyserial/ptyserial.c -ldl || exit 1
-LD_PRELOAD=$PWD/tests/bin/Debug/libptyserial.so xvfb-run -a mono "$runner" tests/bin/Debug/norsaVan.Tests.dll -noshadow -xml "$out"
-rc=$?
+# the results file decides: Mono may hang at exit after the last test, so the runner has a time limit
+LD_PRELOAD=$PWD/tests/bin/Debug/libptyserial.so timeout -k 10 1800 xvfb-run -a mono "$runner" tests/bin/Debug/norsaVan.Tests.dll -noshadow -xml "$out"
 [ -f "$out" ] || { echo "0 passed, 1 failed"; exit 1; }
 python3 - "$out" <<'PY'
 import sys, xml.etree.ElementTree as ET
@@ -20,5 +20,5 @@ t = p = f = 0
 for a in ET.parse(sys.argv[1]).getroot().iter("assembly"):
     p += int(a.get("passed", 0)); f += int(a.get("failed", 0)) + int(a.get("errors", 0))
 print(f"{p} passed, {f} failed")
+sys.exit(1 if f or not p else 0)
 PY
-exit $rc
