@@ -21,6 +21,7 @@ namespace ClientServerTests
     {
         public readonly string Dir = Path.Combine(Path.GetTempPath(), "client-" + Guid.NewGuid().ToString("N"));
         public readonly int Port = StandIn.FreePort();
+        readonly SynchronizationContext mContext = SynchronizationContext.Current;
         public Server Server;
         public ClientForm Form;
 
@@ -70,18 +71,27 @@ namespace ClientServerTests
         public static void Dialog(Action open, Func<Form, bool> answer)
         {
             var seen = Application.OpenForms.Cast<Form>().ToList();
-            bool done = false;
-            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            bool answered = false, closed = false;
+            // Posted to the UI thread by a polling thread: under Mono a Timer can stop ticking in a
+            // modal loop after an earlier dialog.
+            var pump = new Control();
+            pump.CreateControl();
+            var poll = new Thread(() =>
             {
-                timer.Tick += (s, e) =>
-                {
-                    var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !seen.Contains(f) && f.Visible);
-                    if (dialog != null && !done) done = answer(dialog);
-                };
-                timer.Start();
-                open();
-            }
-            if (!done) throw new Exception("No dialog was answered.");
+                for (; !closed; Thread.Sleep(100))
+                    pump.BeginInvoke(new MethodInvoker(() =>
+                    {
+                        var dialog = Application.OpenForms.Cast<Form>().FirstOrDefault(f => !seen.Contains(f) && f.Visible);
+                        if (dialog != null && !answered && !closed) answered = answer(dialog);
+                    }));
+            }) { IsBackground = true };
+            poll.Start();
+            open();
+            closed = true;
+            poll.Join();
+            Application.DoEvents();
+            pump.Dispose();
+            if (!answered) throw new Exception("No dialog was answered.");
         }
 
         /// <summary>A private field of the screens, as the user sees the control.</summary>
@@ -103,9 +113,18 @@ namespace ClientServerTests
 
         public void Dispose()
         {
-            // Disposed, not closed: closing the client exits the application.
+            // The login and install threads end first (their last status goes to the screens), then the
+            // client is disposed, not closed: closing it exits the application.
+            foreach (var connection in Form == null ? new string[0] : new[] { "mConnection", "mInstallConnection" })
+            {
+                var thread = Get<Thread>(Get<object>(Form.ConnectionPanel, connection), "mConnectionThread");
+                Until(() => thread == null || !thread.IsAlive);
+            }
+            Form?.ConnectionPanel.Dispose();
             Form?.Dispose();
             Server?.Stop();
+            // The test's own context again: xunit's continuations must not go to the UI's.
+            SynchronizationContext.SetSynchronizationContext(mContext);
         }
     }
 }
