@@ -101,6 +101,8 @@ namespace norsaVan.Tests.Configurator
             using (var form = Ui.Open())
             {
                 var log = form.Server.ServerLog;
+                // The log's writer resumes on the caller's context: an earlier test may leave one that no longer runs.
+                System.Threading.SynchronizationContext.SetSynchronizationContext(null);
                 for (int i = 0; i < 60; i++)
                     log.LogMessage(new DevicesLog(MessageType.Event, "norsaVan.Tests", i < 3 ? "Kitchen" : "Hall", "M" + i));
                 log.LogMessage(new AdminLog(AdminLogSourceType.Rename, "admin", "Renamed"));
