@@ -2,7 +2,7 @@
 # Builds every part and runs all tests under Mono (WinForms under Xvfb); ends with one line "N passed, N failed".
 set -u
 cd "$(dirname "$0")/.."
-export MONO_IOMAP=all
+export MONO_IOMAP=all NORSAVAN_DISCOVERY_TARGET=127.0.0.1
 export XDG_CONFIG_HOME=$(mktemp -d)  # the client's app data folder: never the real one
 dotnet build norsaVan.slnx -nologo -v q -clp:ErrorsOnly || exit 1
 dotnet build tests/norsaVan.Tests.csproj -nologo -v q -clp:ErrorsOnly || exit 1

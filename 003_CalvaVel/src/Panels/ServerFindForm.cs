@@ -21,9 +21,9 @@ namespace CalvaVel.Panels
 	public class ServerFindForm : Form
 	{
 		/// <summary>
-		/// Where the request goes: the LAN broadcast address unless set otherwise.
+		/// Where the request goes: the LAN broadcast address unless NORSAVAN_DISCOVERY_TARGET (or the code) sets another.
 		/// </summary>
-		public static IPAddress Target { get; set; } = IPAddress.Broadcast;
+		public static IPAddress Target { get; set; } = IPAddress.Parse(Environment.GetEnvironmentVariable("NORSAVAN_DISCOVERY_TARGET") ?? "255.255.255.255");
 
 		public string SelectedLocation { get; private set; }
 		public string SelectedIP { get; private set; }
