@@ -96,7 +96,10 @@ namespace CalvaVel.Panels
 			DialogResult = DialogResult.Cancel;
 		}
 
-		private static CMButton NewButton(string name, string imageSvg, EventHandler click)
+		/// <summary>
+		/// A dialog button docked right, as the client's small forms and panels use it.
+		/// </summary>
+		public static CMButton NewButton(string name, string imageSvg, EventHandler click)
 		{
 			var button = new CMButton
 			{

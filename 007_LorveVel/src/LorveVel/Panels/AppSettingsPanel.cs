@@ -68,23 +68,6 @@ namespace LorveVel.Panels
             FrameSizeClass.SetPanelSize(Width, Height, panelFrame);
         }
 
-        private static CMButton NewButton(string name, string imageSvg, EventHandler click)
-        {
-            var button = new CMButton
-            {
-                Name = name,
-                BackColor = Color.Transparent,
-                ColorIcon = true,
-                Dock = DockStyle.Right,
-                Font = new Font("Arial", 12F, FontStyle.Regular, GraphicsUnit.Pixel),
-                ImageSvg = imageSvg,
-                Size = new Size(90, 50),
-                TextColor = Color.Black
-            };
-            button.Click += click;
-            return button;
-        }
-
         private void InitializeComponent()
         {
             panelTop = new Panel();
@@ -95,8 +78,8 @@ namespace LorveVel.Panels
             checkBoxAutoLogin = new CheckBox();
             checkBoxFullScreen = new CheckBox();
             panelButtons = new Panel();
-            cmButtonOK = NewButton("cmButtonOK", "OK", cmButtonOK_Click);
-            cmButtonCancel = NewButton("cmButtonCancel", "Cancel", cmButtonCancel_Click);
+            cmButtonOK = ServerFindForm.NewButton("cmButtonOK", "OK", cmButtonOK_Click);
+            cmButtonCancel = ServerFindForm.NewButton("cmButtonCancel", "Cancel", cmButtonCancel_Click);
             panelTop.SuspendLayout();
             panelFrame.SuspendLayout();
             panelButtons.SuspendLayout();
