@@ -207,19 +207,11 @@ namespace MelviLixTests
         [Fact]
         public void SerialClientTalksOverAPseudoTerminal()
         {
-            var src = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../stubs/ptyserial/ptyserial.c"));
             var dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "melvilix-" + Guid.NewGuid().ToString("N"))).FullName;
             Process socat = null;
             try
             {
-                // Mono opens a pseudo-terminal only with the stub loaded: run this test again in a child that has it.
-                if (!(Environment.GetEnvironmentVariable("LD_PRELOAD") ?? "").Contains("ptyserial"))
-                {
-                    Assert.Null(Run("gcc", "-shared -fPIC -o " + dir + "/libptyserial.so " + src + " -ldl", null));
-                    Assert.Null(Run(Process.GetCurrentProcess().MainModule.FileName, "\"" + Environment.GetCommandLineArgs()[0] + "\" \"" + typeof(DriverTests).Assembly.Location
-                        + "\" -noshadow -method " + typeof(DriverTests).FullName + "." + nameof(SerialClientTalksOverAPseudoTerminal), dir + "/libptyserial.so"));
-                    return;
-                }
+                // Mono opens the pseudo-terminal only with stubs/ptyserial loaded (LD_PRELOAD, set by tests/run.sh).
                 socat = Process.Start(new ProcessStartInfo("socat", "pty,raw,echo=0,link=" + dir + "/ttyA pty,raw,echo=0,link=" + dir + "/ttyB") { UseShellExecute = false });
                 for (int i = 0; i < 50 && !File.Exists(dir + "/ttyB"); i++) Thread.Sleep(100);
                 var device = new SerialDevice(dir + "/ttyA");
@@ -243,20 +235,6 @@ namespace MelviLixTests
             {
                 if (socat != null) { socat.Kill(); socat.WaitForExit(); }
                 Directory.Delete(dir, true);
-            }
-        }
-
-        /// <summary>Runs a program; gives its output if it fails, else null.</summary>
-        static string Run(string file, string args, string preload)
-        {
-            var psi = new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true, RedirectStandardError = true };
-            if (preload != null) psi.EnvironmentVariables["LD_PRELOAD"] = preload;
-            using (var p = Process.Start(psi))
-            {
-                var error = p.StandardError.ReadToEndAsync();
-                var output = p.StandardOutput.ReadToEnd() + error.Result;
-                p.WaitForExit();
-                return p.ExitCode == 0 ? null : output;
             }
         }
     }
