@@ -12,7 +12,8 @@ rm -f "$out"
 # Mono opens the modem stand-in's pseudo-terminal only with the pty library (stubs/ptyserial)
 gcc -shared -fPIC -o tests/bin/Debug/libptyserial.so stubs/ptyserial/ptyserial.c -ldl || exit 1
 # the results file decides: Mono may hang at exit after the last test, so the runner has a time limit
-LD_PRELOAD=$PWD/tests/bin/Debug/libptyserial.so timeout -k 10 1800 xvfb-run -a mono "$runner" tests/bin/Debug/norsaVan.Tests.dll -noshadow -xml "$out"
+# HOME for the run too: Mono keeps its file dialog's last folder under ~/.mono, and a folder gone since hangs the dialog
+HOME=$XDG_CONFIG_HOME LD_PRELOAD=$PWD/tests/bin/Debug/libptyserial.so timeout -k 10 1800 xvfb-run -a mono "$runner" tests/bin/Debug/norsaVan.Tests.dll -noshadow -xml "$out"
 [ -f "$out" ] || { echo "0 passed, 1 failed"; exit 1; }
 python3 - "$out" <<'PY'
 import sys, xml.etree.ElementTree as ET
