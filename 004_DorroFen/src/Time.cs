@@ -227,11 +227,12 @@ namespace DorroFen
             mRefreshTimer.AutoReset = false;
             mRefreshTimer.Elapsed += mRefreshTimer_Elapsed;
 
-            // Restores the last published flags, so the change checks in the update methods
-            // compare against them. A flag that changed while the server was down gets published
-            // on the first Update.
+            // Restores the last published flags and vacation name, so the change checks in the
+            // update methods compare against them. A value that changed while the server was down
+            // gets published on the first Update.
             mIsHoliday = (bool)Host.GetSavedValue("IsHoliday", mIsHoliday);
             mIsVacation = (bool)Host.GetSavedValue("IsVacation", mIsVacation);
+            mVacationName = (string)Host.GetSavedValue("VacationName", "");
             mIsWorkingDay = (bool)Host.GetSavedValue("IsWorkingDay", mIsWorkingDay);
         }
 

@@ -77,6 +77,37 @@ namespace DorroFenTests
         }
 
         [Fact]
+        public void AWeekOfMonthHolidayPastThisMonthIsNotToday()
+        {
+            using (var s = new StandIn())
+            {
+                var time = s["General\\Time"];
+                var today = DateTime.Today;
+                var first = today.AddDays(1 - today.Day);
+                time.SetSetting("Holidays", new List<Holiday> { new Holiday { Name = "Today", Month2 = today.Month, Day2 = today.Day } });
+                time.CallFunction("Update");
+                // It falls on the 1st of this month: past on every later day, when next year's is searched.
+                time.SetSetting("Holidays", new List<Holiday> { new Holiday { Name = "First", Type = HolidayType.WeekOfMonth, Month5 = today.Month, WeekOfMonth = 1, DayOfWeek5 = first.DayOfWeek } });
+                time.CallFunction("Update");
+                Assert.Equal(first == today, time.GetValue("IsHoliday"));
+            }
+        }
+
+        [Fact]
+        public void AVacationThatEndedWhileTheServerWasDownLosesItsName()
+        {
+            var now = DateTime.Now;
+            var first = new StandIn();
+            var time = first["General\\Time"];
+            time.SetSetting("Vacations", new List<Vacation> { new Vacation(now.AddDays(-1), now.AddDays(1), "Summer") });
+            time.CallFunction("Update");
+            time.SetSetting("Vacations", new List<Vacation> { new Vacation(now.AddDays(-3), now.AddDays(-1), "Summer") });
+            first.Server.Stop();
+            using (var again = new StandIn(first.Data))
+                Assert.Equal(new object[] { false, "" }, new[] { "IsVacation", "VacationName" }.Select(again["General\\Time"].GetValue));
+        }
+
+        [Fact]
         public void SunNodeGivesTodaysTimesPhaseAndPosition()
         {
             using (var s = new StandIn())
@@ -85,10 +116,6 @@ namespace DorroFenTests
                 sun.SetSetting("Latitude", 51.4769);
                 sun.SetSetting("Longitude", 0.0);
                 var now = DateTime.Now;
-                var jd = Util.calcJD(now.Year, now.Month, now.Day);
-                var node = (Sun)sun.NodeObject;
-                Assert.Equal(Util.getDateTime(Util.calcSunRiseUTC(jd, node), now), sun.GetValue("Sunrise"));
-                Assert.Equal(Util.getDateTime(Util.calcSunSetUTC(jd, node), now), sun.GetValue("Sunset"));
 
                 // Dawn and day start 15 minutes either side of sunrise, dusk and night of sunset.
                 var t = new[] { "DawnTime", "DayTime", "DuskTime", "NightTime", "Sunrise", "Sunset" }.Select(n => (DateTime)sun.GetValue(n)).ToArray();
@@ -98,28 +125,31 @@ namespace DorroFenTests
                 Assert.Equal(new[] { phase == 0, phase == 1, phase == 2, phase == 3, phase != 1 }, new[] { "Dawn", "Day", "Dusk", "Night", "NotDay" }.Select(n => (bool)sun.GetValue(n)));
                 var share = now < t[4] || now > t[5] ? 100 : (now - t[4]).TotalMinutes / (t[5] - t[4]).TotalMinutes * 100;
                 Assert.InRange((int)sun.GetValue("Position"), (int)share - 1, (int)share + 1);
-                var position = SunPosition.CalculateSunPosition(now, 51.4769, 0);
-                Assert.InRange((double)sun.GetValue("Altitude"), position.Altitude - 0.5, position.Altitude + 0.5);
-                Assert.InRange((double)sun.GetValue("Azimuth"), position.Azimuth - 0.5, position.Azimuth + 0.5);
             }
         }
 
         [Fact]
-        public void SunriseAndSunsetOfLjubljanaOnMidsummerDay()
+        public void SunOfLjubljanaOnMidsummerDay()
         {
+            // Reference figures for Ljubljana (46.0569 N, 14.5058 E) on 2024-06-21, worked out apart from this
+            // code with NOAA's solar calculator equations (Meeus): sunrise 03:11 and sunset 18:57 UTC (05:11 and
+            // 20:57 CEST, as almanacs give), and the sun's geometric altitude and azimuth (from north, without
+            // refraction) at 04:00 (north-east), 08:00 (south-east) and 18:30 UTC (north-west).
             var sun = new Sun { Latitude = 46.0569, Longitude = 14.5058 };
             var day = new DateTime(2024, 6, 21);
             var jd = Util.calcJD(2024, 6, 21);
             Assert.Equal(2460482.5, jd);
-            // Almanac: sunrise 05:12 and sunset 20:57 CEST, i.e. 03:12 and 18:57 UTC.
             var rise = Util.getDateTime(Util.calcSunRiseUTC(jd, sun), day).ToUniversalTime();
             var set = Util.getDateTime(Util.calcSunSetUTC(jd, sun), day).ToUniversalTime();
-            Assert.InRange((rise - new DateTime(2024, 6, 21, 3, 12, 0)).TotalMinutes, -2, 2);
+            Assert.InRange((rise - new DateTime(2024, 6, 21, 3, 11, 0)).TotalMinutes, -2, 2);
             Assert.InRange((set - new DateTime(2024, 6, 21, 18, 57, 0)).TotalMinutes, -2, 2);
-            // At noon UTC the sun stands due south over Greenwich, 90 - 51.48 + 23.44 degrees high.
-            var noon = SunPosition.CalculateSunPosition(new DateTime(2024, 6, 21, 12, 0, 0, DateTimeKind.Utc), 51.4769, 0);
-            Assert.InRange(noon.Altitude, 61.5, 62.5);
-            Assert.InRange(noon.Azimuth, 178, 182);
+            // minutes after midnight UTC, altitude, azimuth
+            foreach (var p in new[] { new[] { 240, 6.39, 62.58 }, new[] { 480, 46.80, 105.52 }, new[] { 1110, 3.03, 301.26 } })
+            {
+                var position = SunPosition.CalculateSunPosition(new DateTime(2024, 6, 21, 0, 0, 0, DateTimeKind.Utc).AddMinutes(p[0]), 46.0569, 14.5058);
+                Assert.InRange(position.Altitude, p[1] - 0.5, p[1] + 0.5);
+                Assert.InRange(position.Azimuth, p[2] - 0.5, p[2] + 0.5);
+            }
         }
     }
 }

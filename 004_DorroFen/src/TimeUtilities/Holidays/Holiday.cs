@@ -433,11 +433,12 @@ namespace DorroFen.TimeUtilities.Holidays
                 returnTime = new DateTime(dt.Year, dt.Month, day);
             }
 
-            // A result before startDate repeats the search one year later.
+            // A result before startDate repeats the search from the first of that month one year
+            // later, where the date cannot fall before the start again.
             if (returnTime >= startDate)
                 return returnTime;
             else
-                return GetDateByMonthWeekWeekday(month, week, weekday, startDate.AddYears(1));
+                return GetDateByMonthWeekWeekday(month, week, weekday, GetFirstDayOfMonth(startDate).AddYears(1));
         }
 
         public DateTime GetFirstDayOfMonth(DateTime dt)
