@@ -799,9 +799,9 @@ namespace DorroFen
             if(readFrom < Events.Count)
             {
                 // Paging counts back from the newest event. With 120 events and lastPosition 0,
-                // readFrom is 0 and minPosition is 69, so the loop below walks indexes 119 down to
-                // 69. minPosition is clamped to 0 so the last page stops at the oldest event.
-                int minPosition = Events.Count - 1 - readFrom - mDisplayRows;
+                // readFrom is 0 and minPosition is 70, so the loop below walks indexes 119 down to
+                // 70. minPosition is clamped to 0 so the last page stops at the oldest event.
+                int minPosition = Events.Count - readFrom - mDisplayRows;
                 if (minPosition < 0)
                     minPosition = 0;
 

@@ -116,6 +116,21 @@ namespace DorroFenTests
         }
 
         [Fact]
+        public void TimelinePagesHoldFiftyEventsWithoutOverlap()
+        {
+            using (var s = new StandIn())
+            {
+                var user = s["General\\Users\\User"];
+                for (int i = 0; i < 120; i++)
+                    user.CallFunction("SendEvent", new CMString(i.ToString()));
+                // Page 0 is the newest; each page comes oldest first.
+                var pages = new[] { 2, 1, 0 }.Select(p => ((List<Event>)user.CallFunction("GetTimeline", p)).Select(e => e.Message).ToList()).ToList();
+                Assert.Equal(new[] { 20, 50, 50 }, pages.Select(p => p.Count));
+                Assert.Equal(Enumerable.Range(0, 120).Select(i => i.ToString()), pages.SelectMany(p => p));
+            }
+        }
+
+        [Fact]
         public void ClientDevicesAreMadeAndGetTheirActions()
         {
             using (var s = new StandIn())

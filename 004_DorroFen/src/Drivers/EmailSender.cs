@@ -81,9 +81,8 @@ namespace DorroFen.Drivers
                     {
                         object m = mCommandQueue.Dequeue();
                         mSendingThread = new Thread(SendEmailMessageToSMTPServer);
-                        mSendingThread.Start(m);
-
                         mIsSending = true;
+                        mSendingThread.Start(m);
                     }
                 }
             }

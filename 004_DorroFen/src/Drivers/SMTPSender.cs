@@ -104,8 +104,8 @@ namespace DorroFen.Drivers
                     object smsAndEmailMessage;
                     smsAndEmailMessage = mCommandQueue.Dequeue();
                     mMailSendingThread = new Thread(new ParameterizedThreadStart(SendEmailMessageToSMTPServer));
-                    mMailSendingThread.Start(smsAndEmailMessage);
                     mIsSending = true;
+                    mMailSendingThread.Start(smsAndEmailMessage);
                 }
             }
         }

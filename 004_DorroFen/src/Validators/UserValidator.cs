@@ -7,7 +7,8 @@ using System.Windows.Forms;
 namespace DorroFen.Validators
 {
 	/// <summary>
-	/// Passes when some enabled administrator other than the node being edited exists.
+	/// Enabling a user always passes. Disabling one passes only when some enabled administrator
+	/// other than the node being edited exists, so the last one cannot be disabled.
 	/// </summary>
 	class EnabledValidator : Attribute, IValidationAttribute
 	{
