@@ -4,10 +4,11 @@
 # Answers SendEmail, SendNotificationAndroid, SendNotificationiOS, GetController and
 # GetServerAddresses on 127.0.0.1 from the controllers registered in a JSON file, e.g.
 #   [{"ID": 7, "MachineID": "M1", "AccessID": "ABC123", "ServerName": "Home",
-#     "PublicAddress": "http://127.0.0.1:8080/", "LocalAddress": "http://127.0.0.1:8080/", "PublicKey": ""}]
+#     "PublicAddress": "http://127.0.0.1:8080/", "LocalAddress": "http://127.0.0.1:8080/", "LocalValid": true, "PublicKey": ""}]
 # A send from a controller whose ID and MachineID are not registered is refused (Success false);
 # a registered one's message is printed to stdout ("SendEmail <to> | <subject> | <text>") and
-# nothing is sent on. An unknown access ID gives a SOAP fault.
+# nothing is sent on. An unknown access ID gives a SOAP fault. As a licence server it refuses every
+# controller: GetController's LicenseStatus is NotRegistered.
 # Use: /usr/bin/python3 stubs/CloudBridge/bridge.py <port> <controllers.json>   (website url http://127.0.0.1:<port>/)
 import json, sys
 import xml.etree.ElementTree as ET
@@ -34,10 +35,10 @@ def answer(op, args):
         raise KeyError("Access ID %s not found." % args.get("accessID"))
     if op == "GetController":
         return xml([("ID", c["ID"]), ("ServerName", c.get("ServerName", "")), ("AccessID", c["AccessID"]), ("MachineID", c.get("MachineID", "")),
-                    ("PublicKey", c.get("PublicKey", "")), ("LicenseStatus", "Valid"), ("LocalAddress", c.get("LocalAddress", "")),
+                    ("PublicKey", c.get("PublicKey", "")), ("LicenseStatus", "NotRegistered"), ("LocalAddress", c.get("LocalAddress", "")),
                     ("PublicAddress", c.get("PublicAddress", "")), ("DynamicIP", c.get("DynamicIP", False))])
     if op == "GetServerAddresses":
-        return xml([("ServerAddress", c.get("PublicAddress", "")), ("LocalAddress", c.get("LocalAddress", "")), ("LocalValid", True), ("PublicKey", c.get("PublicKey", ""))])
+        return xml([("ServerAddress", c.get("PublicAddress", "")), ("LocalAddress", c.get("LocalAddress", "")), ("LocalValid", c.get("LocalValid", False)), ("PublicKey", c.get("PublicKey", ""))])
     raise KeyError("Operation %s is not served by the stand-in." % op)
 
 class Handler(BaseHTTPRequestHandler):

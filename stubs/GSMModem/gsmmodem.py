@@ -1,7 +1,7 @@
 #!/usr/bin/python3
 # GSMModem: stand-in for the serial GSM modem that 004 GSMModemDriver drives (Messaging's COM Port).
 # Starts a socat pseudo-terminal pair: the program opens <port> (Mono needs
-# LD_PRELOAD=stubs/ptyserial/libptyserial.so), this responder sits on <port>.modem and answers the
+# LD_PRELOAD=tests/bin/Debug/libptyserial.so), this responder sits on <port>.modem and answers the
 # AT commands in text mode as a modem does (echo until ATE0; "> " after AT+CMGS, "+CMGS: n" after
 # the text and Ctrl-Z). Each command it gets is printed to stdout as "AT ..." and each SMS text
 # as "TEXT ...". Lines on stdin act on the modem:

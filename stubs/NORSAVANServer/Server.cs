@@ -374,7 +374,7 @@ namespace NORSAVANServer
                 }
                 else if (result != null)
                 {
-                    byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(result));
+                    byte[] bytes = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(result, new AddressAsText()));
                     response.ContentType = "application/json; charset=utf-8";
                     response.OutputStream.Write(bytes, 0, bytes.Length);
                 }
@@ -394,6 +394,21 @@ namespace NORSAVANServer
         {
             using (StreamReader reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
                 return JsonConvert.DeserializeObject<T>(reader.ReadToEnd());
+        }
+
+        /// <summary>
+        /// Writes an IPAddress (as in a function's NetworkSettings) as its text, "127.0.0.1": read
+        /// property by property, its ScopeId throws for an IPv4 address.
+        /// </summary>
+        private class AddressAsText : JsonConverter
+        {
+            public override bool CanRead => false;
+
+            public override bool CanConvert(Type type) => typeof(IPAddress).IsAssignableFrom(type);
+
+            public override void WriteJson(JsonWriter writer, object value, JsonSerializer serializer) => writer.WriteValue(value.ToString());
+
+            public override object ReadJson(JsonReader reader, Type type, object existing, JsonSerializer serializer) => throw new NotSupportedException();
         }
 
         /// <summary>

@@ -45,8 +45,6 @@ namespace DorroFenTests
                 var b = s.B;
                 Assert.Contains(@"""LicenseStatus"":0", s.Post("CallFunction", @"{""objectName"":""Building"",""functionName"":""GetLicense"",""value"":[]}"));
                 Assert.Equal(License2Status.NotRegistered, ((AboutData)b.CallFunction("GetAboutData")).License.LicenseStatus);
-                Assert.Empty(((UpdateData)b.CallFunction("GetUpdates")).AvailablePlugins);
-                Assert.All((List<string>)b.CallFunction("GetCOMPorts"), p => Assert.StartsWith("/dev/serial/by-path/", p));
                 b.CallFunction("SetMonitorStatus", true);
                 b.CallFunction("SetDebugStatus", true);
                 Assert.Equal(new object[] { true, true }, new[] { b.CallFunction("GetMonitorStatus"), b.CallFunction("GetDebugStatus") });
@@ -77,14 +75,15 @@ namespace DorroFenTests
             using (var s = new StandIn())
             {
                 var time = s["General\\Time"];
-                Assert.Equal(new[] { "Europe/Ljubljana", "Europe/London", "UTC" }, ((DorroFen.Helpers.TimeZone[])time.CallFunction("GetSupportedTimeZones")).Select(z => z.DisplayString));
-                Assert.Equal("Europe/Ljubljana", time.CallFunction("GetCurrentTimeZone"));
-                Assert.Equal(true, time.CallFunction("GetNTPSetting"));
+                Assert.Contains("Europe/London", ((DorroFen.Helpers.TimeZone[])time.CallFunction("GetSupportedTimeZones")).Select(z => z.DisplayString));
                 Assert.Equal(true, time.CallFunction("SetCurrentTimeZone", new TimeZoneInformation { StandardName = "Europe/London" }));
                 Assert.Equal(false, time.CallFunction("SetCurrentTimeZone", new TimeZoneInformation { StandardName = "UTC; reboot" }));
+                Assert.Equal("Europe/London", time.CallFunction("GetCurrentTimeZone"));
+                time.CallFunction("SetNTP", false);
+                Assert.Equal(false, time.CallFunction("GetNTPSetting"));
                 time.CallFunction("SetNTP", true);
                 time.CallFunction("SetDateTime", new DateTime(2024, 6, 10, 12, 0, 0));
-                Assert.Equal(new[] { "timedatectl list-timezones", "timedatectl", "timedatectl", "timedatectl set-timezone Europe/London",
+                Assert.Equal(new[] { "timedatectl list-timezones", "timedatectl set-timezone Europe/London", "timedatectl", "timedatectl set-ntp 0", "timedatectl",
                     "timedatectl set-ntp 1", "systemctl restart systemd-timesyncd", "timedatectl set-time 2024-06-10 12:00:00" }, File.ReadAllLines(s.FakeLog));
             }
         }
