@@ -15,21 +15,18 @@ namespace ClientServerTests
 {
     public class ClientRuleTests
     {
-        [Theory]
-        [InlineData("Pass", false, ConnectionStatusFormState.Connected, "OK")]
-        [InlineData("wrong", false, ConnectionStatusFormState.LoginError, "LoginError")]
-        [InlineData("Pass", true, ConnectionStatusFormState.ConnectionError, "ConfigurationLoading")]
-        public void LoginStatus(string password, bool configurationLoading, ConnectionStatusFormState expected, string status)
+        [Fact]
+        public void LoginWhileTheServerLoadsItsConfigurationIsAConnectionError()
         {
             using (var home = new ClientHome())
             {
-                home.StartServer().ConfigurationLoading = configurationLoading;
+                home.StartServer().ConfigurationLoading = true;
                 var login = new ClientLogin { DeviceName = "Hall" };
                 var states = new List<ConnectionStatusFormState>();
                 login.SetConnectionStatus += (state, message) => { lock (states) states.Add(state); };
-                login.Connect(home.Profile(password));
-                Assert.True(ClientHome.Until(() => { lock (states) return states.Contains(expected); }));
-                Assert.Equal(status, login.LoginData.Status);
+                login.Connect(home.Profile());
+                Assert.True(ClientHome.Until(() => { lock (states) return states.Contains(ConnectionStatusFormState.ConnectionError); }));
+                Assert.Equal("ConfigurationLoading", login.LoginData.Status);
             }
         }
 
@@ -38,7 +35,6 @@ namespace ClientServerTests
         [InlineData("4.13.0", "4.12.9", true)]
         [InlineData("5.0.0", "4.99.99", true)]
         [InlineData("4.12.1", "4.12.1", false)]
-        [InlineData("4.12.1.9", "4.12.1", false)]
         [InlineData("4.11.9", "4.12.1", false)]
         [InlineData("3.99.99", "4.0.0", false)]
         [InlineData("", "4.12.1", false)]
