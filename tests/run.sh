@@ -11,8 +11,6 @@ out=tests/bin/Debug/results.xml
 rm -f "$out"
 # Mono opens the modem stand-in's pseudo-terminal only with the pty library (stubs/ptyserial)
 gcc -shared -fPIC -o tests/bin/Debug/libptyserial.so stubs/ptyserial/ptyserial.c -ldl || exit 1
-# the server stand-in's SMBus devices call the native I2C library beside it (stubs/NativeI2C)
-gcc -shared -fPIC -o stubs/NORSAVANServer/bin/Debug/libNativeI2CSMBus.so stubs/NativeI2C/NativeI2CSMBus.c || exit 1
 # the results file decides: Mono may hang at exit after the last test, so the runner has a time limit
 # HOME for the run too: Mono keeps its file dialog's last folder under ~/.mono, and a folder gone since hangs the dialog
 HOME=$XDG_CONFIG_HOME LD_PRELOAD=$PWD/tests/bin/Debug/libptyserial.so timeout -k 10 1800 xvfb-run -a mono "$runner" tests/bin/Debug/norsaVan.Tests.dll -noshadow -xml "$out"
