@@ -81,7 +81,8 @@ namespace FenbeTor.Helpers
         public Color StatusLightColorOff { get { return mStatusLightColorOff; } set { mStatusLightColorOff = value; Invalidate(); } }
 
         /// <summary>
-        /// True picks dark or bright text from the brightness of the face instead of TextColor.
+        /// True picks dark or bright text from the brightness of the face (of what is behind a
+        /// transparent face) instead of TextColor.
         /// </summary>
         public bool AutoTextColor { get { return mAutoTextColor; } set { mAutoTextColor = value; Invalidate(); } }
 
@@ -161,8 +162,11 @@ namespace FenbeTor.Helpers
             }
 
             var text = mState && !mTextColorOn.IsEmpty ? mTextColorOn : mTextColor;
-            if (mAutoTextColor && face.A > 0)
-                text = face.GetBrightness() > 0.6f ? Color.FromArgb(50, 50, 50) : Color.FromArgb(220, 220, 220);
+            var behind = face;
+            for (var parent = Parent; behind.A == 0 && parent != null; parent = parent.Parent)
+                behind = parent.BackColor;
+            if (mAutoTextColor && behind.A > 0)
+                text = behind.GetBrightness() > 0.6f ? Color.FromArgb(50, 50, 50) : Color.FromArgb(220, 220, 220);
 
             var content = Rectangle.Inflate(rect, -4, -4);
             if (mShowStatusLight)
