@@ -161,11 +161,11 @@ namespace ClientServerTests
         }
 
         [Fact]
-        public void SettingsAboutWindowActionsAndConfigurator()
+        public void DeviceNameSavedInSettingsIsSentAtTheNextLogin()
         {
             using (var home = new ClientHome())
             {
-                home.StartServer("0.9.8");
+                home.StartServer();
                 var form = home.Start();
                 var panel = form.ConnectionPanel;
                 Click(panel, "cmButtonSettings");
@@ -176,30 +176,65 @@ namespace ClientServerTests
                 Assert.Equal(new object[] { "Kitchen", true, FormBorderStyle.None, true },
                     new object[] { form.Settings.DeviceName, form.Settings.FullScreen, form.FormBorderStyle, File.Exists(Path.Combine(form.ApplicationDataPath, "LorveVelSettings.bin")) });
 
-                // No on-screen keyboard nor monitor power call here, and no window manager under Xvfb to
-                // iconify the window: all three only must not fail.
-                form.ShowKeyboard();
-                form.TurnOffMonitor();
-                form.Minimize();
+                panel.Connect(home.Profile());
+                Assert.True(Until(() => form.CurrentProfile != null));
+                var device = home.Server.Configuration.GetNode(@"General\Users\User").Nodes.Select(n => n.NodeObject).OfType<WindowsClient>().Single();
+                Assert.Equal("Kitchen", device.DeviceName);
+            }
+        }
 
+        [Fact]
+        public void AboutShowsTheClientAndServerVersions()
+        {
+            using (var home = new ClientHome())
+            {
+                home.StartServer("0.9.8");
+                var form = home.Start();
+                var panel = form.ConnectionPanel;
                 panel.Connect(home.Profile());
                 Assert.True(Until(() => form.CurrentProfile != null));
                 form.GetAboutPanel().ShowPanel(panel);
                 var about = Get<Label>(panel.Controls[0], "labelInfo").Text;
                 Assert.Contains(form.AppName + " Version " + AssemblyInfo.GetInstalledVersion(), about);
                 Assert.EndsWith("Server version 0.9.8", about);
+            }
+        }
 
-                // The configurator stand-in beside the client, started with the profile.
-                form.OpenConfigurator();
-                string pid = null, profile = null;
+        [Fact]
+        public void FooterStartsTheConfiguratorWithTheProfileAndGoesBackToTheProfiles()
+        {
+            using (var home = new ClientHome())
+            {
+                home.StartServer();
+                var form = home.Start(home.ProfileArg());
+                Assert.True(Until(() => form.CurrentProfile != null));
+                var footer = form.ThemeViewerPanel2.Controls["panelFooter"];
+                void Press(string button) => Raise(footer.Controls[button]);
+
+                Press("cmButtonFullScreen");
+                Assert.Equal(new object[] { true, FormBorderStyle.None }, new object[] { form.Settings.FullScreen, form.FormBorderStyle });
+                // No on-screen keyboard nor monitor power call here, and no window manager under Xvfb to
+                // iconify the window: these three only must not fail.
+                Press("cmButtonKeyboard");
+                Press("cmButtonMonitor");
+                Press("cmButtonMinimize");
+
+                // The configurator stand-in beside the client, started by this process with the profile.
+                Press("cmButtonConfigurator");
+                string own = Process.GetCurrentProcess().Id.ToString(), pid = null, profile = null;
                 Assert.True(Until(() => Directory.GetDirectories("/proc").Any(d =>
                 {
                     var args = Read(Path.Combine(d, "cmdline")).Split('\0');
+                    var stat = Read(Path.Combine(d, "stat"));
                     pid = Path.GetFileName(d);
-                    return (profile = args.FirstOrDefault(x => x.StartsWith("-profile:"))) != null && args.Any(x => x.EndsWith("NORSAVANConfig.exe"));
+                    return stat.Substring(stat.LastIndexOf(')') + 1).Split(' ').ElementAtOrDefault(2) == own && args.Any(x => x.EndsWith("NORSAVANConfig.exe"))
+                        && (profile = args.FirstOrDefault(x => x.StartsWith("-profile:"))) != null;
                 })));
                 Process.GetProcessById(int.Parse(pid)).Kill();
                 Assert.Equal(home.Url, NorsavanSerializer.Deserialize<ConnectionProfile>(Encoding.UTF8.GetString(Convert.FromBase64String(profile.Substring(9)))).ServerUrl);
+
+                Press("cmButtonBack");
+                Assert.True(form.Controls.Cast<Control>().Any(c => c.Controls.Contains(form.ConnectionPanel)) && Get<Control>(form.ConnectionPanel, "panelList").Visible);
             }
         }
     }

@@ -198,29 +198,5 @@ namespace norsaVan.Tests.Configurator
                 Assert.Equal("Servus", Table().Rows[0]["de"]);
             }
         }
-
-        [Fact]
-        public void ClientOpensTheConfiguratorWithItsProfile()
-        {
-            // The client's app data folder: a temp one, as in the client's tests.
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(Path.GetTempPath(), "norsaVanTests" + Process.GetCurrentProcess().Id));
-            var profile = new ConnectionProfile(true) { Name = "Site " + Guid.NewGuid().ToString("N") };
-            using (var client = new ClientForm())
-                client.OpenConfigurator(profile);
-
-            // The started configurator, found by its command line with the profile.
-            string[] command = null;
-            StandIn.Wait(() => (command = Directory.GetDirectories("/proc").Select(CommandLine).FirstOrDefault(c => c.Any(a => a.EndsWith("/NORSAVANConfig.exe"))
-                && c.Any(a => a.StartsWith("-profile:") && JObject.Parse(Encoding.UTF8.GetString(Convert.FromBase64String(a.Substring(9))))["Name"].ToString() == profile.Name))) != null, 10);
-            Assert.NotNull(command);
-            Process.GetProcessById(int.Parse(command[0])).Kill();
-        }
-
-        /// <summary>Process id, then the arguments, of a /proc entry.</summary>
-        static string[] CommandLine(string dir)
-        {
-            try { return new[] { Path.GetFileName(dir) }.Concat(File.ReadAllText(dir + "/cmdline").Split('\0')).ToArray(); }
-            catch (Exception) { return new string[0]; }
-        }
     }
 }

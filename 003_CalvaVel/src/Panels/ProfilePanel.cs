@@ -216,7 +216,10 @@ namespace CalvaVel.Panels
 			base.Dispose(disposing);
 		}
 
-		private static CMButton NewButton(string name, string imageSvg, DockStyle dock, int width, EventHandler click)
+		/// <summary>
+		/// A button of the connection screen's top bar: caption and icon on the bar's colour.
+		/// </summary>
+		public static CMButton NewButton(string name, string imageSvg, DockStyle dock, int width, EventHandler click)
 		{
 			var button = new CMButton
 			{

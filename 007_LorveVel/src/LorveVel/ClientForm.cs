@@ -199,6 +199,7 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
   {
     try
     {
+      if (_mClientLoginClass != null) _mClientLoginClass.DeviceName = Settings.DeviceName;
       if (WindowState == FormWindowState.Normal)
       {
         Settings.Bounds = Bounds;
