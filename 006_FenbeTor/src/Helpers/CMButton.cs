@@ -186,6 +186,8 @@ namespace FenbeTor.Helpers
             int iconSize = Math.Min(content.Height, content.Width);
             if (mOrientation == CMButtonOrientation.Vertical && !mCenterIcon && !string.IsNullOrEmpty(Text))
                 iconSize = Math.Min(iconSize, content.Height - Font.Height * (string.IsNullOrEmpty(mStatusText) ? 1 : 2));
+            else if (!mCenterIcon && !string.IsNullOrEmpty(Text))
+                iconSize = Math.Min(iconSize, content.Width - 2 - TextRenderer.MeasureText(Text, Font).Width);
             if (icon == null && !string.IsNullOrEmpty(mImageSvg) && iconSize > 0)
                 icon = BitmapGet.GetCommonIcon(mImageSvg, iconSize);
 
