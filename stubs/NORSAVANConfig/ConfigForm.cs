@@ -12,6 +12,7 @@ using System.Runtime.Serialization.Formatters.Binary;
 using System.Text;
 using System.Windows.Forms;
 using FenbeTor;
+using FenbeTor.Forms;
 using FenbeTor.Helpers;
 using FenbeTor.Interfaces;
 using FenbeTor.Log;
@@ -20,6 +21,7 @@ using MelviLix.Data;
 using MelviLix.Helpers;
 using MelviLix.Interfaces;
 using MelviLix.Log.Common;
+using MelviLix.Log.Undo;
 using MelviLix.NameSpace;
 using MelviLix.References;
 using MelviLix.Services;
@@ -33,6 +35,8 @@ namespace NORSAVANConfig
     /// the node's configuration panel and the five log panels on the right. The tree shown is the
     /// configurator's copy of the Building (Config set); every edit goes to the Building in
     /// Server first and is then made on the copy, as the configurator does over the web service.
+    /// The server's part for the edits is done here too: each is recorded for Undo/Redo and written
+    /// to the Admin log, and the Building is saved to its file when the window closes.
     /// Arguments: [-profile:BASE64 JSON profile] [-data:FOLDER] [BUILDING FILE].
     /// </summary>
     public class ConfigForm : Form, IConfigMain, IConfig
@@ -57,6 +61,8 @@ namespace NORSAVANConfig
         private TabControl mLeftPages;
         private IConfigPanel mPanel;
         private NodeHost mPrevious;
+        private UndoRedo mUndoRedo;
+        private string mUser;
 
         #endregion
 
@@ -76,6 +82,8 @@ namespace NORSAVANConfig
             }
 
             Server = new LocalServer(dataPath, buildingFile ?? Path.Combine(dataPath, "Building.norsavan"));
+            mUndoRedo = new UndoRedo(Server.Configuration);
+            mUser = (string)profile?["UserName"] ?? Environment.UserName;
             WebService = (IWebService)new LocalWebService(this).GetTransparentProxy();
             Configuration = (NodeHost)Server.Configuration.Clone();
             Configuration.Init(this);
@@ -120,6 +128,29 @@ namespace NORSAVANConfig
             }
         }
 
+        /// <summary>
+        /// A double-click on a type in the browser adds a node of that type under the selected
+        /// node: the tree's Add dialog with that type chosen, refused where Add does not offer it.
+        /// </summary>
+        private void TypeTree_DoubleClicked(object sender, TreeNodeMouseClickEventArgs e)
+        {
+            NodeHost parent = Tree.GetSelectedObject();
+            NodeTypeInfo type = e.Node.Tag as NodeTypeInfo;
+            if (parent == null || type == null) return;
+            using (AddNodeForm form = new AddNodeForm(Development.InDevelopment, Tree, parent))
+            {
+                ListBox types = form.Controls.OfType<ListBox>().Single();
+                int index = types.Items.Cast<NodeTypeInfo>().ToList().FindIndex(t => t.Type == type.Type);
+                if (index < 0)
+                {
+                    ErrorMessage("Node type '" + type.DisplayName + "' cannot be added below '" + parent.Path + "'.");
+                    return;
+                }
+                types.SelectedIndex = index;
+                form.ShowDialog(this);
+            }
+        }
+
         private void Pages_SelectedIndexChanged(object sender, EventArgs e)
         {
             BaseLogPanel panel = Pages.SelectedTab.Controls.OfType<BaseLogPanel>().FirstOrDefault();
@@ -149,6 +180,44 @@ namespace NORSAVANConfig
             parent.Nodes.Insert(node.Parent.Nodes.IndexOf(node), copy);
             copy.InitConfig(parent);
             return copy;
+        }
+
+        /// <summary>
+        /// Records an edit of the Building for Undo and writes it to the Admin log.
+        /// </summary>
+        private void Record(IAdminAction action)
+        {
+            mUndoRedo.ConfigurationChanged(action);
+            Log(action);
+        }
+
+        private void Log(IAdminAction action)
+        {
+            Server.LogConfigMessage(action.LogType(), mUser, action.ToShortString());
+        }
+
+        /// <summary>
+        /// Records an add of a Building node; a refused add (null) records nothing.
+        /// </summary>
+        private NodeHost Added(NodeHost node)
+        {
+            if (node != null)
+                Record(new ActionAdd { Path = node.Path, ParentPath = node.Parent.Path, Name = node.Name, Object = (NodeHost)node.Clone() });
+            return node;
+        }
+
+        /// <summary>
+        /// After an undo or redo: logs it and shows a new copy of the Building, at the node selected before.
+        /// </summary>
+        private void Replayed(IAction action)
+        {
+            if (action == null) return;
+            Log((IAdminAction)action);
+            string selected = Tree.GetSelectedObject()?.Path;
+            Configuration = (NodeHost)Server.Configuration.Clone();
+            Configuration.Init(this);
+            Tree.ShowConfiguration(this, Configuration);
+            Tree.SelectPath(selected);
         }
 
         /// <summary>
@@ -199,9 +268,13 @@ namespace NORSAVANConfig
 
         public object SetSetting(NodeHost target, string propertyName, object recData)
         {
-            object value = Copy(ServerNode(target.Path).SetSetting(propertyName, Copy(recData)));
+            NodeHost node = ServerNode(target.Path);
+            object old = Copy(node.GetSetting(propertyName));
+            object value = Copy(node.SetSetting(propertyName, Copy(recData)));
             SettingData setting = target.Settings.FirstOrDefault(s => s.Name == propertyName);
             if (setting != null) setting.Value = value;
+            Record(new ActionSettingChanged { Path = target.Path, OldSetting = new SettingData(propertyName, old),
+                NewSetting = new SettingData(propertyName, value) { PasswordField = setting != null && setting.PasswordField } });
             return value;
         }
 
@@ -218,32 +291,47 @@ namespace NORSAVANConfig
 
         public NodeHost AddSubnode(NodeHost path, string name, string nodeType)
         {
-            return Mirror(path, ServerNode(path.Path).AddSubnode(name, nodeType));
+            return Mirror(path, Added(ServerNode(path.Path).AddSubnode(name, nodeType)));
         }
 
         public NodeHost AddSubnodeCopy(NodeHost path, NodeHost source, int index)
         {
-            return Mirror(path, ServerNode(path.Path).AddSubnodeCopy((NodeHost)source.Clone(), index));
+            return Mirror(path, Added(ServerNode(path.Path).AddSubnodeCopy((NodeHost)source.Clone(), index)));
         }
 
         public bool RemoveNode(NodeHost node)
         {
-            if (!ServerNode(node.Path).Remove()) return false;
+            NodeHost building = ServerNode(node.Path);
+            ActionDelete action = new ActionDelete { ObjectPath = node.Path, Object = (NodeHost)building.Clone(), ParentPath = building.Parent.Path, Name = node.Name, Index = building.Parent.Nodes.IndexOf(building) };
+            if (!building.Remove()) return false;
+            Record(action);
             node.Parent.Nodes.Remove(node);
             return true;
         }
 
         public bool RenameNode(NodeHost node, string newName)
         {
+            ActionRename action = new ActionRename { OldName = node.Name, NewName = newName, OldPath = node.Path };
             if (!ServerNode(node.Path).Rename(newName)) return false;
             node.Name = newName;
             node.InitConfig(node.Parent);
+            action.NewPath = node.Path;
+            Record(action);
             return true;
         }
 
+        /// <summary>
+        /// Recorded as a move within the parent, or as a drop when the parent changes.
+        /// </summary>
         public bool MoveNode(NodeHost node, string targetPath, int index)
         {
-            if (!ServerNode(node.Path).Move(targetPath, index)) return false;
+            NodeHost building = ServerNode(node.Path);
+            NodeHost parent = building.Parent;
+            string oldPath = node.Path;
+            int oldIndex = parent.Nodes.IndexOf(building);
+            if (!building.Move(targetPath, index)) return false;
+            Record(building.Parent == parent ? (IAdminAction)new ActionMove { ObjectPath = oldPath, OldIndex = oldIndex, NewIndex = index }
+                : new ActionDrop { OldPath = oldPath, NewPath = building.Path, OldIndex = oldIndex });
             node.Parent.Nodes.Remove(node);
             NodeHost target = Configuration.GetNode(targetPath);
             if (index < 0) target.Nodes.Add(node); else target.Nodes.Insert(index, node);
@@ -265,8 +353,8 @@ namespace NORSAVANConfig
         public void ImportNode() { }
         public void ExportNode() { }
         public void SelectNode(string linkString) { }
-        public void Undo() { }
-        public void Redo() { }
+        public void Undo() { Replayed(mUndoRedo.Undo()); }
+        public void Redo() { Replayed(mUndoRedo.Redo()); }
         public void UpdateLicenseStatus(bool licenseError) { }
         public void UpdateUpdatesStatus(bool newUpdates) { }
         public void RegisterSubnodeManager(ISubnodeManager manager) { }
@@ -317,6 +405,17 @@ namespace NORSAVANConfig
             }
         }
 
+        /// <summary>
+        /// The Building, with the open panel's changes, goes to the file it was loaded from.
+        /// </summary>
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            if (mPanel != null)
+                mPanel.SaveChanges();
+            Server.Save();
+            base.OnFormClosed(e);
+        }
+
         protected override void Dispose(bool disposing)
         {
             // The log panels go with the form's controls here, before exit (Mono's finalizers
@@ -365,6 +464,7 @@ namespace NORSAVANConfig
             this.Tree.Dock = DockStyle.Fill;
             this.Tree.AfterSelect += new TreeViewEventHandler(this.Tree_AfterSelect);
             this.TypeTree.Dock = DockStyle.Fill;
+            this.TypeTree.OnDeviceTreeviewDoubleClicked += new EventHandler<TreeNodeMouseClickEventArgs>(this.TypeTree_DoubleClicked);
             this.mLeftPages.Dock = DockStyle.Fill;
             this.mLeftPages.TabPages.Add(new TabPage("Configuration"));
             this.mLeftPages.TabPages.Add(new TabPage("Node types"));

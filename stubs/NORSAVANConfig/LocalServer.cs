@@ -15,17 +15,19 @@ namespace NORSAVANConfig
     /// <summary>
     /// The Building the configurator edits, held in its own process: loaded from a saved building
     /// file or made new, given its node objects (Init, not started) and a server log in the data
-    /// folder. Licence, updates and network stay plain.
+    /// folder; Save() writes it to that file. Licence, updates and network stay plain.
     /// </summary>
     public class LocalServer : IServer
     {
         private readonly string mDataPath;
+        private readonly string mBuildingFile;
 
         /// <param name="dataPath">Folder of the log (Log.db) and of the nodes' data.</param>
-        /// <param name="buildingFile">Saved building file; null or missing makes a new Building.</param>
+        /// <param name="buildingFile">Saved building file; missing makes a new Building.</param>
         public LocalServer(string dataPath, string buildingFile)
         {
             mDataPath = dataPath;
+            mBuildingFile = buildingFile;
             Directory.CreateDirectory(dataPath);
             ServerLog = new SQLiteServerLog();
             ServerLog.CreateLogDatabase(dataPath, "Data Source=" + Path.Combine(dataPath, "Log.db") + ";Version=3;", this);
@@ -33,12 +35,20 @@ namespace NORSAVANConfig
             NameSpaceBrowser = new NamespaceBrowser();
             NameSpaceBrowser.LoadPluginsServer(ServerPath);
 
-            if (buildingFile != null && File.Exists(buildingFile))
+            if (File.Exists(buildingFile))
                 Configuration = ConfigurationHelper.LoadFrom(this, buildingFile, false);
             if (Configuration == null)
                 Configuration = NORSAVANServer.Server.NewBuilding();
             Configuration.Init(this, dataPath);
             Configuration.Init();
+        }
+
+        /// <summary>
+        /// Saves the Building to the file it was loaded from, as the server does at stop.
+        /// </summary>
+        public void Save()
+        {
+            ReliableSerialization.Save(this, Configuration, mBuildingFile);
         }
 
         #region IServer

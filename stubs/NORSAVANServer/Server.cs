@@ -42,6 +42,7 @@ namespace NORSAVANServer
 
         private readonly License2 mLicense = new License2();
         private readonly ConcurrentDictionary<string, LoginResult> mSessions = new ConcurrentDictionary<string, LoginResult>();
+        private readonly ConcurrentDictionary<string, string> mSessionDevices = new ConcurrentDictionary<string, string>();
         private readonly Dictionary<string, Func<HttpListenerContext, string, object>> mRoutes;
         private NetworkSettings mNetworkSettings;
         private HttpListener mListener;
@@ -190,6 +191,7 @@ namespace NORSAVANServer
             Add(general, "Time", "Time");
             Add(general, "Sun", "Sun");
             Add(general, "Web", "Sources");
+            Add(general, "API", "API");
             Add(building, "Devices", "Devices");
             Add(building, "Tasks", "Tasks");
             Add(building, "Themes", "Themes");
@@ -476,6 +478,7 @@ namespace NORSAVANServer
                     DevicePath = device?.Host.Path
                 };
                 mSessions[id] = result;
+                mSessionDevices[id] = data.DeviceName;
                 context.Response.AppendHeader("Set-Cookie", SessionCookie + "=" + id + "; path=/");
                 LogUserMessage(UserLogSourceType.Login, user.UserPath, data.DeviceName);
                 return result;
@@ -485,12 +488,17 @@ namespace NORSAVANServer
             return new LoginResult { Status = "LoginError", ServerVersion = Version };
         }
 
+        /// <summary>
+        /// Logs the device name the client sent at login: the session's device is null when the
+        /// login registered none.
+        /// </summary>
         private object Logout(HttpListenerContext context)
         {
             LoginResult session;
+            string deviceName;
             Cookie cookie = context.Request.Cookies[SessionCookie];
-            if (cookie != null && mSessions.TryRemove(cookie.Value, out session))
-                LogUserMessage(UserLogSourceType.Logout, session.UserPath, session.DeviceName);
+            if (cookie != null && mSessions.TryRemove(cookie.Value, out session) && mSessionDevices.TryRemove(cookie.Value, out deviceName))
+                LogUserMessage(UserLogSourceType.Logout, session.UserPath, deviceName);
             return null;
         }
 

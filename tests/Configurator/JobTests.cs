@@ -147,13 +147,14 @@ namespace norsaVan.Tests.Configurator
                 form.Tree.SelectPath("General\\Users\\User");
                 Assert.Contains(PasswordPropertyTextAttribute.Yes, Ui.Row(form.Grid, "Password").PropertyDescriptor.Attributes.Cast<Attribute>());
 
+                object edited = null;
                 var places = Path.GetTempFileName();
                 File.WriteAllText(places, "Vienna, Austria\t48.2082\t16.3738\nVienna, Virginia\t38.9012\t-77.2653\n");
                 using (var geocode = new StandIn("geocode/geocode.py", "0", places))
                 {
                     Environment.SetEnvironmentVariable("NORSAVAN_GEOCODE_URL", geocode.Lines[0].Split(' ')[3]);
                     form.Tree.SelectPath("General\\Sun");
-                    Ui.Answer(() => Ui.Edit(form.Grid, "Latitude"), f =>
+                    Ui.Answer(() => edited = Ui.Edit(form.Grid, "Latitude"), f =>
                     {
                         Ui.Find<TextBox>(f).Text = "austria";
                         Ui.Find<Button>(f, b => b.Text == "Search").PerformClick();
@@ -163,6 +164,8 @@ namespace norsaVan.Tests.Configurator
                 var sun = form.ServerNode("General\\Sun");
                 Assert.Equal(new object[] { 48.2082, 16.3738 }, new[] { sun.GetSetting("Latitude"), sun.GetSetting("Longitude") });
                 Assert.Equal(48.2082, Ui.Row(form.Grid, "Latitude").Value);
+                // What the editor returns, the grid writes back.
+                Assert.Equal(48.2082, edited);
             }
         }
 

@@ -15,10 +15,10 @@ namespace norsaVan.Tests.Configurator
 {
     internal static class Ui
     {
-        /// <summary>The stand-in, shown, over a new Building with its log in a new temp folder.</summary>
-        public static ConfigForm Open()
+        /// <summary>The stand-in, shown, over the Building of a data folder (a new Building with its log in a new temp folder by default).</summary>
+        public static ConfigForm Open(string data = null)
         {
-            var form = new ConfigForm(new[] { "-data:" + Path.Combine(Path.GetTempPath(), "config-" + Guid.NewGuid().ToString("N")) });
+            var form = new ConfigForm(new[] { "-data:" + (data ?? Path.Combine(Path.GetTempPath(), "config-" + Guid.NewGuid().ToString("N"))) });
             form.Show();
             Application.DoEvents();
             return form;
@@ -62,7 +62,7 @@ namespace norsaVan.Tests.Configurator
 
         /// <summary>Raises a protected event method of a control, e.g. OnDragDrop, as Windows Forms would.</summary>
         public static void Raise(Control control, string method, EventArgs e) =>
-            typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
+            control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null).Invoke(control, new object[] { e });
 
         /// <summary>The grid's property rows.</summary>
         public static GridItem[] Rows(PropertyGrid grid)

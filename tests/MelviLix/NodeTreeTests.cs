@@ -159,6 +159,25 @@ namespace MelviLixTests
         }
 
         [Fact]
+        public void RedoOfADropAppendsTheNodeToTheTarget()
+        {
+            using (var srv = new TestServer())
+            {
+                var root = srv.Tree();
+                var room = root.AddSubnode("Room", typeof(Lamp));
+                var lamp = root.AddSubnode("Lamp", typeof(Lamp));
+                var ur = new UndoRedo(root);
+                lamp.Move("Home\\Room", -1);
+                ur.ConfigurationChanged(new ActionDrop { OldPath = "Home\\Lamp", NewPath = "Home\\Room\\Lamp", OldIndex = 1 });
+                ur.Undo();
+                Assert.Same(lamp, root.Nodes[1]);
+                // Its old index lies past the end of the now empty target.
+                ur.Redo();
+                Assert.Same(lamp, Assert.Single(room.Nodes));
+            }
+        }
+
+        [Fact]
         public void ConfigurationSavedAndLoadedFallsBackToTempFile()
         {
             using (var srv = new TestServer())

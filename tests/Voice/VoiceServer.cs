@@ -73,7 +73,6 @@ namespace VoiceTests
             Server.Start(Port, Dir);
 
             var building = Server.Configuration;
-            building.GetNode("General").AddSubnode("API", typeof(DorroFen.API));
             Device = building.GetNode("Devices").AddSubnode("Lamp", typeof(VoiceDevice));
 
             var endpoints = building.GetNode("General\\API\\Alexa").AddSubnode("Endpoints", typeof(Endpoints));

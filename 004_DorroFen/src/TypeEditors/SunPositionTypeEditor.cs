@@ -8,7 +8,8 @@ namespace DorroFen.TypeEditors
 {
     /// <summary>
     /// Opens SunPositionForm modally. context.Instance must be a SettingsInfoGridAdapter or the
-    /// cast throws. The property value is returned unchanged.
+    /// cast throws. The form sets Latitude and Longitude itself; the property's value as the form
+    /// left it is returned, so the grid writing it back keeps the chosen place.
     /// </summary>
     class SunPositionTypeEditor : UITypeEditor
     {
@@ -23,7 +24,7 @@ namespace DorroFen.TypeEditors
 
             form.ShowDialog();
 
-            return value;
+            return context.PropertyDescriptor.GetValue(context.Instance);
         }
     }
 }

@@ -25,10 +25,11 @@ namespace FenbeTor.Forms
                 Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right };
             var buttonYes = new Button { Location = new Point(216, 196), Size = new Size(75, 25), Text = "Yes", DialogResult = DialogResult.Yes, Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
             var buttonNo = new Button { Location = new Point(297, 196), Size = new Size(75, 25), Text = "No", DialogResult = DialogResult.No, Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
+            // The size first: anchored controls keep their distances to the edges they have when added.
+            ClientSize = new Size(384, 233);
             Controls.AddRange(new Control[] { picture, label, textBox, buttonYes, buttonNo });
             AcceptButton = buttonYes;
             CancelButton = buttonNo;
-            ClientSize = new Size(384, 233);
             MinimizeBox = false;
             MaximizeBox = false;
             ShowInTaskbar = false;

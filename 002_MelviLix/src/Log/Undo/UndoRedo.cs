@@ -158,7 +158,9 @@ namespace MelviLix.Log.Undo
                 else if (redone is ActionDrop)
                 {
                     ActionDrop drop = (ActionDrop)redone;
-                    ActionDragDrop(drop.OldPath, drop.NewPath, drop.OldIndex);
+                    // Appended at the end, as the drop did; the old index may lie past the new
+                    // parent's end.
+                    ActionDragDrop(drop.OldPath, drop.NewPath, -1);
                     return drop;
                 }
             }
@@ -184,7 +186,7 @@ namespace MelviLix.Log.Undo
         {
             NodeHost node = Configuration.GetNode(parentPath);
             obj.Name = name;
-            node.AddSubnodeCopy(obj, index);
+            node.AddSubnodeCopy((NodeHost)obj.Clone(), index);
         }
         private void ActionReplaceNode(string objectPath, NodeHost oldObject)
         {

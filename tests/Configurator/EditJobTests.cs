@@ -1,0 +1,104 @@
+// The jobs of issue 13, each through the controls as the NORSAVANConfig stand-in joins them: undo/redo with the
+// Admin log, the Building saved at close, General\API in a new Building, a node added from the type browser.
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using FenbeTor;
+using FenbeTor.Forms;
+using MelviLix.Log.Data;
+using MelviLix.Log.Filters;
+using MessagingTests;
+using Xunit;
+
+namespace norsaVan.Tests.Configurator
+{
+    public class EditJobTests
+    {
+        static readonly System.Action<Form> Add = f => ((AddNodeForm)f).AcceptButton.PerformClick();
+
+        static void Click(NodeTreeView tree, string item) => tree.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick();
+
+        [Fact]
+        public void UndoAndRedoReplayADeleteAndTheAdminLogListsTheEdits()
+        {
+            using (var form = Ui.Open())
+            {
+                // The log's writer resumes on the caller's context: an earlier test may leave one that no longer runs.
+                SynchronizationContext.SetSynchronizationContext(null);
+                var tree = form.Tree;
+                // Added as the Add dialog adds, without the dialog: its message loop would bring a UI context back.
+                tree.AddSubnode(form.Configuration.GetNode("Devices"), "Devices", "DorroFen.DevicesFolder, DorroFen", null);
+                tree.AddSubnode(form.Configuration.GetNode("Devices\\Devices"), "Devices", "DorroFen.DevicesFolder, DorroFen", null);
+                tree.SelectPath("Devices\\Devices");
+                tree.DeleteNode();
+                Assert.Empty(form.ServerNode("Devices").Nodes);
+
+                Click(tree, "Undo");
+                Assert.Single(form.ServerNode("Devices\\Devices").Nodes);
+                Assert.NotNull(tree.GetNodeWithPath("Devices\\Devices\\Devices"));
+                Click(tree, "Redo");
+                Assert.Empty(form.ServerNode("Devices").Nodes);
+                Assert.Null(tree.GetNodeWithPath("Devices\\Devices"));
+                // Undone again, the node comes back with its subnode once more.
+                Click(tree, "Undo");
+                Assert.Single(form.ServerNode("Devices\\Devices").Nodes);
+
+                var log = form.Server.ServerLog;
+                Assert.True(StandIn.Wait(() => log.GetLogMessages("Admin", new LogFilter { CurrentPage = 1 }).Count == 6, 30));
+                var panel = form.LogPanels.Single(p => p.TableName == AdminLog.TableName);
+                form.Pages.SelectedTab = (TabPage)panel.Parent;
+                var rows = panel.Grid.Rows.Cast<DataGridViewRow>();
+                Assert.Equal(new object[] { AdminLogSourceType.Delete, AdminLogSourceType.Delete, AdminLogSourceType.Delete, AdminLogSourceType.Delete, AdminLogSourceType.Add, AdminLogSourceType.Add },
+                    rows.Select(r => r.Cells["Type"].Value));
+                Assert.Equal("Path: Devices\\Devices", rows.First().Cells["Message"].Value);
+            }
+        }
+
+        [Fact]
+        public void BuildingIsSavedToItsFileAtClose()
+        {
+            var data = Path.Combine(Path.GetTempPath(), "config-" + System.Guid.NewGuid().ToString("N"));
+            using (var form = Ui.Open(data))
+            {
+                form.Tree.SelectPath("Devices");
+                Ui.Answer(form.Tree.AddNode, Add);
+                form.Close();
+            }
+            using (var form = Ui.Open(data))
+                Assert.Single(form.ServerNode("Devices").Nodes);
+        }
+
+        [Fact]
+        public void NewBuildingHasTheVoiceAssistantsUnderGeneralAPI()
+        {
+            using (var form = Ui.Open())
+            {
+                form.Tree.SelectPath("General\\API\\Alexa");
+                Assert.Equal("General\\API\\Alexa", form.Tree.GetSelectedObject().Path);
+                Assert.True(form.Tree.AddEnabled);
+                Assert.Equal(new[] { "Alexa", "Google Smart Home" }, form.ServerNode("General\\API").Nodes.Select(n => n.Name));
+            }
+        }
+
+        [Fact]
+        public void DoubleClickOnATypeAddsItUnderTheSelectedNodeWhereAddOffersIt()
+        {
+            using (var form = Ui.Open())
+            {
+                // Not the type the Add dialog chooses first (User).
+                form.TypeTree.SelectNodeWithType("DorroFen.UserRemoteSupport, DorroFen");
+                var type = form.TypeTree.SelectedNode;
+                void DoubleClick() => Ui.Raise(form.TypeTree, "OnNodeMouseDoubleClick", new TreeNodeMouseClickEventArgs(type, MouseButtons.Left, 2, 0, 0));
+
+                form.Tree.SelectPath("General\\Users");
+                Ui.Answer(DoubleClick, Add);
+                Assert.Equal(new[] { "DorroFen.UserRemoteSupport, DorroFen" }, form.ServerNode("General\\Users").Nodes.Skip(1).Select(n => n.NodeObjectType));
+
+                form.Tree.SelectPath("Devices");
+                Ui.Answer(DoubleClick, Ui.Press(DialogResult.OK));
+                Assert.Empty(form.ServerNode("Devices").Nodes);
+            }
+        }
+    }
+}
