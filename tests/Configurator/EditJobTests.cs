@@ -1,5 +1,6 @@
 // The jobs of issue 13, each through the controls as the NORSAVANConfig stand-in joins them: undo/redo with the
 // Admin log, the Building saved at close, General\API in a new Building, a node added from the type browser.
+using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -15,7 +16,7 @@ namespace norsaVan.Tests.Configurator
 {
     public class EditJobTests
     {
-        static readonly System.Action<Form> Add = f => ((AddNodeForm)f).AcceptButton.PerformClick();
+        static readonly Action<Form> Add = f => ((AddNodeForm)f).AcceptButton.PerformClick();
 
         static void Click(NodeTreeView tree, string item) => tree.ContextMenuStrip.Items.Cast<ToolStripItem>().Single(i => i.Text == item).PerformClick();
 
@@ -27,7 +28,7 @@ namespace norsaVan.Tests.Configurator
                 // The log's writer resumes on the caller's context: an earlier test may leave one that no longer runs.
                 SynchronizationContext.SetSynchronizationContext(null);
                 var tree = form.Tree;
-                // Added as the Add dialog adds, without the dialog: its message loop would bring a UI context back.
+                // Added as the Add dialog's OK adds them: a dialog's message loop would set a UI context again for the log's writer.
                 tree.AddSubnode(form.Configuration.GetNode("Devices"), "Devices", "DorroFen.DevicesFolder, DorroFen", null);
                 tree.AddSubnode(form.Configuration.GetNode("Devices\\Devices"), "Devices", "DorroFen.DevicesFolder, DorroFen", null);
                 tree.SelectPath("Devices\\Devices");
@@ -58,7 +59,7 @@ namespace norsaVan.Tests.Configurator
         [Fact]
         public void BuildingIsSavedToItsFileAtClose()
         {
-            var data = Path.Combine(Path.GetTempPath(), "config-" + System.Guid.NewGuid().ToString("N"));
+            var data = Path.Combine(Path.GetTempPath(), "config-" + Guid.NewGuid().ToString("N"));
             using (var form = Ui.Open(data))
             {
                 form.Tree.SelectPath("Devices");
