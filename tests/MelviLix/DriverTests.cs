@@ -84,15 +84,6 @@ namespace MelviLixTests
 
         static QueueItem Item(string text) => new QueueItem(text, Encoding.ASCII.GetBytes(text));
 
-        static int FreePort()
-        {
-            var l = new TcpListener(IPAddress.Loopback, 0);
-            l.Start();
-            var port = ((IPEndPoint)l.LocalEndpoint).Port;
-            l.Stop();
-            return port;
-        }
-
         [Fact]
         public void TcpClientTalksToTcpServer()
         {
@@ -121,7 +112,7 @@ namespace MelviLixTests
         [Fact]
         public void FailedConnectIsRetriedAfterTheDelayButNotAfterDisconnect()
         {
-            int port = FreePort();
+            int port = MessagingTests.StandIn.FreePort();
             var retried = new TcpDevice(port);
             var stopped = new TcpDevice(port);
             retried.SendCommand(Item("A"));
@@ -176,7 +167,7 @@ namespace MelviLixTests
         [Fact]
         public void HttpClientGetPostAndNotFound()
         {
-            var url = "http://127.0.0.1:" + FreePort() + "/";
+            var url = "http://127.0.0.1:" + MessagingTests.StandIn.FreePort() + "/";
             using (var listener = new HttpListener())
             {
                 listener.Prefixes.Add(url);

@@ -56,7 +56,7 @@ namespace VoiceTests
         [Fact]
         public void RequestSyncPostsTheAgentIdToTheCloudListener()
         {
-            var url = "http://127.0.0.1:" + VoiceServer.FreePort() + "/";
+            var url = "http://127.0.0.1:" + MessagingTests.StandIn.FreePort() + "/";
             var cloud = new HttpListener();
             cloud.Prefixes.Add(url);
             cloud.Start();

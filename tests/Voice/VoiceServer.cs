@@ -5,7 +5,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Net.Sockets;
 using MelviLix.Attributes;
 using MelviLix.Data;
 using MelviLix.Plugin;
@@ -69,7 +68,7 @@ namespace VoiceTests
 
         public VoiceServer()
         {
-            Port = FreePort();
+            Port = MessagingTests.StandIn.FreePort();
             Server.Start(Port, Dir);
 
             var building = Server.Configuration;
@@ -94,15 +93,6 @@ namespace VoiceTests
         public VoiceDevice Lamp => (VoiceDevice)Device.NodeObject;
 
         public GoogleSmartHome Google => (GoogleSmartHome)Server.Configuration.GetNode("General\\API\\Google Smart Home").NodeObject;
-
-        public static int FreePort()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            return port;
-        }
 
         /// <summary>Binds each "Setting:Value" pair to the Lamp device; Play is its function.</summary>
         void Bind(NodeHost node, string pairs, string suffix)
