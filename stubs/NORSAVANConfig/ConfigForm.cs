@@ -21,6 +21,7 @@ using MelviLix.Data;
 using MelviLix.Helpers;
 using MelviLix.Interfaces;
 using MelviLix.Log.Common;
+using MelviLix.Log.Data;
 using MelviLix.Log.Undo;
 using MelviLix.NameSpace;
 using MelviLix.References;
@@ -105,7 +106,9 @@ namespace NORSAVANConfig
         {
             NodeHost host = Tree.GetSelectedObject();
             if (host == null) return;
-            Tree.RefreshNavigation(mPrevious);
+            // The same path selected again after an undo or redo is no navigation step.
+            if (mPrevious?.Path != host.Path)
+                Tree.RefreshNavigation(mPrevious);
             mPrevious = host;
 
             SettingsInfoGridAdapter adapter = new SettingsInfoGridAdapter(host, host.Settings, null);
@@ -188,11 +191,6 @@ namespace NORSAVANConfig
         private void Record(IAdminAction action)
         {
             mUndoRedo.ConfigurationChanged(action);
-            Log(action);
-        }
-
-        private void Log(IAdminAction action)
-        {
             Server.LogConfigMessage(action.LogType(), mUser, action.ToShortString());
         }
 
@@ -207,12 +205,12 @@ namespace NORSAVANConfig
         }
 
         /// <summary>
-        /// After an undo or redo: logs it and shows a new copy of the Building, at the node selected before.
+        /// After an undo or redo: logs it as type and shows a new copy of the Building, at the node selected before.
         /// </summary>
-        private void Replayed(IAction action)
+        private void Replayed(IAction action, AdminLogSourceType type)
         {
             if (action == null) return;
-            Log((IAdminAction)action);
+            Server.LogConfigMessage(type, mUser, ((IAdminAction)action).ToShortString());
             string selected = Tree.GetSelectedObject()?.Path;
             Configuration = (NodeHost)Server.Configuration.Clone();
             Configuration.Init(this);
@@ -353,8 +351,8 @@ namespace NORSAVANConfig
         public void ImportNode() { }
         public void ExportNode() { }
         public void SelectNode(string linkString) { }
-        public void Undo() { Replayed(mUndoRedo.Undo()); }
-        public void Redo() { Replayed(mUndoRedo.Redo()); }
+        public void Undo() { Replayed(mUndoRedo.Undo(), AdminLogSourceType.Undo); }
+        public void Redo() { Replayed(mUndoRedo.Redo(), AdminLogSourceType.Redo); }
         public void UpdateLicenseStatus(bool licenseError) { }
         public void UpdateUpdatesStatus(bool newUpdates) { }
         public void RegisterSubnodeManager(ISubnodeManager manager) { }

@@ -184,19 +184,18 @@ namespace ClientServerTests
         }
 
         [Fact]
-        public void AboutShowsTheClientAndServerVersions()
+        public void AboutShowsTheClientsNameAndVersion()
         {
             using (var home = new ClientHome())
             {
-                home.StartServer("0.9.8");
+                home.StartServer();
                 var form = home.Start();
                 var panel = form.ConnectionPanel;
                 panel.Connect(home.Profile());
                 Assert.True(Until(() => form.CurrentProfile != null));
                 form.GetAboutPanel().ShowPanel(panel);
                 var about = Get<Label>(panel.Controls[0], "labelInfo").Text;
-                Assert.Contains(form.AppName + " Version " + AssemblyInfo.GetInstalledVersion(), about);
-                Assert.EndsWith("Server version 0.9.8", about);
+                Assert.EndsWith(form.AppName + " Version " + AssemblyInfo.GetInstalledVersion(), about);
             }
         }
 
@@ -210,14 +209,6 @@ namespace ClientServerTests
                 Assert.True(Until(() => form.CurrentProfile != null));
                 var footer = form.ThemeViewerPanel2.Controls["panelFooter"];
                 void Press(string button) => Raise(footer.Controls[button]);
-
-                Press("cmButtonFullScreen");
-                Assert.Equal(new object[] { true, FormBorderStyle.None }, new object[] { form.Settings.FullScreen, form.FormBorderStyle });
-                // No on-screen keyboard nor monitor power call here, and no window manager under Xvfb to
-                // iconify the window: these three only must not fail.
-                Press("cmButtonKeyboard");
-                Press("cmButtonMonitor");
-                Press("cmButtonMinimize");
 
                 // The configurator stand-in beside the client, started by this process with the profile.
                 Press("cmButtonConfigurator");

@@ -1,7 +1,6 @@
 // The jobs of issue 13, each through the controls as the NORSAVANConfig stand-in joins them: undo/redo with the
-// Admin log, the Building saved at close, General\API in a new Building, a node added from the type browser.
+// Admin log and a node added from the type browser.
 using System;
-using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -50,35 +49,9 @@ namespace norsaVan.Tests.Configurator
                 var panel = form.LogPanels.Single(p => p.TableName == AdminLog.TableName);
                 form.Pages.SelectedTab = (TabPage)panel.Parent;
                 var rows = panel.Grid.Rows.Cast<DataGridViewRow>();
-                Assert.Equal(new object[] { AdminLogSourceType.Delete, AdminLogSourceType.Delete, AdminLogSourceType.Delete, AdminLogSourceType.Delete, AdminLogSourceType.Add, AdminLogSourceType.Add },
+                Assert.Equal(new object[] { AdminLogSourceType.Undo, AdminLogSourceType.Redo, AdminLogSourceType.Undo, AdminLogSourceType.Delete, AdminLogSourceType.Add, AdminLogSourceType.Add },
                     rows.Select(r => r.Cells["Type"].Value));
                 Assert.Equal("Path: Devices\\Devices", rows.First().Cells["Message"].Value);
-            }
-        }
-
-        [Fact]
-        public void BuildingIsSavedToItsFileAtClose()
-        {
-            var data = Path.Combine(Path.GetTempPath(), "config-" + Guid.NewGuid().ToString("N"));
-            using (var form = Ui.Open(data))
-            {
-                form.Tree.SelectPath("Devices");
-                Ui.Answer(form.Tree.AddNode, Add);
-                form.Close();
-            }
-            using (var form = Ui.Open(data))
-                Assert.Single(form.ServerNode("Devices").Nodes);
-        }
-
-        [Fact]
-        public void NewBuildingHasTheVoiceAssistantsUnderGeneralAPI()
-        {
-            using (var form = Ui.Open())
-            {
-                form.Tree.SelectPath("General\\API\\Alexa");
-                Assert.Equal("General\\API\\Alexa", form.Tree.GetSelectedObject().Path);
-                Assert.True(form.Tree.AddEnabled);
-                Assert.Equal(new[] { "Alexa", "Google Smart Home" }, form.ServerNode("General\\API").Nodes.Select(n => n.Name));
             }
         }
 

@@ -77,20 +77,12 @@ namespace DorroFenTests
         }
 
         [Fact]
-        public void AWeekOfMonthHolidayPastThisMonthIsNotToday()
+        public void AWeekOfMonthHolidayPastThisMonthFallsInNextYearsMonth()
         {
-            using (var s = new StandIn())
-            {
-                var time = s["General\\Time"];
-                var today = DateTime.Today;
-                var first = today.AddDays(1 - today.Day);
-                time.SetSetting("Holidays", new List<Holiday> { new Holiday { Name = "Today", Month2 = today.Month, Day2 = today.Day } });
-                time.CallFunction("Update");
-                // It falls on the 1st of this month: past on every later day, when next year's is searched.
-                time.SetSetting("Holidays", new List<Holiday> { new Holiday { Name = "First", Type = HolidayType.WeekOfMonth, Month5 = today.Month, WeekOfMonth = 1, DayOfWeek5 = first.DayOfWeek } });
-                time.CallFunction("Update");
-                Assert.Equal(first == today, time.GetValue("IsHoliday"));
-            }
+            // The first Tuesday of December 2026 is the 1st: from the 14th, next year's is the 7th.
+            var holiday = new Holiday { Type = HolidayType.WeekOfMonth, Month5 = 12, WeekOfMonth = 1, DayOfWeek5 = DayOfWeek.Tuesday };
+            holiday.Calculate(new DateTime(2026, 12, 14), new List<Holiday> { holiday });
+            Assert.Equal(new DateTime(2027, 12, 7), holiday.Date);
         }
 
         [Fact]

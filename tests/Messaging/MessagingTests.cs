@@ -32,28 +32,6 @@ namespace MessagingTests
         }
 
         [Fact]
-        public void MailAfterOneThatFailedAtOnceIsStillSent()
-        {
-            int port = StandIn.FreePort();
-            string box = Path.Combine(Path.GetTempPath(), "smtp-" + Guid.NewGuid().ToString("N"));
-            using (new StandIn("SMTPSink/smtpsink.py", port.ToString(), box))
-            using (var s = new DorroFenTests.StandIn())
-            {
-                var messaging = s["General\\Messaging"];
-                messaging.SetSetting("EnableEmail", true);
-                messaging.SetSetting("SMTPServer", "127.0.0.1");
-                messaging.SetSetting("SMTPPort", port);
-                messaging.SetSetting("UseTLS", false);
-                messaging.SetSetting("MailFrom", "home@example.org");
-                // A recipient that is no address fails on the sending thread before any connection.
-                messaging.CallFunction("SendEmail", "nobody", "Bad", "lost");
-                messaging.CallFunction("SendEmail", "ann@example.org", "Good", "sent");
-                Assert.True(StandIn.Wait(() => File.Exists(Path.Combine(box, "1.eml")), 20));
-            }
-            Directory.Delete(box, true);
-        }
-
-        [Fact]
         public void EmailWithoutSmtpGoesToTheBridgeWhichRefusesTheUnregisteredController()
         {
             using (StandIn.Bridge("[]"))

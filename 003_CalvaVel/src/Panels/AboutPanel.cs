@@ -23,17 +23,12 @@ namespace CalvaVel.Panels
 		private CMButton cmButtonClose;
 		private Label labelInfo;
 
-		/// <summary>
-		/// serverVersion, once known from a login, is shown under the installed version.
-		/// </summary>
-		public AboutPanel(IInstall install, string serverVersion = null)
+		public AboutPanel(IInstall install)
 		{
 			mInstall = install;
 			InitializeComponent();
 			labelTitle.Text = mResourceManager.GetString("About");
 			labelInfo.Text = AssemblyInfo.GetAssemblyTitle() + "\n\n" + mInstall.AppName + " " + mResourceManager.GetString("Version") + " " + AssemblyInfo.GetInstalledVersion();
-			if (serverVersion != null)
-				labelInfo.Text += "\n" + mResourceManager.GetString("ServerVersion") + " " + serverVersion;
 		}
 
 		public void ShowPanel(ProfilePanel host)

@@ -356,8 +356,6 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
     }
 
     WebService = ((ClientLogin)downloadClass).WebClient;
-    NuGetVersion.TryParse(((ClientLogin)downloadClass).LoginData.ServerVersion, out var serverVersion);
-    ServerVersion = serverVersion;
     Text = currentProfile + " - " + AssemblyInfo.GetAssemblyTitle();
 
     ConnectionPanel.SaveSettings();
@@ -412,7 +410,7 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
 
   public IConnectionPanelForm GetAboutPanel()
   {
-    return new AboutPanel(this, ServerVersion?.ToString());
+    return new AboutPanel(this);
   }
 
   public void ToggleFullScreen()
