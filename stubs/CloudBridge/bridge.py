@@ -10,12 +10,13 @@
 # nothing is sent on. An unknown access ID gives a SOAP fault. As a licence server it refuses every
 # controller: GetController's LicenseStatus is NotRegistered.
 # Use: /usr/bin/python3 stubs/CloudBridge/bridge.py <port> <controllers.json>   (website url http://127.0.0.1:<port>/)
-import json, sys
+import json, sys, threading
 import xml.etree.ElementTree as ET
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from xml.sax.saxutils import escape
 
 TNS = "http://tempuri.org/"
+printing = threading.Lock()
 controllers = json.load(open(sys.argv[2]))
 
 def find(key, value):
@@ -28,7 +29,8 @@ def answer(op, args):
     if op.startswith("Send"):
         if not find("ID", args.get("controllerID", "")) or find("ID", args["controllerID"]).get("MachineID") != args.get("hardwareID"):
             return xml([("Success", False), ("Status", "Controller %s (%s) is not registered." % (args.get("controllerID"), args.get("hardwareID")))])
-        print(" | ".join([op] + [args.get(k, "") for k in ("to", "gcmToken", "subject", "messsage") if k in args]), flush=True)
+        with printing:  # one line at a time: the server's threads would otherwise mix their lines' ends
+            print(" | ".join([op] + [args.get(k, "") for k in ("to", "gcmToken", "subject", "messsage") if k in args]), flush=True)
         return xml([("Success", True), ("Status", "Sent")])
     c = find("AccessID", args.get("accessID", ""))
     if not c:
