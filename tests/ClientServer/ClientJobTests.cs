@@ -95,7 +95,8 @@ namespace ClientServerTests
 
                     Click(status, "cmButtonInstall");
                     string downloaded = Path.Combine(form.ApplicationDataPath, msi);
-                    Assert.True(Until(() => File.Exists(downloaded) && File.ReadAllText(downloaded) == "installer " + home.Port));
+                    // The client holds the file open while it writes it, and Mono refuses to open it meanwhile.
+                    Assert.True(Until(() => { try { return File.ReadAllText(downloaded) == "installer " + home.Port; } catch (IOException) { return false; } }));
                 }
                 finally
                 {
