@@ -58,7 +58,7 @@ namespace MelviLix.Attributes
 		/// </summary>
 		public void Init(ValueInfo car)
 		{
-			DisplayName = car.DisplayName;
+			if (car.DisplayName != null) DisplayName = car.DisplayName; else mDisplayName = null;
 			Description = car.Description;
 			ReadOnly = car.ReadOnly;
 			Hidden = car.Hidden;
