@@ -74,29 +74,42 @@ namespace MelviLix.Data
 			// Defaults are set first so that any key missing from older data keeps its default
 			// value.
 			Initialize();
-			// Keys are read in order inside one try block: the first missing key throws and every
-			// later key is skipped, keeping its default. The exception is swallowed, so a partial
-			// object is returned, never an error.
+			// Each key is read on its own: a missing key keeps its default and the later keys are
+			// still read. Any other exception is swallowed, so a partial object is returned, never
+			// an error.
 			try
 			{
-				WinEnable = (bool) info.GetValue("WinEnable", typeof(bool));
-				WinProgramName = (string) info.GetValue("WinProgramName", typeof(string));
-				WinProgramArguments = (string) info.GetValue("WinProgramArguments", typeof(string));
-				WinWorkingDirectory = (string) info.GetValue("WinWorkingDirectory", typeof(string));
+				WinEnable = GetOrDefault(info, "WinEnable", WinEnable);
+				WinProgramName = GetOrDefault(info, "WinProgramName", WinProgramName);
+				WinProgramArguments = GetOrDefault(info, "WinProgramArguments", WinProgramArguments);
+				WinWorkingDirectory = GetOrDefault(info, "WinWorkingDirectory", WinWorkingDirectory);
 				
-				AndroidEnable = (AndroidProgStartEnable) info.GetValue("AndroidEnable", typeof(AndroidProgStartEnable));
-				AndroidProgramName = (string) info.GetValue("AndroidProgramName", typeof(string));
+				AndroidEnable = GetOrDefault(info, "AndroidEnable", AndroidEnable);
+				AndroidProgramName = GetOrDefault(info, "AndroidProgramName", AndroidProgramName);
 				// AndroidUrl is not set by Initialize, so it stays null when this key is missing.
-				AndroidUrl = (string) info.GetValue("AndroidUrl", typeof(string));
+				AndroidUrl = GetOrDefault(info, "AndroidUrl", AndroidUrl);
 
-				IOSEnable = (bool) info.GetValue("IOSEnable", typeof(bool));
-				IOSUrl = (string) info.GetValue("IOSUrl", typeof(string));
+				IOSEnable = GetOrDefault(info, "IOSEnable", IOSEnable);
+				IOSUrl = GetOrDefault(info, "IOSUrl", IOSUrl);
 
-				BrowserEnable = (bool) info.GetValue("BrowserEnable", typeof(bool));
-				BrowserUrl = (string) info.GetValue("BrowserUrl", typeof(string));
+				BrowserEnable = GetOrDefault(info, "BrowserEnable", BrowserEnable);
+				BrowserUrl = GetOrDefault(info, "BrowserUrl", BrowserUrl);
 			}
 			catch (Exception e) {};
 		}
+
+		private static T GetOrDefault<T>(SerializationInfo info, string name, T def)
+		{
+			try
+			{
+				return (T) info.GetValue(name, typeof(T));
+			}
+			catch (SerializationException)
+			{
+				return def;
+			}
+		}
+
 		/// <summary>
 		/// Key names here must match the ones read in the deserializing constructor exactly, or the
 		/// values are lost on load.
