@@ -130,6 +130,23 @@ namespace MelviLixTests
         }
 
         [Fact]
+        public void ImportThatReplacesPutsTheImportedChildInPlaceOfTheOneWithItsName()
+        {
+            using (var srv = new TestServer())
+            {
+                var root = srv.Tree();
+                var room = root.AddSubnode("Room", typeof(Lamp));
+                room.AddSubnode("Lamp", typeof(Lamp));
+                room.AddSubnode("Switch", typeof(Lamp));
+                var source = (NodeHost)room.Clone();
+                var lamp = source.Nodes[0];
+                room.ImportNode(source, true);
+                Assert.Same(room, Assert.Single(root.Nodes));
+                Assert.Same(lamp, room.Nodes[0]);
+            }
+        }
+
+        [Fact]
         public void UndoThenRedoOfAddAndRename()
         {
             using (var srv = new TestServer())

@@ -1557,9 +1557,9 @@ namespace MelviLix.Data
                     }
                     else
                     {
-                        var index = Parent.Nodes.IndexOf(this);
-                        Remove();
-                        Parent.AddSubnodeCopy(node, index);
+                        var index = Nodes.IndexOf(existing);
+                        existing.Remove();
+                        AddSubnodeCopy(nh, index);
                     }
                 }
                 else
@@ -2785,6 +2785,7 @@ namespace MelviLix.Data
                 return;
             }
 
+            Abort();
             Stop();
             NodeBaseData.SetDataFile(DataPath + System.IO.Path.DirectorySeparatorChar + name, stream);
 
@@ -2828,6 +2829,7 @@ namespace MelviLix.Data
 
             if (NodeObject is IMediaFile)
             {
+                Abort();
                 Stop();
                 ((IMediaFile)NodeObject).SetDataFile(stream);
                 LastSettingChange = DateTime.Now;
