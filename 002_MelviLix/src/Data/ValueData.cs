@@ -770,7 +770,7 @@ Descriptions = new List<EnumItem>();
             if (!string.IsNullOrEmpty(Template.ShortName) | image)
             {
                 IThemeControl temp = Template.GetControl(ui.Host);
-                if (temp is IValueDataControl)
+                if (temp is IValueDataControl && ui is IValueDataControl)
                 {
                     ((IValueDataControl)ui).SetTemplate(temp, image);
                 }
