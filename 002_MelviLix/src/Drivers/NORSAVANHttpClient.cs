@@ -93,7 +93,7 @@ namespace MelviLix.Drivers
             {
                 var queueItem = (HttpQueueObject) result.AsyncState;
                 var request = queueItem.Request;
-                using (var stream = request.GetRequestStream())
+                using (var stream = request.EndGetRequestStream(result))
                 {
                     stream.Write(queueItem.DataToPost, 0, queueItem.DataToPost.Length);
                 }
@@ -175,6 +175,7 @@ namespace MelviLix.Drivers
                     mDevice.DebugException("GetResponseCallbackWebException", exc);
                     Reconnect();
                 }
+                exc.Response?.Close();
             }
             catch (Exception exc)
             {
@@ -228,6 +229,7 @@ namespace MelviLix.Drivers
             {
                 WritingComplete.Set();
                 mDevice.DebugException("GetImage", exc);
+                (exc as WebException)?.Response?.Close();
                 return null;
             }
         }
@@ -279,6 +281,7 @@ namespace MelviLix.Drivers
             {
                 WritingComplete.Set();
                 mDevice.DebugException("GetSynchronousData", exc);
+                (exc as WebException)?.Response?.Close();
                 return null;
             }
         }
