@@ -134,6 +134,23 @@ namespace MelviLix.Drivers
         private void OnSentComplete(IAsyncResult ar)
         {
             var item = (QueueItem) ar.AsyncState;
+            try
+            {
+                var client = mClient;
+                if (client == null)
+                {
+                    WritingComplete.Set();
+                    return;
+                }
+                client.GetStream().EndWrite(ar);
+            }
+            catch (Exception e)
+            {
+                WritingComplete.Set();
+                mDevice.DebugException("OnSentComplete", e);
+                Reconnect();
+                return;
+            }
             WritingComplete.Set();
             mDevice.WriteDebug(DebugLogSourceType.Write, item.Name, item.Data, DebugEncoding);
             InvokeSent(item);
