@@ -164,18 +164,20 @@ namespace MelviLix.Drivers
             catch (Exception ex)
             {
                 mDevice.DebugException("WaitForData", ex);
+                handler.Close();
             }
         }
         
         public void ReadCallback(IAsyncResult ar)
         {
+            Socket socket = null;
             try
             {
                 var state = (StateObject) ar.AsyncState;
-                Socket socket = state.WorkSocket;
+                socket = state.WorkSocket;
                 int bytesRead = socket.EndReceive(ar);
-                // Zero bytes means the peer closed the connection; no new receive is posted, so
-                // this client is dropped.
+                // Zero bytes means the peer closed the connection; no new receive is posted and
+                // the socket is closed, so this client is dropped.
                 if (bytesRead > 0)
                 {
                     // Copy out of the shared buffer so OnReceive gets exactly bytesRead bytes,
@@ -188,10 +190,18 @@ namespace MelviLix.Drivers
                     // is handled in order.
                     WaitForData(socket);
                 }
+                else
+                {
+                    socket.Close();
+                }
             }
             catch (Exception ex)
             {
                 mDevice.DebugException("ReadCallback", ex);
+                if (socket != null)
+                {
+                    socket.Close();
+                }
             }
         }
 
