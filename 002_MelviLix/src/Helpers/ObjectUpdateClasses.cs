@@ -110,7 +110,7 @@ namespace MelviLix.Helpers
 
             foreach (var sd in nh.Settings)
             {
-                if (sd.Value.GetType() != sd.ValueType)
+                if (sd.Value != null && sd.Value.GetType() != sd.ValueType)
                 {
                     try
                     {
@@ -124,7 +124,7 @@ namespace MelviLix.Helpers
 
             foreach (var vd in nh.Values)
             {
-                if (vd.Value.GetType() != Type.GetType(vd.Type))
+                if (vd.Value != null && vd.Value.GetType() != Type.GetType(vd.Type))
                 {
                     try
                     {
