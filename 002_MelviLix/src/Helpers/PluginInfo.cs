@@ -71,6 +71,10 @@ namespace MelviLix.Helpers
         {
             get
             {
+                if (assembly == null)
+                {
+                    return false;
+                }
                 object[] attributes = assembly.GetCustomAttributes(false);
                 foreach (object item in attributes)
                 {
