@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.IO;
 
@@ -23,6 +24,18 @@ namespace MelviLix.Helpers
         public static int ReadIntFromByteArray(byte[] array, int startPosition)
         {
             return BitConverter.ToInt32(array, startPosition);
+        }
+
+        private sealed class DiscoveryBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName, false);
+                if (type != null && (type.Assembly == typeof(ServerDiscoveryCommon).Assembly || type.IsPrimitive || type == typeof(string)
+                    || (type.IsArray && (type.GetElementType().IsPrimitive || type.GetElementType() == typeof(string)))))
+                    return type;
+                throw new SerializationException("Type not allowed: " + typeName);
+            }
         }
 
         public static byte[] ObjectToByteArray(Object sourceObject)
@@ -49,6 +62,7 @@ namespace MelviLix.Helpers
                 using (MemoryStream ms = new MemoryStream(source))
                 {
                     BinaryFormatter bf = new BinaryFormatter();
+                    bf.Binder = new DiscoveryBinder();
                     ms.Position = 0;
                     return bf.Deserialize(ms);
                 }
