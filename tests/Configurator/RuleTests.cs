@@ -80,6 +80,13 @@ namespace norsaVan.Tests.Configurator
         }
 
         [Fact]
+        public void ANodeTypeThatNoParentTypeOffersIsNotCompatible()
+        {
+            // The configurator asks this on every drop and paste, with or without the theme assembly.
+            Assert.False(Browser.CheckObjectCompatibility(new NodeHost("Sun", "DorroFen.Sun, DorroFen"), new NodeHost("Devices", "DorroFen.DevicesFolder, DorroFen")));
+        }
+
+        [Fact]
         public void GridShowsAFilteredSettingOnlyWhileTheNamedSettingHasTheFilterValue()
         {
             var host = new NodeHost("Node", "DorroFen.EmptyNode, DorroFen")

@@ -467,10 +467,12 @@ namespace MelviLix.NameSpace{
 
         void GetAllControls(List<NodeTypeInfo> retList)
         {
-            // GetNodeTypeInfo returns null when the type is not loaded, and that null is added to
-            // the list as is.
-            retList.Add(GetNodeTypeInfo("NORSAVANTheme.Nodes.PanelNode, NORSAVANTheme"));
-            retList.Add(GetNodeTypeInfo("NORSAVANTheme.Nodes.NodeControlNode, NORSAVANTheme"));
+            // GetNodeTypeInfo returns null when the type is not loaded, and such entries are not
+            // added to the list.
+            var panelNode = GetNodeTypeInfo("NORSAVANTheme.Nodes.PanelNode, NORSAVANTheme");
+            if (panelNode != null) retList.Add(panelNode);
+            var controlNode = GetNodeTypeInfo("NORSAVANTheme.Nodes.NodeControlNode, NORSAVANTheme");
+            if (controlNode != null) retList.Add(controlNode);
         }
                 
         public List<NodeTypeInfo> GetAvailableSubObjects(string tape)
