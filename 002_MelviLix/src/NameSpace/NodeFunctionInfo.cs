@@ -51,6 +51,7 @@ namespace MelviLix.NameSpace
             FunctionTaskRun = car.FunctionTaskRun;
             Description = car.Description;
             Hidden = car.Hidden;
+            Image = car.Image;
             MethodInfo = car.MethodInfo;
             setterFunc = car.setterFunc;
         }
