@@ -456,7 +456,7 @@ namespace MelviLix.NameSpace
             // template name.
             if (Templates.Contains(";"))
             {
-                foreach (string templateName in Templates.Split(';'))
+                foreach (string templateName in Templates.Split(';').Select(t => t.Trim()).Where(t => t.Length > 0))
                 {
                     using (Stream fs = assembly.GetManifestResourceStream(Assembly + ".Templates." + templateName + ".norsavan"))
                     {
