@@ -339,23 +339,32 @@ namespace MelviLix.Network
 
         /// <summary>
         /// On Windows the order is address mode, gateway, DNS, then Init, so LocalIP and Adapter
-        /// reflect the change before subscribers are notified. On Mono the eth0 file is rewritten
-        /// and the machine rebooted so the new settings take effect; no event fires there.
+        /// reflect the change before subscribers are notified; a step that fails ends it there,
+        /// without the event. On Mono the eth0 file is rewritten and the machine rebooted so the
+        /// new settings take effect; no event fires there.
         /// </summary>
         public void SetNetworkSettings(NetworkAdapterSettings ns)
         {
             if (!OS.Mono)
             {
-                if (ns.DHCPEnabled)
+                try
                 {
-                    SwitchToDHCP(ns);
+                    if (ns.DHCPEnabled)
+                    {
+                        SwitchToDHCP(ns);
+                    }
+                    else
+                    {
+                        setIP(ns);
+                    }
+                    setGateway(ns);
+                    setDNS(ns);
                 }
-                else
+                catch (Exception)
                 {
-                    setIP(ns);
+                    Init();
+                    return;
                 }
-                setGateway(ns);
-                setDNS(ns);
                 Init();
                 if (mNetworkSettingsChanged != null)
                     mNetworkSettingsChanged();
@@ -410,23 +419,22 @@ namespace MelviLix.Network
                 {
                     // Adapters are matched by ServiceName, the value GetNetworkAdapterSettings
                     // stores in Name, so every enabled adapter with that name is changed. Errors
-                    // are swallowed and the result is not checked.
+                    // and failing return codes are raised to the caller.
                     if ((bool)objMO["IPEnabled"] && (string)objMO["ServiceName"] == adapter.Name)
                     {
-                        try
-                        {
-                            //set and register new static IP address
-                            ManagementBaseObject setIP;
-                            ManagementBaseObject newIP =
-                                objMO.GetMethodParameters("EnableStatic");
+                        //set and register new static IP address
+                        ManagementBaseObject setIP;
+                        ManagementBaseObject newIP =
+                            objMO.GetMethodParameters("EnableStatic");
 
-                            newIP["IPAddress"] = new string[] { (string)adapter.ServerIP };
-                            newIP["SubnetMask"] = new string[] { (string)adapter.Subnet };
+                        newIP["IPAddress"] = new string[] { (string)adapter.ServerIP };
+                        newIP["SubnetMask"] = new string[] { (string)adapter.Subnet };
 
-                            setIP = objMO.InvokeMethod("EnableStatic", newIP, null);
-                        }
-                        catch (Exception)
-                        { }
+                        setIP = objMO.InvokeMethod("EnableStatic", newIP, null);
+                        // 0 is done, 1 is done after a reboot; any other code is a failure.
+                        uint ret = Convert.ToUInt32(setIP["ReturnValue"]);
+                        if (ret != 0 && ret != 1)
+                            throw new Exception("EnableStatic failed with code " + ret + ".");
                     }
                 }
             }
