@@ -154,7 +154,8 @@ namespace MelviLix.Templates
                 string sAss = ControlTypeStr.Substring(ControlTypeStr.IndexOf(",") + 2);
                 string sType = ControlTypeStr.Replace(", " + sAss, "");
                 Type type = tnc.BindToType(sAss, sType);
-                ControlTypeStr = type.FullName + ", " + type.Assembly.GetName().FullName;
+                if (type != null)
+                    ControlTypeStr = type.FullName + ", " + type.Assembly.GetName().FullName;
 
             }
             catch (System.Exception)
