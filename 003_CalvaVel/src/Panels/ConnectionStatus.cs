@@ -217,6 +217,8 @@ namespace CalvaVel.Panels
 
 		private void cmButtonConfirm_Click(object sender, EventArgs e)
 		{
+			mReconnectTimer.Stop();
+			mReconnectTimer.Enabled = false;
 			mConnectionClass.Connect(mProfile);			
 			cmButtonConfirm.Visible = false;
 		}
@@ -255,7 +257,7 @@ namespace CalvaVel.Panels
 				mAutoInstallTimer.Stop();
 				mAutoInstallTimer.Enabled = false;
 
-				mInstallConnectionClass.Connect(mProfile);
+				mInstallConnectionClass?.Connect(mProfile);
 				cmButtonInstall.Visible = false;
 			}
 		}
