@@ -105,6 +105,7 @@ namespace DorroFen {
 
     [FunctionInfo(Hidden = true)]
     public void SetStarted() {
+      mStarted = true;
       Host.PropertyChanged("Started", true);
     }
 
