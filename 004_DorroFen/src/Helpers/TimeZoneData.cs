@@ -157,8 +157,8 @@ namespace DorroFen.Helpers
                 }
                 else
                 {
-                    // The key name is taken from StandardName, and dynamic daylight saving stays
-                    // enabled.
+                    // The key name is the registry key whose Std value matches StandardName, and
+                    // dynamic daylight saving stays enabled.
                     DynamicTimeZoneInformation dtzi = new DynamicTimeZoneInformation
                     {
                         Bias = tzi.Bias,
@@ -168,7 +168,7 @@ namespace DorroFen.Helpers
                         DaylightName = tzi.DaylightName,
                         DaylightDate = tzi.DaylightDate,
                         DaylightBias = tzi.DaylightBias,
-                        TimeZoneKeyName = tzi.StandardName,
+                        TimeZoneKeyName = GetTimeZoneKeyName(tzi.StandardName),
                         DynamicDaylightTimeDisabled = false
                     };
                     ret = SetDynamicTimeZoneInformation(ref dtzi);
@@ -185,6 +185,23 @@ namespace DorroFen.Helpers
             {
                 return false; // something went rather severly wrong..
             }
+        }
+
+        private static string GetTimeZoneKeyName(string standardName)
+        {
+            RegistryKey timeZoneKey = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Time Zones");
+            if (timeZoneKey != null)
+            {
+                foreach (string subKeyName in timeZoneKey.GetSubKeyNames())
+                {
+                    RegistryKey subKey = timeZoneKey.OpenSubKey(subKeyName);
+                    if (subKey != null && standardName == subKey.GetValue("Std") as string)
+                    {
+                        return subKeyName;
+                    }
+                }
+            }
+            return standardName;
         }
     }
 }
