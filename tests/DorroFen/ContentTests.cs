@@ -39,6 +39,12 @@ namespace DorroFenTests
                 up.SetMediaFile(new MemoryStream(new byte[] { 1, 2, 3 }));
                 Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(Path.Combine(root, "Images", "up.png")));
                 Assert.Equal(new byte[] { 1, 2, 3 }, ((MemoryStream)up.GetMediaFile()).ToArray());
+
+                // A renamed folder is removed from its new place on disk.
+                var logos = s[@"General\Files\Images\Logos"];
+                logos.Rename("Brands");
+                logos.Remove();
+                Assert.False(Directory.Exists(Path.Combine(root, "Images", "Brands")));
             }
         }
 

@@ -57,6 +57,7 @@ namespace DorroFen.MediaFile
 				   System.IO.Path.DirectorySeparatorChar + Host.Name;
 
 			Directory.Move(Path, newObjectPath);
+			Path = newObjectPath;
 		}
 
 		/// <summary>
