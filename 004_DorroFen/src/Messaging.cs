@@ -52,8 +52,8 @@ namespace DorroFen
         }
 
         /// <summary>
-        /// All reads share one try block, so the first missing or mistyped entry skips every entry
-        /// after it, and those keep their defaults. The SMS switch is stored under the key
+        /// Each entry is read on its own, so a missing or mistyped entry keeps its default while
+        /// the other entries still load. The SMS switch is stored under the key
         /// "Enabled".
         /// </summary>
         public Messaging(SerializationInfo info, StreamingContext ctxt) : base()
@@ -61,17 +61,28 @@ namespace DorroFen
             Initialize();
             try
             {
-                mSMSEnabled = info.GetBoolean("Enabled");
-                SMTPPassword = info.GetString("SMTPPassword");
-                SMTPUsername = info.GetString("SMTPUsername");
-                SMTPServer = info.GetString("SMTPServer");
-                MailFrom = info.GetString("MailFrom");
-                SMTPPort = info.GetInt32("SMTPPort");
-                COMPort = info.GetString("COMPort");
-                EnableEmail = info.GetBoolean("EnableEmail");
-                LogSentMessages = info.GetBoolean("LogSentMessages");
-                UseTLS = info.GetBoolean("UseTLS");
-                DisplayName = info.GetString("DisplayName");
+                ReadEntry(() => mSMSEnabled = info.GetBoolean("Enabled"));
+                ReadEntry(() => SMTPPassword = info.GetString("SMTPPassword"));
+                ReadEntry(() => SMTPUsername = info.GetString("SMTPUsername"));
+                ReadEntry(() => SMTPServer = info.GetString("SMTPServer"));
+                ReadEntry(() => MailFrom = info.GetString("MailFrom"));
+                ReadEntry(() => SMTPPort = info.GetInt32("SMTPPort"));
+                ReadEntry(() => COMPort = info.GetString("COMPort"));
+                ReadEntry(() => EnableEmail = info.GetBoolean("EnableEmail"));
+                ReadEntry(() => LogSentMessages = info.GetBoolean("LogSentMessages"));
+                ReadEntry(() => UseTLS = info.GetBoolean("UseTLS"));
+                ReadEntry(() => DisplayName = info.GetString("DisplayName"));
+            }
+            catch (Exception)
+            {
+            }
+        }
+
+        private static void ReadEntry(Action read)
+        {
+            try
+            {
+                read();
             }
             catch (Exception)
             {
