@@ -10,6 +10,7 @@ using MelviLix.Log.Common;
 using MelviLix.Log.Data;
 using MelviLix.Log.Filters;
 using MelviLix.ValueTypes;
+using RenriLia.SMSAndEmail.Messages;
 using Xunit;
 
 namespace DorroFenTests
@@ -24,6 +25,7 @@ namespace DorroFenTests
             Assert.All(first.B.GetSubnodes(true), n => Assert.Equal(NodeHost.NodeObjectState.Started, n.State));
             Assert.IsType<Sun>(first["General\\Sun"].NodeObject);
             first["General\\Sun"].SetSetting("Latitude", 40.5);
+            first["General\\Messaging"].AddSubnode("Door", typeof(OutgoingMessage)).SetSetting("EmailSubject", "Door open");
             ((User)first["General\\Users\\User"].NodeObject).SendAlert(new CMString("kept"));
             // A client reads a node's value over the stand-in's route.
             Assert.Equal("1", first.Post("GetValue", @"{""objectName"":""General\\Users\\User"",""valueName"":""NewAlerts""}"));
@@ -32,6 +34,7 @@ namespace DorroFenTests
             using (var again = new StandIn(first.Data))
             {
                 Assert.Equal(40.5, again["General\\Sun"].GetSetting("Latitude"));
+                Assert.Equal("Door open", ((OutgoingMessage)again["General\\Messaging\\Door"].NodeObject).EmailSubject);
                 Assert.Equal("kept", ((User)again["General\\Users\\User"].NodeObject).Events.Single().Message);
                 Assert.All(again.B.GetSubnodes(true), n => Assert.Equal(NodeHost.NodeObjectState.Started, n.State));
             }

@@ -116,14 +116,13 @@ namespace RenriLia.SMSAndEmail.Messages {
     }
 
     /// <summary>
-    /// Text and EmailSubject values stored as plain strings are wrapped in CMString. Other settings
-    /// and non-string values pass through unchanged, and the same list instance is returned.
+    /// Text values stored as plain strings are wrapped in CMString. Other settings (EmailSubject,
+    /// a string property, among them) and non-string values pass through unchanged, and the same
+    /// list instance is returned.
     /// </summary>
     public List<MelviLix.Data.SettingData> ConvertSettings(List<SettingData> input) {
       foreach (var s in input) {
         if (s.Name == "Text" && s.Value is string)
-          s.Value = new CMString((string) s.Value);
-        if (s.Name == "EmailSubject" && s.Value is string) 
           s.Value = new CMString((string) s.Value);
       }
       return input;
