@@ -58,7 +58,7 @@ namespace FenbeTor.Helpers
                             AddIconBuffer(assembly, icon, size, bitmap);
                             return bitmap;
                         }
-                        var ibitmap = new Bitmap(stream);
+                        var ibitmap = new Bitmap(CopyToMemory(stream));
                         AddIconBuffer(assembly, icon, size, ibitmap);
                         return ibitmap;
                     }
@@ -163,7 +163,16 @@ namespace FenbeTor.Helpers
                 }
                 return SvgDocument.Open<SvgDocument>(stream).Draw();
             }
-            return new Bitmap(stream);
+            return new Bitmap(CopyToMemory(stream));
+        }
+
+        private static MemoryStream CopyToMemory(Stream stream)
+        {
+            // The bitmap keeps reading this copy, so it is left open for the bitmap's lifetime.
+            var ms = new MemoryStream();
+            stream.CopyTo(ms);
+            ms.Position = 0;
+            return ms;
         }
 
         public static Bitmap GetImageFromBytes(byte[] bytes, string name, int size)
