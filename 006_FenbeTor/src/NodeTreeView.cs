@@ -964,6 +964,10 @@ namespace FenbeTor
             // With no root nodes the result is null.
             foreach (TreeNode node in this.Nodes)
             {
+                if (((MelviLix.Data.NodeHost)node.Tag).Path == path)
+                {
+                    return node;
+                }
                 return this.SearchNodeWithObjectPath(node, path);
             }
 

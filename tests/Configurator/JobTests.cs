@@ -78,6 +78,11 @@ namespace norsaVan.Tests.Configurator
                 tree.GoFwd();
                 Assert.Equal("General\\Users\\User", tree.GetSelectedObject().Path);
                 Assert.Equal(Names(form.ServerNode("Devices")), Names(form.Configuration.GetNode("Devices")));
+
+                // A move among the Building's own children shows in the tree too.
+                tree.SelectPath("Tasks");
+                tree.MoveNodeUp();
+                Assert.Equal(Names(form.ServerNode("Tasks").Parent), tree.Nodes[0].Nodes.Cast<TreeNode>().Select(n => n.Text));
             }
         }
 
