@@ -359,7 +359,7 @@ namespace FenbeTor.SettingsAdapters
                     // Compares the text of the live property on Object with the filter value. For
                     // example, an enum holding Advanced matches a filter value whose text is
                     // "Advanced".
-                    if (pinfo != null && pinfo.GetValue(Object, null).ToString() == d.FilterPropertyValue.ToString())
+                    if (pinfo != null && pinfo.GetValue(Object, null)?.ToString() == d.FilterPropertyValue.ToString())
                         props.Add(dp);
                 }
                 else if (!d.Hidden && string.IsNullOrEmpty(d.ConfigControl))
