@@ -160,6 +160,23 @@ namespace MelviLix.Drivers
         private void OnSentComplete(IAsyncResult ar)
         {
             var item = (QueueItem)ar.AsyncState;
+            try
+            {
+                var client = mClient;
+                if (client == null)
+                {
+                    WritingComplete.Set();
+                    return;
+                }
+                client.EndSend(ar);
+            }
+            catch (Exception ex)
+            {
+                WritingComplete.Set();
+                mDevice.DebugException("OnSentComplete", ex);
+                Reconnect();
+                return;
+            }
             // Release the gate before logging and InvokeSent so the next queued item can start.
             WritingComplete.Set();
             mDevice.WriteDebug(Log.Data.DebugLogSourceType.Write, item.Name, item.Data, DebugEncoding);
