@@ -51,6 +51,7 @@ namespace DorroFen.MediaFile
 			string newFilePath = newObjectPath.Replace(@"General\Files\Sounds", @"Media\Sounds").Replace('\\', System.IO.Path.DirectorySeparatorChar);
 			newFilePath = Host.BuildingFilePath + System.IO.Path.DirectorySeparatorChar + newFilePath + System.IO.Path.DirectorySeparatorChar + Host.Name;
 			File.Move(Path, newFilePath);
+			Path = newFilePath;
 		}
 
 

@@ -172,6 +172,7 @@ namespace DorroFen.MediaFile
 				   System.IO.Path.DirectorySeparatorChar + Host.Name;
 			
 			Directory.Move(Path, newObjectPath);
+			Path = newObjectPath;
 		}
 	}
 }
