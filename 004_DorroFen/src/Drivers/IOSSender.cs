@@ -98,6 +98,8 @@ namespace DorroFen.Drivers
             
             if (queueObject.AddressBook.Count == 0)
             {
+                mIsSending = false;
+                ProcessCommandQueue();
                 return;
             }
 
