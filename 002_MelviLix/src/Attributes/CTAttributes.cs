@@ -47,36 +47,36 @@ namespace MelviLix.Attributes
 		public ValueInfo() {}
 
 		// copy constructor
-		protected ValueInfo(ValueInfo car)
+		protected ValueInfo(ValueInfo source)
 		{
-			Init(car);
+			Init(source);
 		}
 
 		/// <summary>
 		/// Copies through the DisplayName setter, so the name is normalised again. OnDemand is not
 		/// copied.
 		/// </summary>
-		public void Init(ValueInfo car)
+		public void Init(ValueInfo source)
 		{
-			if (car.DisplayName != null) DisplayName = car.DisplayName; else mDisplayName = null;
-			Description = car.Description;
-			ReadOnly = car.ReadOnly;
-			Hidden = car.Hidden;
-			ValueTaskReadable = car.ValueTaskReadable;
-			ValueTaskWritable = car.ValueTaskWritable;
-			ValueTaskTrigger = car.ValueTaskTrigger;
-			DefaultValue = car.DefaultValue;
-			Controls = car.Controls;
-			Template = car.Template;
-			Image = car.Image;
-			TextTrue = car.TextTrue;
-			TextFalse = car.TextFalse;
-			Unit = car.Unit;
-			MinValue = car.MinValue;
-			MaxValue = car.MaxValue;
-			DecimalPlaces = car.DecimalPlaces;
-			EnumDescriptions = car.EnumDescriptions;
-			MainValue = car.MainValue;
+			if (source.DisplayName != null) DisplayName = source.DisplayName; else mDisplayName = null;
+			Description = source.Description;
+			ReadOnly = source.ReadOnly;
+			Hidden = source.Hidden;
+			ValueTaskReadable = source.ValueTaskReadable;
+			ValueTaskWritable = source.ValueTaskWritable;
+			ValueTaskTrigger = source.ValueTaskTrigger;
+			DefaultValue = source.DefaultValue;
+			Controls = source.Controls;
+			Template = source.Template;
+			Image = source.Image;
+			TextTrue = source.TextTrue;
+			TextFalse = source.TextFalse;
+			Unit = source.Unit;
+			MinValue = source.MinValue;
+			MaxValue = source.MaxValue;
+			DecimalPlaces = source.DecimalPlaces;
+			EnumDescriptions = source.EnumDescriptions;
+			MainValue = source.MainValue;
 		}
 
 		/// <summary>
@@ -148,31 +148,31 @@ namespace MelviLix.Attributes
 		}
 
 		// copy constructor
-		protected SettingInfo(SettingInfo car) { Init(car); }
+		protected SettingInfo(SettingInfo source) { Init(source); }
 		/// <summary>
 		/// Copies every setting property, so a derived attribute can clone a base one.
 		/// </summary>
-		public void Init(SettingInfo car)
+		public void Init(SettingInfo source)
 		{
-			DisplayName = car.DisplayName;
-			Description = car.Description;
-			Category = car.Category;
-			Validator = car.Validator;
-			DefaultValue = car.DefaultValue;
-			PasswordField = car.PasswordField;
-			FilterPropertyName = car.FilterPropertyName;
-			FilterPropertyValue = car.FilterPropertyValue;
-			ObjectReferenceTypeFilter = car.ObjectReferenceTypeFilter;
-			Editor = car.Editor;
-			ConfigControl = car.ConfigControl;
-			ObjectListTypeFilter = car.ObjectListTypeFilter;
-			ObjectListShowFilter = car.ObjectListShowFilter;
-			ReadOnly = car.ReadOnly;
-			Hidden = car.Hidden;
-			TemplateIgnore = car.TemplateIgnore;
-			TemplateSettable = car.TemplateSettable;
-			RequiresRestart = car.RequiresRestart;
-			Translate = car.Translate;
+			DisplayName = source.DisplayName;
+			Description = source.Description;
+			Category = source.Category;
+			Validator = source.Validator;
+			DefaultValue = source.DefaultValue;
+			PasswordField = source.PasswordField;
+			FilterPropertyName = source.FilterPropertyName;
+			FilterPropertyValue = source.FilterPropertyValue;
+			ObjectReferenceTypeFilter = source.ObjectReferenceTypeFilter;
+			Editor = source.Editor;
+			ConfigControl = source.ConfigControl;
+			ObjectListTypeFilter = source.ObjectListTypeFilter;
+			ObjectListShowFilter = source.ObjectListShowFilter;
+			ReadOnly = source.ReadOnly;
+			Hidden = source.Hidden;
+			TemplateIgnore = source.TemplateIgnore;
+			TemplateSettable = source.TemplateSettable;
+			RequiresRestart = source.RequiresRestart;
+			Translate = source.Translate;
 		}
 
 		public string DisplayName { get; set; }

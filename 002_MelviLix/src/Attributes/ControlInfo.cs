@@ -22,18 +22,18 @@ namespace MelviLix.Attributes
 		public ControlInfo() {}
 
 		// copy constructor
-		protected ControlInfo(ControlInfo car) 
+		protected ControlInfo(ControlInfo source) 
 		{
-			DisplayName = car.DisplayName;
-			Obsolete = car.Obsolete;
-			Info = car.Info;
-			Description = car.Description;
-			Icon = car.Icon;
-			Parents = car.Parents;
-			InDevelopment = car.InDevelopment;
+			DisplayName = source.DisplayName;
+			Obsolete = source.Obsolete;
+			Info = source.Info;
+			Description = source.Description;
+			Icon = source.Icon;
+			Parents = source.Parents;
+			InDevelopment = source.InDevelopment;
 			// MultipleObjectControl is copied but HasTemplates is not, so copies reset it to
 			// false.
-			MultipleObjectControl = car.MultipleObjectControl;
+			MultipleObjectControl = source.MultipleObjectControl;
 		}
 
 		/// <summary>
@@ -70,28 +70,28 @@ namespace MelviLix.Attributes
 		/// Copies most properties, but ConfigStrip, DefaultTemplate, SystemNode and AddWizard are
 		/// not copied and stay at their defaults.
 		/// </summary>
-		public NodeInfo(NodeInfo ni)
+		public NodeInfo(NodeInfo source)
 		{
-			InDevelopment = ni.InDevelopment;
-			DisplayName = ni.DisplayName;
-			Info = ni.Info;
-			Icon = ni.Icon;
-			Description = ni.Description;
-			Parents = ni.Parents;
-			Controls = ni.Controls;
-			UnsortedNode = ni.UnsortedNode;
-			Movable = ni.Movable;
-			IsObsolete = ni.IsObsolete;
-			ConfigPanel = ni.ConfigPanel;
-			PreventDelete = ni.PreventDelete;
-			PreventRename = ni.PreventRename;
-			NodeIcon = ni.NodeIcon;
-			FolderNode = ni.FolderNode;
-			FileNode = ni.FileNode;
-			FileTypeFilter = ni.FileTypeFilter;
-			FileLoadOnAdd = ni.FileLoadOnAdd;
-			Catergory = ni.Catergory;
-			Templates = ni.Templates;
+			InDevelopment = source.InDevelopment;
+			DisplayName = source.DisplayName;
+			Info = source.Info;
+			Icon = source.Icon;
+			Description = source.Description;
+			Parents = source.Parents;
+			Controls = source.Controls;
+			UnsortedNode = source.UnsortedNode;
+			Movable = source.Movable;
+			IsObsolete = source.IsObsolete;
+			ConfigPanel = source.ConfigPanel;
+			PreventDelete = source.PreventDelete;
+			PreventRename = source.PreventRename;
+			NodeIcon = source.NodeIcon;
+			FolderNode = source.FolderNode;
+			FileNode = source.FileNode;
+			FileTypeFilter = source.FileTypeFilter;
+			FileLoadOnAdd = source.FileLoadOnAdd;
+			Catergory = source.Catergory;
+			Templates = source.Templates;
 		}
 
 		public string DisplayName { get; set; }
@@ -158,22 +158,22 @@ namespace MelviLix.Attributes
 		public FunctionInfo() {}
 
 		// copy constructor
-		protected FunctionInfo(FunctionInfo car)
+		protected FunctionInfo(FunctionInfo source)
 		{
-			Init(car);
+			Init(source);
 		}
 
 		/// <summary>
 		/// Public so a derived attribute can copy an existing instance after construction.
 		/// </summary>
-		public void Init(FunctionInfo car)
+		public void Init(FunctionInfo source)
 		{
-			Controls = car.Controls;
-			DisplayName = car.DisplayName;
-			FunctionTaskRun = car.FunctionTaskRun;
-			Description = car.Description;
-			Hidden = car.Hidden;
-			Image = car.Image;
+			Controls = source.Controls;
+			DisplayName = source.DisplayName;
+			FunctionTaskRun = source.FunctionTaskRun;
+			Description = source.Description;
+			Hidden = source.Hidden;
+			Image = source.Image;
 		}
 
 		public string DisplayName { get; set; }

@@ -31,11 +31,11 @@ namespace MelviLix.Data
             info.AddValue("<Value>k__BackingField", this.Value);
         }
 
-        public SettingData(NodeSettingsInfo car, object nodeObject)
+        public SettingData(NodeSettingsInfo source, object nodeObject)
         {
             try
             {
-                this.Init(car, nodeObject);
+                this.Init(source, nodeObject);
                 this.GetData();
             }
             catch (Exception)
@@ -47,9 +47,9 @@ namespace MelviLix.Data
         [System.Web.Script.Serialization.ScriptIgnore]
         object mObject;
 
-        public void Init(NodeSettingsInfo car, object nodeObject)
+        public void Init(NodeSettingsInfo source, object nodeObject)
         {
-            Init(car);
+            Init(source);
             this.mObject = nodeObject;
         }
 

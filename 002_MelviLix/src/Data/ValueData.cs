@@ -254,15 +254,15 @@ Descriptions = new List<EnumItem>();
         /// matters here: defaults are applied only when there is no value, the template is resolved
         /// next, and SetDescription runs last because it depends on the template.
         /// </summary>
-        public void Init(NodeValueInfo car, NodeHost host, NodeBase nodeObject)
+        public void Init(NodeValueInfo source, NodeHost host, NodeBase nodeObject)
         {
-            Init(car);
+            Init(source);
             mObject = nodeObject;
             Host = host;
 
             if (Value == null)
             {
-                SetDefaultSettings(car);
+                SetDefaultSettings(source);
             }
 
             if ((Controls == "NORSAVANTheme.Controls.Boolean, NORSAVANTheme")
@@ -281,7 +281,7 @@ Descriptions = new List<EnumItem>();
                     {
                         Template = new ValueTemplateReference();
                     }
-                    Template.Init(this, car.ControlTemplate);
+                    Template.Init(this, source.ControlTemplate);
                 }
             }
             else if (Controls == "NORSAVANTheme.Controls.Mode, NORSAVANTheme")
@@ -709,18 +709,18 @@ Descriptions = new List<EnumItem>();
             {
                 Host.SetValueSetting(Name, key, value);
             }
-            ValueData car = Host.GetValueData(name);
-            Image = car.Image;
-            Template = car.Template;
+            ValueData stored = Host.GetValueData(name);
+            Image = stored.Image;
+            Template = stored.Template;
             Image.Init(Host);
             Template.Init(Host);
-            TextTrue = car.TextTrue;
-            TextFalse = car.TextFalse;
-            Unit = car.Unit;
-            MinValue = car.MinValue;
-            MaxValue = car.MaxValue;
-            DecimalPlaces = car.DecimalPlaces;
-            Descriptions = car.Descriptions;
+            TextTrue = stored.TextTrue;
+            TextFalse = stored.TextFalse;
+            Unit = stored.Unit;
+            MinValue = stored.MinValue;
+            MaxValue = stored.MaxValue;
+            DecimalPlaces = stored.DecimalPlaces;
+            Descriptions = stored.Descriptions;
         }
 
         public static bool IsNumber(object value)

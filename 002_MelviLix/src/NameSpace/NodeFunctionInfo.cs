@@ -28,42 +28,42 @@ namespace MelviLix.NameSpace
         public string Name { get; set; }
         public string Image { get; set; }
         public NodeFunctionInfo() { }
-        protected NodeFunctionInfo(NodeFunctionInfo car) { Init(car); }
+        protected NodeFunctionInfo(NodeFunctionInfo source) { Init(source); }
         /// <summary>
         /// Init(FunctionInfo) sets neither Name nor MethodInfo, so they come from the arguments;
         /// Parameters stays null here.
         /// </summary>
-        public NodeFunctionInfo(string functionName, FunctionInfo car, MethodInfo methodInfo)
+        public NodeFunctionInfo(string functionName, FunctionInfo source, MethodInfo methodInfo)
         {
-            Init(car);
+            Init(source);
             Name = functionName;
             MethodInfo = methodInfo;
 
         }
 
-        public void Init(NodeFunctionInfo car)
+        public void Init(NodeFunctionInfo source)
         {
-            Name = car.Name;
+            Name = source.Name;
             // The array is shared by reference, so changing an element changes both descriptions.
-            Parameters = car.Parameters;
-            Controls = car.Controls;
-            DisplayName = car.DisplayName;
-            FunctionTaskRun = car.FunctionTaskRun;
-            Description = car.Description;
-            Hidden = car.Hidden;
-            Image = car.Image;
-            MethodInfo = car.MethodInfo;
-            setterFunc = car.setterFunc;
+            Parameters = source.Parameters;
+            Controls = source.Controls;
+            DisplayName = source.DisplayName;
+            FunctionTaskRun = source.FunctionTaskRun;
+            Description = source.Description;
+            Hidden = source.Hidden;
+            Image = source.Image;
+            MethodInfo = source.MethodInfo;
+            setterFunc = source.setterFunc;
         }
 
-        public void Init(FunctionInfo car)
+        public void Init(FunctionInfo source)
         {
-            Controls = car.Controls;
-            DisplayName = car.DisplayName;
-            FunctionTaskRun = car.FunctionTaskRun;
-            Description = car.Description;
-            Hidden = car.Hidden;
-            Image = car.Image;
+            Controls = source.Controls;
+            DisplayName = source.DisplayName;
+            FunctionTaskRun = source.FunctionTaskRun;
+            Description = source.Description;
+            Hidden = source.Hidden;
+            Image = source.Image;
         }
 
         public override string ToString()

@@ -24,9 +24,9 @@ namespace MelviLix.NameSpace
         /// property. setterFunc stays null for a property without a public setter, so callers must
         /// check it before writing.
         /// </summary>
-        public NodeSettingsInfo(string name, SettingInfo car, PropertyInfo propertyInfo)
+        public NodeSettingsInfo(string name, SettingInfo source, PropertyInfo propertyInfo)
         {
-            Init(car);
+            Init(source);
             this.PropertyInfo = propertyInfo;
             this.Name = name;
             getterFunc = ReflectionHelper.BuildGetAccessor(PropertyInfo.GetGetMethod());
@@ -39,59 +39,59 @@ namespace MelviLix.NameSpace
         /// accessors, which are shared rather than rebuilt. Object-valued members such as
         /// DefaultValue and FilterPropertyValue are shared references too.
         /// </summary>
-        public void Init(NodeSettingsInfo car)
+        public void Init(NodeSettingsInfo source)
         {
-            DisplayName = car.DisplayName;
-            Description = car.Description;
-            Category = car.Category;
-            Validator = car.Validator;
-            DefaultValue = car.DefaultValue;
-            PasswordField = car.PasswordField;
-            FilterPropertyName = car.FilterPropertyName;
-            FilterPropertyValue = car.FilterPropertyValue;
-            ObjectReferenceTypeFilter = car.ObjectReferenceTypeFilter;
-            Editor = car.Editor;
-            ConfigControl = car.ConfigControl;
-            ObjectListTypeFilter = car.ObjectListTypeFilter;
-            ObjectListShowFilter = car.ObjectListShowFilter;
-            ReadOnly = car.ReadOnly;
-            Hidden = car.Hidden;
-            TemplateIgnore = car.TemplateIgnore;
-            TemplateSettable = car.TemplateSettable;
-            RequiresRestart = car.RequiresRestart;
-            Translate = car.Translate;
-            Name = car.Name;
-            Type = car.Type;
-            PropertyInfo = car.PropertyInfo;
-            getterFunc = car.getterFunc;
-            setterFunc = car.setterFunc;
+            DisplayName = source.DisplayName;
+            Description = source.Description;
+            Category = source.Category;
+            Validator = source.Validator;
+            DefaultValue = source.DefaultValue;
+            PasswordField = source.PasswordField;
+            FilterPropertyName = source.FilterPropertyName;
+            FilterPropertyValue = source.FilterPropertyValue;
+            ObjectReferenceTypeFilter = source.ObjectReferenceTypeFilter;
+            Editor = source.Editor;
+            ConfigControl = source.ConfigControl;
+            ObjectListTypeFilter = source.ObjectListTypeFilter;
+            ObjectListShowFilter = source.ObjectListShowFilter;
+            ReadOnly = source.ReadOnly;
+            Hidden = source.Hidden;
+            TemplateIgnore = source.TemplateIgnore;
+            TemplateSettable = source.TemplateSettable;
+            RequiresRestart = source.RequiresRestart;
+            Translate = source.Translate;
+            Name = source.Name;
+            Type = source.Type;
+            PropertyInfo = source.PropertyInfo;
+            getterFunc = source.getterFunc;
+            setterFunc = source.setterFunc;
         }
 
         /// <summary>
         /// Copies only the editor metadata. Name, Type, PropertyInfo and the accessors are left as
         /// they were.
         /// </summary>
-        public void Init(SettingInfo car)
+        public void Init(SettingInfo source)
         {
-            DisplayName = car.DisplayName;
-            Description = car.Description;
-            Category = car.Category;
-            Validator = car.Validator;
-            DefaultValue = car.DefaultValue;
-            PasswordField = car.PasswordField;
-            FilterPropertyName = car.FilterPropertyName;
-            FilterPropertyValue = car.FilterPropertyValue;
-            ObjectReferenceTypeFilter = car.ObjectReferenceTypeFilter;
-            Editor = car.Editor;
-            ConfigControl = car.ConfigControl;
-            ObjectListTypeFilter = car.ObjectListTypeFilter;
-            ObjectListShowFilter = car.ObjectListShowFilter;
-            ReadOnly = car.ReadOnly;
-            Hidden = car.Hidden;
-            TemplateIgnore = car.TemplateIgnore;
-            TemplateSettable = car.TemplateSettable;
-            RequiresRestart = car.RequiresRestart;
-            Translate = car.Translate;
+            DisplayName = source.DisplayName;
+            Description = source.Description;
+            Category = source.Category;
+            Validator = source.Validator;
+            DefaultValue = source.DefaultValue;
+            PasswordField = source.PasswordField;
+            FilterPropertyName = source.FilterPropertyName;
+            FilterPropertyValue = source.FilterPropertyValue;
+            ObjectReferenceTypeFilter = source.ObjectReferenceTypeFilter;
+            Editor = source.Editor;
+            ConfigControl = source.ConfigControl;
+            ObjectListTypeFilter = source.ObjectListTypeFilter;
+            ObjectListShowFilter = source.ObjectListShowFilter;
+            ReadOnly = source.ReadOnly;
+            Hidden = source.Hidden;
+            TemplateIgnore = source.TemplateIgnore;
+            TemplateSettable = source.TemplateSettable;
+            RequiresRestart = source.RequiresRestart;
+            Translate = source.Translate;
         }
 
         /// <summary>
@@ -221,9 +221,9 @@ namespace MelviLix.NameSpace
         /// Metadata comes from ValueInfo and Name from the property name argument. setterFunc stays
         /// null when the property has no public setter.
         /// </summary>
-        public NodeValueInfo(string propertyName, ValueInfo car, PropertyInfo propertyInfo)
+        public NodeValueInfo(string propertyName, ValueInfo source, PropertyInfo propertyInfo)
         {
-            Init(car);
+            Init(source);
             Name = propertyName;
             this.PropertyInfo = propertyInfo;
 
@@ -237,60 +237,60 @@ namespace MelviLix.NameSpace
         /// Copies another instance member by member, sharing PropertyInfo and the compiled
         /// accessors.
         /// </summary>
-        public void Init(NodeValueInfo car)
+        public void Init(NodeValueInfo source)
         {
-            DisplayName = car.DisplayName;
-            Description = car.Description;
-            ReadOnly = car.ReadOnly;
-            Hidden = car.Hidden;
-            ValueTaskReadable = car.ValueTaskReadable;
-            ValueTaskWritable = car.ValueTaskWritable;
-            ValueTaskTrigger = car.ValueTaskTrigger;
-            DefaultValue = car.DefaultValue;
-            Controls = car.Controls;
-            OnDemand = car.OnDemand;
-            Name = car.Name;
-            Type = car.Type;
-            ControlTemplate = car.ControlTemplate;
-            Unit = car.Unit;
-            TextTrue = car.TextTrue;
-            TextFalse = car.TextFalse;
-            MinValue = car.MinValue;
-            MaxValue = car.MaxValue;
-            DecimalPlaces = car.DecimalPlaces;
-            EnumDescriptions = car.EnumDescriptions;
-            MainValue = car.MainValue;
-            PropertyInfo = car.PropertyInfo;
-            getterFunc = car.getterFunc;
-            setterFunc = car.setterFunc;
+            DisplayName = source.DisplayName;
+            Description = source.Description;
+            ReadOnly = source.ReadOnly;
+            Hidden = source.Hidden;
+            ValueTaskReadable = source.ValueTaskReadable;
+            ValueTaskWritable = source.ValueTaskWritable;
+            ValueTaskTrigger = source.ValueTaskTrigger;
+            DefaultValue = source.DefaultValue;
+            Controls = source.Controls;
+            OnDemand = source.OnDemand;
+            Name = source.Name;
+            Type = source.Type;
+            ControlTemplate = source.ControlTemplate;
+            Unit = source.Unit;
+            TextTrue = source.TextTrue;
+            TextFalse = source.TextFalse;
+            MinValue = source.MinValue;
+            MaxValue = source.MaxValue;
+            DecimalPlaces = source.DecimalPlaces;
+            EnumDescriptions = source.EnumDescriptions;
+            MainValue = source.MainValue;
+            PropertyInfo = source.PropertyInfo;
+            getterFunc = source.getterFunc;
+            setterFunc = source.setterFunc;
         }
 
         /// <summary>
         /// ValueInfo.Template lands in ControlTemplate. Name, Type, PropertyInfo and the accessors
         /// are not touched.
         /// </summary>
-        public void Init(ValueInfo car)
+        public void Init(ValueInfo source)
         {
-            DisplayName = car.DisplayName;
-            Description = car.Description;
-            ReadOnly = car.ReadOnly;
-            Hidden = car.Hidden;
-            ValueTaskReadable = car.ValueTaskReadable;
-            ValueTaskWritable = car.ValueTaskWritable;
-            ValueTaskTrigger = car.ValueTaskTrigger;
-            DefaultValue = car.DefaultValue;
-            Controls = car.Controls;
-            OnDemand = car.OnDemand;
-            ControlTemplate = car.Template;
-            Image = car.Image;
-            TextTrue = car.TextTrue;
-            TextFalse = car.TextFalse;
-            Unit = car.Unit;
-            MinValue = car.MinValue;
-            MaxValue = car.MaxValue;
-            DecimalPlaces = car.DecimalPlaces;
-            EnumDescriptions = car.EnumDescriptions;
-            MainValue = car.MainValue;
+            DisplayName = source.DisplayName;
+            Description = source.Description;
+            ReadOnly = source.ReadOnly;
+            Hidden = source.Hidden;
+            ValueTaskReadable = source.ValueTaskReadable;
+            ValueTaskWritable = source.ValueTaskWritable;
+            ValueTaskTrigger = source.ValueTaskTrigger;
+            DefaultValue = source.DefaultValue;
+            Controls = source.Controls;
+            OnDemand = source.OnDemand;
+            ControlTemplate = source.Template;
+            Image = source.Image;
+            TextTrue = source.TextTrue;
+            TextFalse = source.TextFalse;
+            Unit = source.Unit;
+            MinValue = source.MinValue;
+            MaxValue = source.MaxValue;
+            DecimalPlaces = source.DecimalPlaces;
+            EnumDescriptions = source.EnumDescriptions;
+            MainValue = source.MainValue;
         }
 
         [NonSerialized, ScriptIgnore()]
