@@ -472,24 +472,24 @@ namespace MelviLix.Data
                     var found = false;
                     for (var i = 0; i < Values.Count; i++)
                     {
-                        var settingData = Values[i];
-                        if (settingData.Name == info.Name)
+                        var valueData = Values[i];
+                        if (valueData.Name == info.Name)
                         {
-                            settingData.Init(info, this, NodeObject);
+                            valueData.Init(info, this, NodeObject);
 
                             if (NodeObject != null)
                             {
-                                ClearValueReference(settingData);
+                                ClearValueReference(valueData);
 
-                                if (settingData.Value == null)
-                                    settingData.GetValue();
+                                if (valueData.Value == null)
+                                    valueData.GetValue();
 
-                                RegisterValueReference(settingData);
+                                RegisterValueReference(valueData);
                             }
 
-                            settingData.Value = settingData.Value;
+                            valueData.Value = valueData.Value;
 
-                            values.Add(settingData);
+                            values.Add(valueData);
                             found = true;
                             break;
                         }
@@ -1875,11 +1875,11 @@ namespace MelviLix.Data
                         {
                             for (var i = 0; i < Values.Count; i++)
                             {
-                                var settingData = Values[i];
-                                if (settingData.Name == vdItem.Name)
+                                var valueData = Values[i];
+                                if (valueData.Name == vdItem.Name)
                                 {
-                                    settingData.Value = vdItem.Value;
-                                    settingData.LastChange = DateTime.Now;
+                                    valueData.Value = vdItem.Value;
+                                    valueData.LastChange = DateTime.Now;
                                 }
                             }
                         }
@@ -1937,15 +1937,15 @@ namespace MelviLix.Data
                     {
                         var dirName = dir.Substring(dir.LastIndexOf(System.IO.Path.DirectorySeparatorChar.ToString())+1);
 
-                        var найден = true;
+                        var isOrphaned = true;
 
                         foreach (var id in MainNode.mIDList)
                         {
                             if (id == dirName)
-                                найден = false;
+                                isOrphaned = false;
                         }
 
-                        if (найден)
+                        if (isOrphaned)
                         {
                             Directory.Delete(dir, true);
                         }
