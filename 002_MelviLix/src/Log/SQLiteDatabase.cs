@@ -43,13 +43,13 @@ namespace MelviLix.Log
 
         
 
-        private string mConnctionString;
+        private string mConnectionString;
         private volatile bool mIsWriting;
         private Queue mQueue = Queue.Synchronized(new Queue());
 
         public void OpenDataBase(string connectionString)
         {
-            mConnctionString = connectionString;
+            mConnectionString = connectionString;
         }
 
         public void CloseConnection()
@@ -118,10 +118,10 @@ namespace MelviLix.Log
             {
                 try
                 {
-                    using (SQLiteConnection conn = new SQLiteConnection(mConnctionString))
+                    using (SQLiteConnection conn = new SQLiteConnection(mConnectionString))
                     {
                         conn.Open();
-                        using (var transcation = conn.BeginTransaction())
+                        using (var transaction = conn.BeginTransaction())
                         {
                             lock (mQueue.SyncRoot)
                                 while (mQueue.Count > 0)
@@ -138,7 +138,7 @@ namespace MelviLix.Log
                                         }
                                     }
                                 }
-                            transcation.Commit();
+                            transaction.Commit();
                             
                         }
                     }
@@ -152,10 +152,10 @@ namespace MelviLix.Log
             {
                 try
                 {
-                    using (SqliteConnection conn = new SqliteConnection(mConnctionString))
+                    using (SqliteConnection conn = new SqliteConnection(mConnectionString))
                     {
                         conn.Open();
-                        using (var transcation = conn.BeginTransaction())
+                        using (var transaction = conn.BeginTransaction())
                         {
                             lock (mQueue.SyncRoot)
                                 while (mQueue.Count > 0)
@@ -172,7 +172,7 @@ namespace MelviLix.Log
                                         }
                                     }
                                 }
-                            transcation.Commit();
+                            transaction.Commit();
 
                         }
                     }
@@ -188,12 +188,12 @@ namespace MelviLix.Log
                 var rows = (long?)ExecuteSQLScalar("SELECT COUNT(*) FROM " + transTable, null);
                 if (rows > maxEntries)
                 {
-                    var currentRow = rows - maxEntries;
-                    var toLeave = currentRow + minEntries;
+                    var excessRows = rows - maxEntries;
+                    var rowsToDelete = excessRows + minEntries;
 
                     string removeTopEntries =
                             @"DELETE FROM " + transTable + @" WHERE ID IN (SELECT ID FROM " + transTable +
-                            @" ORDER BY ID ASC  LIMIT " + toLeave + ")";
+                            @" ORDER BY ID ASC  LIMIT " + rowsToDelete + ")";
 
                     ExecuteNonQuery(removeTopEntries, null);
                 }
@@ -214,7 +214,7 @@ namespace MelviLix.Log
             {
                 try
                 {
-                    using (SQLiteConnection conn = new SQLiteConnection(mConnctionString))
+                    using (SQLiteConnection conn = new SQLiteConnection(mConnectionString))
                     {
                         conn.Open();
                         using (SQLiteCommand command = conn.CreateCommand())
@@ -236,7 +236,7 @@ namespace MelviLix.Log
             {
                 try
                 {
-                    using (SqliteConnection conn = new SqliteConnection(mConnctionString))
+                    using (SqliteConnection conn = new SqliteConnection(mConnectionString))
                     {
                         conn.Open();
                         using (SqliteCommand command = conn.CreateCommand())
@@ -262,7 +262,7 @@ namespace MelviLix.Log
             {
                 try
                 {
-                    using (SQLiteConnection conn = new SQLiteConnection(mConnctionString))
+                    using (SQLiteConnection conn = new SQLiteConnection(mConnectionString))
                     {
                         conn.Open();
                         using (SQLiteCommand command = conn.CreateCommand())
@@ -290,7 +290,7 @@ namespace MelviLix.Log
             {
                 try
                 {
-                    using (SqliteConnection conn = new SqliteConnection(mConnctionString))
+                    using (SqliteConnection conn = new SqliteConnection(mConnectionString))
                     {
                         conn.Open();
                         using (SqliteCommand command = conn.CreateCommand())
@@ -328,7 +328,7 @@ namespace MelviLix.Log
                 object res;
                 try
                 {
-                    using (SQLiteConnection conn = new SQLiteConnection(mConnctionString))
+                    using (SQLiteConnection conn = new SQLiteConnection(mConnectionString))
                     {
                         conn.Open();
                         using (SQLiteCommand command = conn.CreateCommand())
@@ -350,7 +350,7 @@ namespace MelviLix.Log
                 object res;
                 try
                 {
-                    using (SqliteConnection conn = new SqliteConnection(mConnctionString))
+                    using (SqliteConnection conn = new SqliteConnection(mConnectionString))
                     {
                         conn.Open();
                         using (SqliteCommand command = conn.CreateCommand())
@@ -383,7 +383,7 @@ namespace MelviLix.Log
                 DataTable dt = new DataTable();
                 try
                 {
-                    using (SQLiteConnection conn = new SQLiteConnection(mConnctionString))
+                    using (SQLiteConnection conn = new SQLiteConnection(mConnectionString))
                     {
                         conn.Open();
                         using (SQLiteCommand command = new SQLiteCommand(sqlQuery, conn))
@@ -409,7 +409,7 @@ namespace MelviLix.Log
                 DataTable dt = new DataTable("default");
                 try
                 {
-                    using (SqliteConnection conn = new SqliteConnection(mConnctionString))
+                    using (SqliteConnection conn = new SqliteConnection(mConnectionString))
                     {
                         conn.Open();
                         using (SqliteCommand command = new SqliteCommand(sqlQuery, conn))
@@ -442,7 +442,7 @@ namespace MelviLix.Log
             {
                 try
                 {
-                    using (SQLiteConnection conn = new SQLiteConnection(mConnctionString))
+                    using (SQLiteConnection conn = new SQLiteConnection(mConnectionString))
                     {
                         conn.Open();
                         string query = string.Format("SELECT * FROM {0}", DT.TableName);
@@ -467,7 +467,7 @@ namespace MelviLix.Log
             {
                 try
                 {
-                    using (SqliteConnection conn = new SqliteConnection(mConnctionString))
+                    using (SqliteConnection conn = new SqliteConnection(mConnectionString))
                     {
                         conn.Open();
                         string query = string.Format("SELECT * FROM {0}", DT.TableName);
