@@ -475,14 +475,14 @@ namespace MelviLix.NameSpace{
             if (controlNode != null) retList.Add(controlNode);
         }
                 
-        public List<NodeTypeInfo> GetAvailableSubObjects(string tape)
+        public List<NodeTypeInfo> GetAvailableSubObjects(string parentType)
         {
             var retList = new List<NodeTypeInfo>();
             foreach(var c in Nodes)
             {
                 foreach(var t in c.NodeParents)
                 {
-                    if (t == tape)
+                    if (t == parentType)
                         retList.Add(c);
                 }
             }
@@ -551,8 +551,8 @@ namespace MelviLix.NameSpace{
                                 
             // Otherwise the child is allowed exactly when its type is among the parent's available
             // sub-objects.
-            var tapes = GetAvailableSubObjects(parentNode);
-            foreach (var t in tapes)
+            var types = GetAvailableSubObjects(parentNode);
+            foreach (var t in types)
             {
                 if (t.Type == subNode.NodeObjectType)
                     return true;
