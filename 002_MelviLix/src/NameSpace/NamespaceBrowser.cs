@@ -130,7 +130,6 @@ namespace MelviLix.NameSpace{
                             {
                                 MelviLix.Attributes.NodeInfo ni = (MelviLix.Attributes.NodeInfo)atti[m];
                                 obsolete = ni.IsObsolete;
-                                bool dev = ni.InDevelopment;
                                 eti = new NodeTypeInfo(t, this, ni);
                             }
                         }
@@ -184,7 +183,6 @@ namespace MelviLix.NameSpace{
                                         NodeValueInfo pv = new NodeValueInfo(pi.Name, vi, pi);
 
                                         pv.Type = pi.PropertyType.FullName + ", " + pi.PropertyType.Assembly.GetName().Name;
-                                        bool w = pi.CanWrite;
                                         eti.NodeValues.Add(pv);
                                     }
                                 }
