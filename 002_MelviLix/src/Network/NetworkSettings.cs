@@ -479,8 +479,6 @@ namespace MelviLix.Network
                     {
                         try
                         {
-                            string newDns = adapter.PrimaryDNS + "," + adapter.SecondaryDNS;
-
                             // Empty entries are left out of the search order.
                             List<string> dnsParts = new List<string>();
                             if (!string.IsNullOrEmpty(adapter.PrimaryDNS))
@@ -488,14 +486,14 @@ namespace MelviLix.Network
                             if (!string.IsNullOrEmpty(adapter.SecondaryDNS))
                                 dnsParts.Add(adapter.SecondaryDNS);
                             
-                            ManagementBaseObject setGateway;
-                            ManagementBaseObject newGateway =
+                            ManagementBaseObject setDNSResult;
+                            ManagementBaseObject newDNS =
                                 objMO.GetMethodParameters("SetDNSServerSearchOrder");
 
                             //Define the values of the query parameters
-                            newGateway["DNSServerSearchOrder"] = dnsParts.ToArray();
+                            newDNS["DNSServerSearchOrder"] = dnsParts.ToArray();
 
-                            setGateway = objMO.InvokeMethod("SetDNSServerSearchOrder", newGateway, null);
+                            setDNSResult = objMO.InvokeMethod("SetDNSServerSearchOrder", newDNS, null);
                         }
                         catch (Exception ex)
                         { }
