@@ -427,8 +427,8 @@ namespace MelviLix.Network
                         ManagementBaseObject newIP =
                             objMO.GetMethodParameters("EnableStatic");
 
-                        newIP["IPAddress"] = new string[] { (string)adapter.ServerIP };
-                        newIP["SubnetMask"] = new string[] { (string)adapter.Subnet };
+                        newIP["IPAddress"] = new string[] { adapter.ServerIP };
+                        newIP["SubnetMask"] = new string[] { adapter.Subnet };
 
                         setIP = objMO.InvokeMethod("EnableStatic", newIP, null);
                         // 0 is done, 1 is done after a reboot; any other code is a failure.
@@ -456,7 +456,7 @@ namespace MelviLix.Network
                                 objMO.GetMethodParameters("SetGateways");
 
                             //Define the values of the query parameters
-                            newGateway["DefaultIPGateway"] = new string[] { (string)adapter.Gateway };
+                            newGateway["DefaultIPGateway"] = new string[] { adapter.Gateway };
                             // One metric for the single gateway entry.
                             newGateway["GatewayCostMetric"] = new int[] { 1 };
 
