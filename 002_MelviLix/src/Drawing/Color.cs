@@ -397,7 +397,7 @@ namespace MelviLix.Drawing
             base.Init(host);
             if (SystemColor && ReferencedHost != null)
             {
-                var col = (Color)ReferencedHost.GetColor();
+                var col = ReferencedHost.GetColor();
                 mA = col.A;
                 mB = col.B;
                 mR = col.R;

@@ -111,7 +111,7 @@ namespace MelviLix.NameSpace
 			try
 			{
 				List<string> words = new List<string>();
-				words.AddRange(Items.Cast<TranslationItem>().Select(o => o.Name));
+				words.AddRange(Items.Select(o => o.Name));
 
 				if (!message.Contains(" ") && !message.StartsWith("["))
 				{

@@ -127,7 +127,7 @@ namespace MelviLix.Log.Data
                 SourceType = (DebugLogSourceType)(int)(long)row["Type"],
                 Name = (string)row["Name"],
                 Value = (string)row["Value"]
-            }).Cast<LogDataCommon>());
+            }));
 
             return messageList;
         }
