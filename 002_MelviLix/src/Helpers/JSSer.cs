@@ -83,9 +83,7 @@ namespace MelviLix.Helpers
                 }
 
                 //Deserialize
-                object obj = serializer.Deserialize(json, type);
-
-                return obj;
+                return serializer.Deserialize(json, type);
             }
             catch (Exception)
             {

@@ -438,8 +438,7 @@ namespace MelviLix.NameSpace
                 // The binder is set before Deserialize so type names in the stream are resolved
                 // through TypeNameConverter.
                 bFormatter.Binder = new TypeNameConverter();
-                NodeHost template = (NodeHost)bFormatter.Deserialize(fs);
-                return template;
+                return (NodeHost)bFormatter.Deserialize(fs);
             }
         }
 
