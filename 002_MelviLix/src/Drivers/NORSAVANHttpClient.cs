@@ -73,11 +73,11 @@ namespace MelviLix.Drivers
             if (asyncResult != null)
             {
                 ThreadPool.RegisterWaitForSingleObject(asyncResult.AsyncWaitHandle,
-                    TimeOutCallback, request, queueItem.Timeout, true);
+                    RequestTimeOutCallback, request, queueItem.Timeout, true);
             }
         }
 
-        private void TimeOutCallback(object state, bool timedOut)
+        private void RequestTimeOutCallback(object state, bool timedOut)
         {
             if (timedOut)
             {
@@ -99,7 +99,7 @@ namespace MelviLix.Drivers
                 }
                 ThreadPool.RegisterWaitForSingleObject(request.BeginGetResponse(GetResponseCallback,
                     queueItem).AsyncWaitHandle,
-                    TimeOutCallback2, request, request.Timeout, true);
+                    ResponseTimeOutCallback, request, request.Timeout, true);
             }
             catch (Exception exc)
             {
@@ -108,7 +108,7 @@ namespace MelviLix.Drivers
             }
         }
 
-        private void TimeOutCallback2(object state, bool timedOut)
+        private void ResponseTimeOutCallback(object state, bool timedOut)
         {
             if (timedOut)
             {
