@@ -311,7 +311,7 @@ namespace CalvaVel.Panels
 
 		private void ConnectionStatus_SizeChanged(object sender, EventArgs e)
 		{
-			FrameSizeClass.SetPanelSize(panel2.Width, panel2.Height, panel1);
+			FrameSizeClass.CenterPanel(panel2.Width, panel2.Height, panel1);
 		}
 
 		public void ShowLoginPanel()

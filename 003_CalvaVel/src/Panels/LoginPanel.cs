@@ -141,7 +141,7 @@ namespace CalvaVel.Panels
 
         private void LoginPanel_SizeChanged(object sender, EventArgs e)
         {
-            FrameSizeClass.SetPanelSize(this.Width, this.Height, panel2);
+            FrameSizeClass.CenterPanel(this.Width, this.Height, panel2);
         }
 
         protected override void Dispose(bool disposing)

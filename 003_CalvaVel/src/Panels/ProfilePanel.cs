@@ -202,7 +202,7 @@ namespace CalvaVel.Panels
 
 		private void panelMain_SizeChanged(object sender, EventArgs e)
 		{
-			FrameSizeClass.SetPanelSize(panelMain.Width, panelMain.Height, panelFrame);
+			FrameSizeClass.CenterPanel(panelMain.Width, panelMain.Height, panelFrame);
 		}
 
 		protected override void Dispose(bool disposing)

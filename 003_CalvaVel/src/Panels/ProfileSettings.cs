@@ -185,7 +185,7 @@ namespace CalvaVel.Panels
 
     private void ProfileSettings_SizeChanged( object sender, EventArgs e )
     {
-      FenbeTor.Helpers.FrameSizeClass.SetPanelSize( panelMain.Width, panelMain.Height, panel2 );
+      FenbeTor.Helpers.FrameSizeClass.CenterPanel( panelMain.Width, panelMain.Height, panel2 );
     }
 
     private void checkBoxManual_CheckedChanged( object sender, EventArgs e )

@@ -65,7 +65,7 @@ namespace LorveVel.Panels
 
         private void AppSettingsPanel_SizeChanged(object sender, EventArgs e)
         {
-            FrameSizeClass.SetPanelSize(Width, Height, panelFrame);
+            FrameSizeClass.CenterPanel(Width, Height, panelFrame);
         }
 
         private void InitializeComponent()
