@@ -44,7 +44,7 @@ namespace CalvaVel.Panels
 			this.pictureBox1.Image = (Image)BitmapGet.GetCommonIcon("Logo"); 
 			InitCMForm();
 			mLoginPanel = new LoginPanel();
-			mLoginPanel.LoginComplete += CloseLoginPanel;
+			mLoginPanel.LoginCancelled += CloseLoginPanel;
 			mLoginPanel.Reconnect += Reconnect;
 			Translate();
 		}

@@ -10,7 +10,7 @@ namespace CalvaVel.Panels
 {
     /// <summary>
     /// Shows one connection profile for editing. Connect writes the entries back into that profile
-    /// and raises Reconnect, and Cancel raises LoginComplete.
+    /// and raises Reconnect, and Cancel raises LoginCancelled.
     /// </summary>
     public class LoginPanel : UserControl
     {
@@ -59,8 +59,8 @@ namespace CalvaVel.Panels
             checkBoxRememberMe.Text = mResourceManager.GetString("RememberMe");
         }
 
-        public delegate void LoginCompleteDelegate();
-        public event LoginCompleteDelegate LoginComplete;
+        public delegate void LoginCancelledDelegate();
+        public event LoginCancelledDelegate LoginCancelled;
 
         public delegate void ReconnectDelegate();
         public event ReconnectDelegate Reconnect;
@@ -131,7 +131,7 @@ namespace CalvaVel.Panels
 
         private void buttonCancel_Click(object sender, EventArgs e)
         {
-            LoginComplete();
+            LoginCancelled();
         }
 
         private void cmButtonKeyboard_Click(object sender, EventArgs e)
