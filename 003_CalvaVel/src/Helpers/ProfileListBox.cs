@@ -159,65 +159,63 @@ namespace CalvaVel.Helpers
         private void pan_Paint(object sender, PaintEventArgs e)
         {
             var pan = (Control)sender;
-            int index = this.Controls.IndexOf((Panel)sender);
+            int index = this.Controls.IndexOf(pan);
             bool selected = index == this.SelectedIndex;
-            var accessID = this.Items[index].GetInfoText();
+            var infoText = this.Items[index].GetInfoText();
             var margin = 3;
             var due = 30;
 
             if (selected)
             {
-                SolidBrush blu = new SolidBrush(Color.Black);
-                SolidBrush gre = new SolidBrush(Color.White);
+                SolidBrush textBrush = new SolidBrush(Color.Black);
 
                 var font = new Font("Arial", 8, FontStyle.Regular);
                 var btnFont = new Font("Arial", 12, FontStyle.Bold);
 
                 e.Graphics.DrawString(Items[index].ToString(),
-                    btnFont, blu,
+                    btnFont, textBrush,
                             new Rectangle(margin, margin + 3,
                         pan.Width - due - 2 * margin,
                         pan.Height));
 
-                e.Graphics.DrawString(accessID, font, blu,
+                e.Graphics.DrawString(infoText, font, textBrush,
                             new Rectangle(margin, margin + 21,
                         pan.Width - due - 2 * margin,
                         pan.Height));
 
 
-                gre.Dispose();
-                blu.Dispose();
+                textBrush.Dispose();
                 font.Dispose();
                 btnFont.Dispose();
             }
             else
             {
-                SolidBrush blu = new SolidBrush(Color.Black);
+                SolidBrush textBrush = new SolidBrush(Color.Black);
 
                 var font = new Font("Arial", 8, FontStyle.Regular);
                 var btnFont = new Font("Arial", 12, FontStyle.Bold);
 
                 e.Graphics.DrawString(Items[index].ToString(),
-                btnFont, blu,
+                btnFont, textBrush,
                     new Rectangle(margin, margin + 3,
                 pan.Width - due - 2 * margin,
                 pan.Height));
 
-                e.Graphics.DrawString(accessID, font, blu,
+                e.Graphics.DrawString(infoText, font, textBrush,
                     new Rectangle(margin, margin + 21,
                 pan.Width - due - 2 * margin,
                 pan.Height));
 
-                blu.Dispose();
+                textBrush.Dispose();
                 font.Dispose();
                 btnFont.Dispose();
             }
 
             // The gray line sits at y = 44, the last pixel of a 45-pixel row.
-            var whit = new Pen(Color.DarkGray);
+            var linePen = new Pen(Color.DarkGray);
             //bottom line
-            e.Graphics.DrawLine(whit, 0, mHeight - 1, pan.Width, mHeight - 1);
-            whit.Dispose();
+            e.Graphics.DrawLine(linePen, 0, mHeight - 1, pan.Width, mHeight - 1);
+            linePen.Dispose();
         }
 
     }
