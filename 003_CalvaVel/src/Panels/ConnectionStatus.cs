@@ -41,7 +41,7 @@ namespace CalvaVel.Panels
 		public ConnectionStatus()
 		{
 			InitializeComponent();
-			this.pictureBox1.Image = (Image)BitmapGet.GetCommonIcon("Logo"); 
+			this.pictureBox1.Image = BitmapGet.GetCommonIcon("Logo"); 
 			InitCMForm();
 			mLoginPanel = new LoginPanel();
 			mLoginPanel.LoginCancelled += CloseLoginPanel;
