@@ -206,8 +206,8 @@ namespace CalvaVel.Data
             try
             {
                 // Mono's WCF web client cannot read a raw Stream reply: plain HTTP (WebClient) asks.
-                var proxy = new WebClient(new ConnectionProfile(true) { CurrentUrl = LocalAddress });
-                using (var stream = proxy.GetAccessID())
+                var client = new WebClient(new ConnectionProfile(true) { CurrentUrl = LocalAddress });
+                using (var stream = client.GetAccessID())
                 {
                     var accessID = (string)JSSer.DeserializeStream(stream, typeof(string));
                     if (accessID == this.AccessID)
