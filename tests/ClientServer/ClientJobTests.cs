@@ -38,7 +38,7 @@ namespace ClientServerTests
             {
                 var form = home.Start();
                 var steps = new List<ConnectionStatusFormState>();
-                Get<ClientLogin>(form, "_mClientLoginClass").SetConnectionStatus += (state, message) => steps.Add(state);
+                Get<ClientLogin>(form, "mClientLogin").SetConnectionStatus += (state, message) => steps.Add(state);
                 var panel = form.ConnectionPanel;
 
                 form.AddProfile();
@@ -66,10 +66,10 @@ namespace ClientServerTests
                 Assert.True(Until(() => status.Controls.Contains(login)));
                 Get<TextBox>(login, "passwordText").Text = "Pass";
                 Click(login, "cmButtonConnect");
-                Assert.True(Until(() => form.Controls.Cast<Control>().Any(c => c.Controls.Contains(form.ThemeViewerPanel2))));
+                Assert.True(Until(() => form.Controls.Cast<Control>().Any(c => c.Controls.Contains(form.ThemeViewerPanel))));
 
                 Assert.Equal(home.Url, form.CurrentProfile.CurrentUrl);
-                Assert.IsType<WebBrowser>(form.ThemeViewerPanel2.Controls[0]);
+                Assert.IsType<WebBrowser>(form.ThemeViewerPanel.Controls[0]);
                 Assert.Equal(new[] { ConnectionStatusFormState.ConnectionError, ConnectionStatusFormState.LoginError, ConnectionStatusFormState.Connected },
                     steps.Where(s => s != ConnectionStatusFormState.Normal).ToArray());
                 var device = home.Server.Configuration.GetNode(@"General\Users\User").Nodes.Select(n => n.NodeObject).OfType<WindowsClient>().Single();
@@ -208,7 +208,7 @@ namespace ClientServerTests
                 home.StartServer();
                 var form = home.Start(home.ProfileArg());
                 Assert.True(Until(() => form.CurrentProfile != null));
-                var footer = form.ThemeViewerPanel2.Controls["panelFooter"];
+                var footer = form.ThemeViewerPanel.Controls["panelFooter"];
                 void Press(string button) => Raise(footer.Controls[button]);
 
                 // The configurator stand-in beside the client, started by this process with the profile.

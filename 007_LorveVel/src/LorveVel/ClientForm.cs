@@ -42,7 +42,7 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
   public string ApplicationDataPath { get; set; }
 
 
-  private ClientLogin _mClientLoginClass;
+  private ClientLogin mClientLogin;
   private CMClientSettings mSettings;
 
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
@@ -56,7 +56,7 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
   public ConnectionProfile CurrentProfile { get; set; }
 
-  public Panels.ThemeViewerWeb ThemeViewerPanel2;
+  public Panels.ThemeViewerWeb ThemeViewerPanel;
 
   private Panels.AppSettingsPanel mAppSettingsPanel;
 
@@ -199,7 +199,7 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
   {
     try
     {
-      if (_mClientLoginClass != null) _mClientLoginClass.DeviceName = Settings.DeviceName;
+      if (mClientLogin != null) mClientLogin.DeviceName = Settings.DeviceName;
       if (WindowState == FormWindowState.Normal)
       {
         Settings.Bounds = Bounds;
@@ -296,19 +296,19 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
 
     Controls.Clear();
 
-    if (null != ThemeViewerPanel2)
+    if (null != ThemeViewerPanel)
     {
-      ThemeViewerPanel2.Dispose();
-      ThemeViewerPanel2 = null;
+      ThemeViewerPanel.Dispose();
+      ThemeViewerPanel = null;
     }
 
     Controls.Add(mainPanel);
 
     Text = AssemblyInfo.GetAssemblyTitle();
 
-    if (null != _mClientLoginClass)
+    if (null != mClientLogin)
     {
-      _mClientLoginClass = null;
+      mClientLogin = null;
     }
 
     if (null != mAppSettingsPanel)
@@ -324,17 +324,17 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
       ConnectionPanel = null;
     }
 
-    ThemeViewerPanel2 = new Panels.ThemeViewerWeb();
+    ThemeViewerPanel = new Panels.ThemeViewerWeb();
 
     mAppSettingsPanel = new Panels.AppSettingsPanel(this);
 
-    _mClientLoginClass = new ClientLogin();
-    _mClientLoginClass.Client = this;
-    _mClientLoginClass.DeviceName = Settings.DeviceName;
+    mClientLogin = new ClientLogin();
+    mClientLogin.Client = this;
+    mClientLogin.DeviceName = Settings.DeviceName;
 
     Install client = new Install(this);
     bool instant = instantConnect;
-    ConnectionPanel = new ProfilePanel(_mClientLoginClass, client, this, CurrentProfile, instant, reconnecting);
+    ConnectionPanel = new ProfilePanel(mClientLogin, client, this, CurrentProfile, instant, reconnecting);
 
     ConnectionPanel.Width = mainPanel.Width;
     ConnectionPanel.Height = mainPanel.Height;
@@ -363,11 +363,11 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
     SaveSettings();
 
     CurrentProfile = currentProfile;
-    ThemeViewerPanel2.Init(this, CurrentProfile);
-    ThemeViewerPanel2.Dock = DockStyle.Fill;
+    ThemeViewerPanel.Init(this, CurrentProfile);
+    ThemeViewerPanel.Dock = DockStyle.Fill;
 
     mainPanel.Controls.Clear();
-    mainPanel.Controls.Add(ThemeViewerPanel2);
+    mainPanel.Controls.Add(ThemeViewerPanel);
   }
 
   [DesignerSerializationVisibility(DesignerSerializationVisibility.Hidden)]
