@@ -496,7 +496,7 @@ namespace LorveVel.Helpers
             this.DoubleBuffered = true;
             this.Name = "PINControl";
             this.Size = new System.Drawing.Size(830, 562);
-            this.SizeChanged += new System.EventHandler(this.AlarmPartitionControl_SizeChanged);
+            this.SizeChanged += new System.EventHandler(this.PINControl_SizeChanged);
             this.tableLayoutPanel1.ResumeLayout(false);
             this.ResumeLayout(false);
 
@@ -643,7 +643,7 @@ namespace LorveVel.Helpers
             labelStatus.Text = mCurrentPartitionStateString;
         }
 
-        private void AlarmPartitionControl_SizeChanged(object sender, EventArgs e)
+        private void PINControl_SizeChanged(object sender, EventArgs e)
         {
             this.SuspendLayout();
 
