@@ -100,7 +100,7 @@ namespace FenbeTor.Helpers
                 {
                     using (Stream stream = mainNode.Config.GetMediaFile(image.ObjectName))
                     {
-                        var bitmap = BimapFromStream(stream, image.ToString(), size);
+                        var bitmap = BitmapFromStream(stream, image.ToString(), size);
                         AddMediaBuffer(image, size, bitmap);
                         return bitmap;
                     }
@@ -109,7 +109,7 @@ namespace FenbeTor.Helpers
                 {
                     using (Stream stream = mainNode.Config.GetDataFile(image.ObjectName, image.InternalImageName))
                     {
-                        var bitmap = BimapFromStream(stream, image.ToString(), size);
+                        var bitmap = BitmapFromStream(stream, image.ToString(), size);
                         AddMediaBuffer(image, size, bitmap);
                         return bitmap;
                     }
@@ -139,7 +139,7 @@ namespace FenbeTor.Helpers
             return null;
         }
 
-        private static Bitmap BimapFromStream(Stream stream, string name, int size)
+        private static Bitmap BitmapFromStream(Stream stream, string name, int size)
         {
             // The name, not the content, picks SVG or raster decoding.
             if (name.ToLower().Contains(".svg"))
@@ -179,7 +179,7 @@ namespace FenbeTor.Helpers
         {
             using (var ms = new MemoryStream(bytes))
             {
-                return BimapFromStream(ms, name, size);
+                return BitmapFromStream(ms, name, size);
             }
 
         }
