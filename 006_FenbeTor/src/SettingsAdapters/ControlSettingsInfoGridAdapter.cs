@@ -337,7 +337,7 @@ namespace FenbeTor.SettingsAdapters
                 // The added attribute makes the grid mask this value.
                 if (d.PasswordField)
                 {
-                    a = AddCategory(attributes, new PasswordPropertyTextAttribute(true));
+                    a = AddAttribute(attributes, new PasswordPropertyTextAttribute(true));
                 }
 
                 DictionaryPropertyDescriptor dp = new DictionaryPropertyDescriptor(d, d.Name, this, SettingList, a);
@@ -373,7 +373,7 @@ namespace FenbeTor.SettingsAdapters
         /// Array.Resize makes a new array, so the caller's attributes array is left as it was and
         /// each password row gets its own array.
         /// </summary>
-        private static Attribute[] AddCategory(Attribute[] attributes, Attribute attrObj)
+        private static Attribute[] AddAttribute(Attribute[] attributes, Attribute attrObj)
         {
             Array.Resize(ref attributes, attributes.Length + 1);
             attributes[attributes.Length - 1] = attrObj;

@@ -294,7 +294,7 @@ namespace FenbeTor.SettingsAdapters
                 Attribute[] a = attributes;
                 if (d.PasswordField)
                 {
-                    a = AddCategory(attributes, new PasswordPropertyTextAttribute(true));
+                    a = AddAttribute(attributes, new PasswordPropertyTextAttribute(true));
                 }
 
                 DictionaryPropertyDescriptor dp = new DictionaryPropertyDescriptor(d, d.Name, this, SettingList, a);
@@ -353,7 +353,7 @@ namespace FenbeTor.SettingsAdapters
         /// <summary>
         /// Array.Resize makes a new array, so the caller's attributes array is left as it was.
         /// </summary>
-        private static Attribute[] AddCategory(Attribute[] attributes, Attribute attrObj)
+        private static Attribute[] AddAttribute(Attribute[] attributes, Attribute attrObj)
         {
             Array.Resize(ref attributes, attributes.Length + 1);
             attributes[attributes.Length - 1] = attrObj;

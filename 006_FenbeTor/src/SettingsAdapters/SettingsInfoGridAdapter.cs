@@ -116,7 +116,7 @@ namespace FenbeTor.SettingsAdapters
         var newAttributes = attributes;
         if (d.PasswordField)
         {
-          newAttributes = AddCategory(attributes, new PasswordPropertyTextAttribute(true));
+          newAttributes = AddAttribute(attributes, new PasswordPropertyTextAttribute(true));
         }
         var pd = new DictionaryPropertyDescriptor(d, d.Name, this, SettingList, newAttributes);
 
@@ -175,7 +175,7 @@ namespace FenbeTor.SettingsAdapters
     /// Array.Resize copies into a new array, so the caller's attribute array is left unchanged and
     /// each password setting gets its own extended copy.
     /// </summary>
-    static Attribute[] AddCategory(Attribute[] attributes, Attribute attrObj)
+    static Attribute[] AddAttribute(Attribute[] attributes, Attribute attrObj)
     {
       Array.Resize(ref attributes, attributes.Length + 1);
       attributes[attributes.Length - 1] = attrObj;
