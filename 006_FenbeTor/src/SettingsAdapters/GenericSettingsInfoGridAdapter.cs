@@ -91,7 +91,7 @@ namespace FenbeTor.SettingsAdapters
                             var validation = obj as IValidationAttribute;
                             // Validators get no object and no host here, so they can judge the
                             // value only.
-                            if (validation != null && !validation.Validate(null, value, (NodeHost)null))
+                            if (validation != null && !validation.Validate(null, value, null))
                             {
                                 MessageBox.Show(validation.Message, "", MessageBoxButtons.OK, MessageBoxIcon.Error);
                                 return;
