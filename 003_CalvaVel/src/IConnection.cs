@@ -4,7 +4,7 @@ using CalvaVel.Panels;
 
 namespace CalvaVel
 {
-	public delegate void ConnectedDelegate(IConnection downloadClass, ConnectionProfile curentProfile);
+	public delegate void ConnectedDelegate(IConnection connection, ConnectionProfile currentProfile);
 	public delegate void ConnectionStatusDelegate(ConnectionStatusFormState state, String message);
 	public delegate void DownloadNewVersionDelegate();
 	public delegate void SetProgressBarDelegate(int value);

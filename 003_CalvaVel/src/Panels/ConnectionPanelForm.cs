@@ -31,6 +31,6 @@ namespace CalvaVel.Panels
 		IConnectionPanelForm GetAboutPanel();
 		void Close();
 		bool Reconnect { set; get; }
-		void OnConnected(IConnection downloadClass, Data.ConnectionProfile currentProfile);
+		void OnConnected(IConnection connection, Data.ConnectionProfile currentProfile);
 	}
 }

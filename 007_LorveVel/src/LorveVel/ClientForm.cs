@@ -344,18 +344,18 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
   }
 
 
-  public delegate void OnConnectedDelegate(IConnection downloadClass, ConnectionProfile curentProfile);
+  public delegate void OnConnectedDelegate(IConnection connection, ConnectionProfile currentProfile);
 
-  public void OnConnected(IConnection downloadClass, ConnectionProfile currentProfile)
+  public void OnConnected(IConnection connection, ConnectionProfile currentProfile)
   {
     if (InvokeRequired)
     {
       OnConnectedDelegate del = OnConnected;
-      Invoke(del, downloadClass, currentProfile);
+      Invoke(del, connection, currentProfile);
       return;
     }
 
-    WebService = ((ClientLogin)downloadClass).WebClient;
+    WebService = ((ClientLogin)connection).WebClient;
     Text = currentProfile + " - " + AssemblyInfo.GetAssemblyTitle();
 
     ConnectionPanel.SaveSettings();
