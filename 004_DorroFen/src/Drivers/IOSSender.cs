@@ -84,7 +84,7 @@ namespace DorroFen.Drivers
                     if (mCommandQueue.Count > 0)
                     {
                         object m = mCommandQueue.Dequeue();
-                        mSendingThread = new Thread(SendEmailMessageToSMTPServer);
+                        mSendingThread = new Thread(SendPushNotification);
                         mIsSending = true;
                         mSendingThread.Start(m);
                     }
@@ -92,7 +92,7 @@ namespace DorroFen.Drivers
             }
         }
 
-        private void SendEmailMessageToSMTPServer(object objSmsAndEmailMessage)
+        private void SendPushNotification(object objSmsAndEmailMessage)
         {
             EmailQueueObject queueObject = (EmailQueueObject) objSmsAndEmailMessage;
             
