@@ -50,7 +50,7 @@ namespace DorroFen.Drivers
             mReceiveFlag = false;
             mBufferIndex = 0;
             mTimerAcknowledge = new Timer(5000) { AutoReset = false };
-            mTimerAcknowledge.Elapsed += new ElapsedEventHandler(OnTimerAckgnowledgeElapsed);
+            mTimerAcknowledge.Elapsed += new ElapsedEventHandler(OnTimerAcknowledgeElapsed);
             mPingTimer = new Timer(30000) { AutoReset = false };
             mPingTimer.Elapsed += new ElapsedEventHandler(OnPingTimerElapsed);
             EnqueueCommand(new GSMQueueObject("Flush", "ATZ"));
@@ -77,7 +77,7 @@ namespace DorroFen.Drivers
             {
                 // A new delegate with the same target and method compares equal, so this removes
                 // the handler added in OnConnected.
-                mTimerAcknowledge.Elapsed -= new ElapsedEventHandler(OnTimerAckgnowledgeElapsed);
+                mTimerAcknowledge.Elapsed -= new ElapsedEventHandler(OnTimerAcknowledgeElapsed);
                 mTimerAcknowledge.Stop();
                 mTimerAcknowledge.Dispose();
                 mTimerAcknowledge = null;
@@ -101,9 +101,9 @@ namespace DorroFen.Drivers
         /// Every send restarts the idle ping and arms the one-shot acknowledgement timer. A
         /// recognised reply in ProcessCommand stops it within 5 s.
         /// </summary>
-        public override void OnSent(QueueItem port)
+        public override void OnSent(QueueItem item)
         {
-            mLastQueueItem = (GSMQueueObject)port;
+            mLastQueueItem = (GSMQueueObject)item;
             ResetPingTimer();
             mTimerAcknowledge.Start();
         }
@@ -112,7 +112,7 @@ namespace DorroFen.Drivers
         /// No reply came in time. The pending SMS, if any, is reported as failed and the modem is
         /// reconnected.
         /// </summary>
-        private void OnTimerAckgnowledgeElapsed(object sender, ElapsedEventArgs e)
+        private void OnTimerAcknowledgeElapsed(object sender, ElapsedEventArgs e)
         {
             if (mLastQueueItem != null)
             {
@@ -193,7 +193,7 @@ namespace DorroFen.Drivers
         public override void OnReceive(SerialPort port)
         {
             ResetPingTimer();
-            bool done = true;
+            bool collecting = true;
 
             while (port.BytesToRead > 0)
             {
@@ -213,7 +213,7 @@ namespace DorroFen.Drivers
                             for (int i = 0; i < mBufferIndex + 1; i++)
                                 rawMessage[i] = mBuffer[i];
 
-                            done = false;
+                            collecting = false;
                             string message = Encoding.ASCII.GetString(rawMessage);
 
                             // Blank lines and the echoed ATE are dropped without logging.
@@ -230,12 +230,12 @@ namespace DorroFen.Drivers
                         break;
                 }
 
-                if (done)
+                if (collecting)
                     mBufferIndex = mBufferIndex + 1 < mBuffer.Length ? mBufferIndex + 1 : 0;
                 else
                 {
                     mBufferIndex = 0;
-                    done = true;
+                    collecting = true;
                 }
             }
         }
