@@ -28,19 +28,19 @@ namespace DorroFen.MediaFile
 		{
 			Path = Host.BuildingFilePath + System.IO.Path.DirectorySeparatorChar + Host.Path.Replace(@"General\Files\Sounds", @"Media\Sounds").Replace('\\', System.IO.Path.DirectorySeparatorChar);
 			// Rebuilds the child nodes from disk on every Init.
-			BuildImagesFromSubDir(Host, Path);
+			BuildSoundsFromSubDir(Host, Path);
 		}
 
 		/// <summary>
 		/// Same sync as ImageFolder.BuildImagesFromSubDir, but for sound files and folders. The
 		/// node kind is recognized by the node object's type, not by its type string.
 		/// </summary>
-		public static void BuildImagesFromSubDir(NodeHost host, string imagesDir)
+		public static void BuildSoundsFromSubDir(NodeHost host, string soundsDir)
 		{
             // Returning here skips the removal passes, so nodes survive while the folder is
             // missing.
-            if (!Directory.Exists(imagesDir)) return;
-            string[] filesInDir = Directory.GetFiles(imagesDir);
+            if (!Directory.Exists(soundsDir)) return;
+            string[] filesInDir = Directory.GetFiles(soundsDir);
 			foreach (string file in filesInDir)
 			{
 				bool exists = false;
@@ -77,9 +77,9 @@ namespace DorroFen.MediaFile
                 {
 
 					bool exists = false;
-					foreach (string img in filesInDir)
+					foreach (string path in filesInDir)
 					{
-						if (System.IO.Path.GetFileName(img) == h.Name)
+						if (System.IO.Path.GetFileName(path) == h.Name)
 						{
 							exists = true;
 						}
@@ -96,7 +96,7 @@ namespace DorroFen.MediaFile
 				h.Remove();
 			}
 			// sound folders
-			string[] dirs = Directory.GetDirectories(imagesDir);
+			string[] dirs = Directory.GetDirectories(soundsDir);
 			foreach (string dir in dirs)
 			{
 				bool exists = false;
@@ -108,7 +108,7 @@ namespace DorroFen.MediaFile
 						{
 							exists = true;
 							// Existing folder nodes are rescanned too, as in ImageFolder.
-							BuildImagesFromSubDir(h, dir);
+							BuildSoundsFromSubDir(h, dir);
 						}
 					}
 				}
@@ -116,7 +116,7 @@ namespace DorroFen.MediaFile
 				{
 					string name = System.IO.Path.GetFileName(dir);
 					// A newly added folder node is filled from its directory right away.
-					BuildImagesFromSubDir(host.AddSubnode(name, "DorroFen.MediaFile.SoundFolder, DorroFen"), dir);
+					BuildSoundsFromSubDir(host.AddSubnode(name, "DorroFen.MediaFile.SoundFolder, DorroFen"), dir);
 				}
 			}
 			// if the sound folder does not exist, the item is removed from host. 
@@ -127,9 +127,9 @@ namespace DorroFen.MediaFile
                 {
 
 					bool exists = false;
-					foreach (string img in dirs)
+					foreach (string path in dirs)
 					{
-						if (System.IO.Path.GetFileName(img) == h.Name)
+						if (System.IO.Path.GetFileName(path) == h.Name)
 						{
 							exists = true;
 						}
