@@ -18,7 +18,7 @@ namespace DorroFen
     [Serializable]
     public class Sun : NodeBase, IConvertSettings
     {
-        System.Timers.Timer timer;
+        System.Timers.Timer mTimer;
 
         public Sun()
         {
@@ -240,8 +240,8 @@ namespace DorroFen
 
             // AutoReset is off and each tick restarts the timer after Calculate. This keeps runs
             // from overlapping, so ticks come about 60 s after the previous run ends.
-            timer = new System.Timers.Timer(60 * 1000) { AutoReset = false };
-            timer.Elapsed += timer1_Tick;
+            mTimer = new System.Timers.Timer(60 * 1000) { AutoReset = false };
+            mTimer.Elapsed += mTimer_Elapsed;
         }
 
         public override void Start()
@@ -249,25 +249,25 @@ namespace DorroFen
             // Runs once right away so values are published at start, before the first tick.
             Calculate();
 
-            timer.Start();
+            mTimer.Start();
         }
 
         public override void Stop()
         {
-            if (timer != null)
+            if (mTimer != null)
             {
-                timer.Elapsed -= timer1_Tick;
-                timer.Stop();
-                timer.Dispose();
-                timer = null;
+                mTimer.Elapsed -= mTimer_Elapsed;
+                mTimer.Stop();
+                mTimer.Dispose();
+                mTimer = null;
             }
         }
 
-        void timer1_Tick(Object sender, EventArgs e)
+        void mTimer_Elapsed(Object sender, EventArgs e)
         {
             Calculate();
 
-            timer.Start();
+            mTimer.Start();
         }
 
         void Calculate()
