@@ -234,8 +234,8 @@ namespace DorroFen
             {
                 int newMessages = 0;
                 if (Events != null)
-                    foreach (Event mbi in Events)
-                        if (mbi.MessageType == EventType.EMail && !mbi.Seen)
+                    foreach (Event userEvent in Events)
+                        if (userEvent.MessageType == EventType.EMail && !userEvent.Seen)
                             newMessages++;
 
                 return newMessages;
@@ -249,8 +249,8 @@ namespace DorroFen
             {
                 int newAlerts = 0;
                 if (Events != null)
-                    foreach (Event mbi in Events)
-                        if (mbi.MessageType == EventType.Alert && !mbi.Seen)
+                    foreach (Event userEvent in Events)
+                        if (userEvent.MessageType == EventType.Alert && !userEvent.Seen)
                             newAlerts++;
 
                 return newAlerts;
@@ -325,7 +325,7 @@ namespace DorroFen
                 message = message.Replace("\n", "\r\n");
             }
 
-            Event mbi = new Event()
+            Event userEvent = new Event()
             {
                 MessageType = EventType.EMail,
                 Image = Image.WebPath,
@@ -336,9 +336,9 @@ namespace DorroFen
                 FromEmail = EmailAddress,
                 Time = DateTime.Now
             };
-            // Recipients receive a separate copy. Setting To and Seen on mbi below leaves their
+            // Recipients receive a separate copy. Setting To and Seen on userEvent below leaves their
             // copies unchanged, so the mail stays unseen for them.
-            Event internalMail = (Event)ByteArrayUtil.GetObjectClone(mbi);
+            Event internalMail = (Event)ByteArrayUtil.GetObjectClone(userEvent);
             List<string> nodeRemove = new List<string>();
            
             // An empty recipients array means every other user. A non-empty array whose ids all
@@ -360,7 +360,7 @@ namespace DorroFen
                 // "Ann; Bob; " becomes "Ann; Bob".
                 if (nodeRemove.Count >= 1)
                     s = s.Remove(s.Length - 2);
-                mbi.To = s;
+                userEvent.To = s;
 
                 foreach (string nodeid in nodeRemove)
                 {
@@ -371,7 +371,7 @@ namespace DorroFen
             }
             else
             {
-                mbi.To = "Everyone";
+                userEvent.To = "Everyone";
                 foreach (NodeHost host in Host.UsersHost.Nodes)
                 {
                     if (host != Host)
@@ -384,9 +384,9 @@ namespace DorroFen
 
             // The sender keeps their own copy in their Events list, but it is marked seen so it
             // does not raise their NewMail count.
-            mbi.Seen = true;
+            userEvent.Seen = true;
             
-            SendEvent2(mbi);
+            SendEvent2(userEvent);
         }
 
         private void MessageReceived(Event internalMail)
@@ -397,20 +397,20 @@ namespace DorroFen
         [FunctionInfo(DisplayName = "Send Alert", Description = "Send alert message to user.", FunctionTaskRun = true)]
         public void SendAlert(CMString message)
         {
-            Event mbi = new Event()
+            Event userEvent = new Event()
             {
                 Subject = Host.GetTranslation("Alert", Language),
                 MessageType = EventType.Alert,
                 Message = message.GetTranslatedString(Language)
             };
 
-            SendEvent2(mbi);
+            SendEvent2(userEvent);
         }
 
         [FunctionInfo(Hidden=true, DisplayName = "Send Alert Message", Description = "Send alert message to user.", FunctionTaskRun = true)]
         public void SendAlertMessage(CMString subject, ImageReference image, CMString message, PlaySound sound, CMString ttsText, int ttsDelay)
         {            
-            Event mbi = new Event()
+            Event userEvent = new Event()
             {
                 MessageType = EventType.Alert,
                 Image = image.WebPath,
@@ -421,26 +421,26 @@ namespace DorroFen
                 TTSDelay = ttsDelay
             };
 
-            SendEvent2(mbi);
+            SendEvent2(userEvent);
         }
 
         [FunctionInfo(DisplayName = "Send Event", Description = "Send event message to user.", FunctionTaskRun = true)]
         public void SendEvent(CMString message)
         {
-            Event mbi = new Event()
+            Event userEvent = new Event()
             {
                 Subject = Host.GetTranslation("Event", Language),
                 Message = message.GetTranslatedString(Language),
                 Time = DateTime.Now
             };
 
-            SendEvent2(mbi);
+            SendEvent2(userEvent);
         }
 
         [FunctionInfo(Hidden=true, DisplayName = "Send Event Message", Description = "Send event message to user.", FunctionTaskRun = true)]
         public void SendEventMessage(EventType type, CMString subject, ImageReference image, CMString message, PlaySound sound, CMString ttsText, int ttsDelay)
         {
-            Event mbi = new Event()
+            Event userEvent = new Event()
             {
                 MessageType = type,
                 Image = image.WebPath,
@@ -451,18 +451,18 @@ namespace DorroFen
                 TTSDelay = ttsDelay
             };
 
-            SendEvent2(mbi);
+            SendEvent2(userEvent);
         }
 
         /// <summary>
         /// All alerts, events and mails pass through here. The event is stored and announced first,
         /// and only then forwarded.
         /// </summary>
-        private void SendEvent2(Event mbi)
+        private void SendEvent2(Event userEvent)
         {
-            LastEvent = mbi;
+            LastEvent = userEvent;
             Host.PropertyChanged("LastEvent", LastEvent);
-            Events.Add(mbi);
+            Events.Add(userEvent);
             // This runs after the Add, so the list never holds more than 999 events once the call
             // returns. For example, 999 events plus one new event is 1000, so the oldest is
             // removed and 999 remain.
@@ -472,24 +472,24 @@ namespace DorroFen
 
             // Only alerts are forwarded. They go to email if an address is set, to SMS if a number
             // is set, and as a push to every Android and iOS client device under this user.
-            if (mbi.MessageType == EventType.Alert)
+            if (userEvent.MessageType == EventType.Alert)
             {
                 Host.PropertyChanged("NewAlerts", NewAlerts);
                 if (ForwardAlertsToEmailAddress)
                 {
-                    SendEmail(mbi.Subject, mbi.Message);
+                    SendEmail(userEvent.Subject, userEvent.Message);
                 }
 
                 if (ForwardAlertsToSMS && !string.IsNullOrEmpty(GSMNumber))
-                    mParentFolder.SendSMSThroughGateway(GSMNumber, mbi.Message);
+                    mParentFolder.SendSMSThroughGateway(GSMNumber, userEvent.Message);
 
                 //Push notifications
                 foreach (NodeHost device in Host.Nodes.Where(device => device.NodeObject is AndroidClient))
-                    ((AndroidClient)device.NodeObject).SendNotification(mbi.Message);
+                    ((AndroidClient)device.NodeObject).SendNotification(userEvent.Message);
                 foreach (NodeHost device in Host.Nodes.Where(device => device.NodeObject is iOSClient))
-                    ((iOSClient)device.NodeObject).SendNotification(mbi.Message);
+                    ((iOSClient)device.NodeObject).SendNotification(userEvent.Message);
             }
-            else if (mbi.MessageType == EventType.EMail)
+            else if (userEvent.MessageType == EventType.EMail)
             {
                 Host.PropertyChanged("NewMail", NewMail);
             }
