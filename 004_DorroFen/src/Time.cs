@@ -480,18 +480,18 @@ namespace DorroFen
                 //Check if a match is found
                 if (match.Success)
                 {
-                    var utcDateTime = JavaTimeStampToDateTime(long.Parse(match.Result("$1"))); //get the data in first group
+                    var localTime = JavaTimeStampToDateTime(long.Parse(match.Result("$1"))); //get the data in first group
 
-                    return utcDateTime.ToShortTimeString() + " " + utcDateTime.ToShortDateString();
+                    return localTime.ToShortTimeString() + " " + localTime.ToShortDateString();
                 }
 
                 try
                 {
                     // Any other parseable date text is shown in local time. Text that cannot be
                     // parsed is returned unchanged.
-                    var utcDateTime = DateTime.Parse(jsondate).ToLocalTime();
+                    var localTime = DateTime.Parse(jsondate).ToLocalTime();
 
-                    return utcDateTime.ToShortTimeString() + " " + utcDateTime.ToShortDateString();
+                    return localTime.ToShortTimeString() + " " + localTime.ToShortDateString();
                 }
                 catch (Exception)
                 {
