@@ -37,29 +37,29 @@ namespace NORSAVANGoogleSmartHome {
             // are found.
             foreach (NodeHost nodeHost in Host.GetSubnodeList("NORSAVANGoogleSmartHome.Device, NORSAVANGoogleSmartHome")) {
                 Device device = (Device)nodeHost.NodeObject;
-                GoogleSmartHomeDeviceInfo gshdi = new GoogleSmartHomeDeviceInfo() {
+                GoogleSmartHomeDeviceInfo deviceInfo = new GoogleSmartHomeDeviceInfo() {
                     DeviceId   = nodeHost.ID,
                     DeviceType = device.DeviceType
                 };
 
                 if (!device.OnOffTrait.Empty) {
-                    gshdi.DeviceTraits.Add(DeviceTraits.OnOff);
+                    deviceInfo.DeviceTraits.Add(DeviceTraits.OnOff);
                 }
 
                 if (!device.BrightnessTrait.Empty) {
-                    gshdi.DeviceTraits.Add(DeviceTraits.Brightness);
+                    deviceInfo.DeviceTraits.Add(DeviceTraits.Brightness);
                 }
 
                 if (!device.ColorTrait.Empty) {
-                    gshdi.DeviceTraits.Add(DeviceTraits.ColorSpectrum);
+                    deviceInfo.DeviceTraits.Add(DeviceTraits.ColorSpectrum);
                 }
 
                 if (!device.ColorTemperatureTrait.Empty) {
-                    gshdi.DeviceTraits.Add(DeviceTraits.ColorTemperature);
+                    deviceInfo.DeviceTraits.Add(DeviceTraits.ColorTemperature);
                     // This replaces Attributes outright. It is safe only because it is the first
                     // block to set Attributes; any block that sets attributes before this one must
                     // be moved after it.
-                    gshdi.Attributes = new DeviceAttributes() {
+                    deviceInfo.Attributes = new DeviceAttributes() {
                         TemperatureMaxK = device.ColorTemperatureMax,
                         TemperatureMinK = device.ColorTemperatureMin,
                     };
@@ -68,32 +68,32 @@ namespace NORSAVANGoogleSmartHome {
                 if (!device.CurrentCycleReference.Empty &&
                     !device.CurrentTotalRemainingTimeReference.Empty &&
                     !device.CurrentCycleRemainingTimeReference.Empty) {
-                    gshdi.DeviceTraits.Add(DeviceTraits.RunCycle);
+                    deviceInfo.DeviceTraits.Add(DeviceTraits.RunCycle);
                 }
 
                 if (!device.DockTrait.Empty) {
-                    gshdi.DeviceTraits.Add(DeviceTraits.Dock);
+                    deviceInfo.DeviceTraits.Add(DeviceTraits.Dock);
                 }
 
                 if (!device.SceneActivationReference.Empty) {
                     // Later blocks reuse the existing Attributes object so they add to values set
                     // earlier.
-                    if (gshdi.Attributes == null) { gshdi.Attributes = new DeviceAttributes(); }
-                    gshdi.DeviceTraits.Add(DeviceTraits.Scene);
-                    gshdi.Attributes.SceneReversible = !device.SceneDeactivationReference.Empty;
+                    if (deviceInfo.Attributes == null) { deviceInfo.Attributes = new DeviceAttributes(); }
+                    deviceInfo.DeviceTraits.Add(DeviceTraits.Scene);
+                    deviceInfo.Attributes.SceneReversible = !device.SceneDeactivationReference.Empty;
                 }
 
                 if (!device.StartReference.Empty) {
-                    gshdi.DeviceTraits.Add(DeviceTraits.StartStop);
-                    if (gshdi.Attributes == null) { gshdi.Attributes = new DeviceAttributes(); }
-                    gshdi.Attributes.Pausable = !device.PauseReference.Empty;
+                    deviceInfo.DeviceTraits.Add(DeviceTraits.StartStop);
+                    if (deviceInfo.Attributes == null) { deviceInfo.Attributes = new DeviceAttributes(); }
+                    deviceInfo.Attributes.Pausable = !device.PauseReference.Empty;
                 }
 
                 if (!device.FanSpeedTrait.Empty) {
-                    gshdi.DeviceTraits.Add(DeviceTraits.FanSpeed);
-                    if (gshdi.Attributes == null) { gshdi.Attributes = new DeviceAttributes(); }
-                    gshdi.Attributes.Reversible = false;
-                    gshdi.Attributes.AvailableFanSpeeds = new FanSpeeds(); // a new is created because device type can change at any time
+                    deviceInfo.DeviceTraits.Add(DeviceTraits.FanSpeed);
+                    if (deviceInfo.Attributes == null) { deviceInfo.Attributes = new DeviceAttributes(); }
+                    deviceInfo.Attributes.Reversible = false;
+                    deviceInfo.Attributes.AvailableFanSpeeds = new FanSpeeds(); // a new is created because device type can change at any time
 
                     // Will throw if the bound value is not a NORSAVANEnum. The setting filter is what
                     // keeps that from happening.
@@ -118,7 +118,7 @@ namespace NORSAVANGoogleSmartHome {
                         }
                         sv.Language = language;
                         speed.SpeedValues.Add(sv);
-                        gshdi.Attributes.AvailableFanSpeeds.Speeds.Add(speed);
+                        deviceInfo.Attributes.AvailableFanSpeeds.Speeds.Add(speed);
                     }
                 }
 
@@ -128,7 +128,7 @@ namespace NORSAVANGoogleSmartHome {
                     if (!device.ThermostatSingleSetpointReference.Empty ||
                         (!device.ThermostatHighSetpointReference.Empty && !device.ThermostatLowSetpointReference.Empty) ||
                         !device.ThermostatAmbientReference.Empty) {
-                        gshdi.DeviceTraits.Add(DeviceTraits.TemperatureSetting);
+                        deviceInfo.DeviceTraits.Add(DeviceTraits.TemperatureSetting);
                         string availableThermostatModes = null;
                         foreach (MelviLix.ValueTypes.EnumItem enumItem in ((MelviLix.ValueTypes.NORSAVANEnum)device.ThermostatModeReference.Value).StatusValues) {
                             // Builds a comma-separated list, for example items "off", "heat",
@@ -139,24 +139,24 @@ namespace NORSAVANGoogleSmartHome {
                             else
                                 availableThermostatModes = availableThermostatModes + "," + enumItem.Text;
                         }
-                        if (gshdi.Attributes == null) { gshdi.Attributes = new DeviceAttributes(); }
-                        gshdi.Attributes.AvailableThermostatModes = availableThermostatModes;
-                        gshdi.Attributes.ThermostatTemperatureUnit = device.ThermostatTemperatureUnit == ControlTemperatureUnits.C ? "C" : "F";
+                        if (deviceInfo.Attributes == null) { deviceInfo.Attributes = new DeviceAttributes(); }
+                        deviceInfo.Attributes.AvailableThermostatModes = availableThermostatModes;
+                        deviceInfo.Attributes.ThermostatTemperatureUnit = device.ThermostatTemperatureUnit == ControlTemperatureUnits.C ? "C" : "F";
                     }
                 }
 
                 if (!device.TemperatureControlSetpointReference.Empty) {
-                    gshdi.DeviceTraits.Add(DeviceTraits.TemperatureControl);
+                    deviceInfo.DeviceTraits.Add(DeviceTraits.TemperatureControl);
 
-                    if (gshdi.Attributes == null) { gshdi.Attributes = new DeviceAttributes(); }
-                    gshdi.Attributes.TemperatureUnitForUx = device.TemperatureControlUnit == ControlTemperatureUnits.C ? "C" : "F";
+                    if (deviceInfo.Attributes == null) { deviceInfo.Attributes = new DeviceAttributes(); }
+                    deviceInfo.Attributes.TemperatureUnitForUx = device.TemperatureControlUnit == ControlTemperatureUnits.C ? "C" : "F";
 
                     TemperatureRange tr = new TemperatureRange(device.TemperatureControlMinTreshold, device.TemperatureControlMaxTreshold);
-                    gshdi.Attributes.TemperatureRange = tr;
+                    deviceInfo.Attributes.TemperatureRange = tr;
                 }
 
-                gshdi.DeviceName = device.Name;
-                list.Add(gshdi);
+                deviceInfo.DeviceName = device.Name;
+                list.Add(deviceInfo);
             }
 
             return list;
