@@ -1,4 +1,4 @@
-// Issue 7: the client's server jobs, each from the client's start (ClientForm as Program.Main makes it)
+// The client's server jobs, each from the client's start (ClientForm as Program.Main makes it)
 // against the server stand-in on a free 127.0.0.1 port.
 using System;
 using System.Collections.Generic;

@@ -1,4 +1,4 @@
-// Issue 7: the rules of the client's login against the server stand-in: the statuses it reports, the
+// The rules of the client's login against the server stand-in: the statuses it reports, the
 // version comparison and the session cookie of the login sent on later calls.
 using System.Collections.Generic;
 using System.Net;

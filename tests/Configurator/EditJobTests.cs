@@ -1,4 +1,4 @@
-// The jobs of issue 13, each through the controls as the NORSAVANConfig stand-in joins them: undo/redo with the
+// The jobs, each through the controls as the NORSAVANConfig stand-in joins them: undo/redo with the
 // Admin log and a node added from the type browser.
 using System;
 using System.Linq;

@@ -1,4 +1,4 @@
-// The jobs of issue 8, each through the controls as the NORSAVANConfig stand-in joins them.
+// Configurator jobs, each through the controls as the NORSAVANConfig stand-in joins them.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
