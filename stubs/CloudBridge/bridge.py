@@ -1,6 +1,6 @@
 #!/usr/bin/python3
 # CloudBridge: stand-in for the maker's cloud bridge and licence server, the SOAP 1.1 web service
-# NORSAVANServiceSoap (002 NORSAVANService) at <website url>WebService/NORSAVANService.asmx.
+# NORSAVANServiceSoap (MelviLix NORSAVANService) at <website url>WebService/NORSAVANService.asmx.
 # Answers SendEmail, SendNotificationAndroid, SendNotificationiOS, GetController and
 # GetServerAddresses on 127.0.0.1 from the controllers registered in a JSON file, e.g.
 #   [{"ID": 7, "MachineID": "M1", "AccessID": "ABC123", "ServerName": "Home",

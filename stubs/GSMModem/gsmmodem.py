@@ -1,5 +1,5 @@
 #!/usr/bin/python3
-# GSMModem: stand-in for the serial GSM modem that 004 GSMModemDriver drives (Messaging's COM Port).
+# GSMModem: stand-in for the serial GSM modem that DorroFen GSMModemDriver drives (Messaging's COM Port).
 # Starts a socat pseudo-terminal pair: the program opens <port> (Mono needs
 # LD_PRELOAD=tests/bin/Debug/libptyserial.so), this responder sits on <port>.modem and answers the
 # AT commands in text mode as a modem does (echo until ATE0; "> " after AT+CMGS, "+CMGS: n" after

@@ -1,7 +1,7 @@
 // Writes NORSAVANDefault.Templates.norsavan, the empty template tree: the Templates node with its Controls and
-// Colors folders and nothing in them. Run from this folder after building 004:
-//   mcs TemplatesGenerator.cs -r:../../004_DorroFen/bin/Debug/MelviLix.dll -out:/tmp/TemplatesGenerator.exe
-//   MONO_PATH=../../004_DorroFen/bin/Debug mono /tmp/TemplatesGenerator.exe
+// Colors folders and nothing in them. Run from this folder after building DorroFen:
+//   mcs TemplatesGenerator.cs -r:../../DorroFen/bin/Debug/MelviLix.dll -out:/tmp/TemplatesGenerator.exe
+//   MONO_PATH=../../DorroFen/bin/Debug mono /tmp/TemplatesGenerator.exe
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.Serialization.Formatters.Binary;

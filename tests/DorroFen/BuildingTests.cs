@@ -1,4 +1,4 @@
-// DorroFen (004) through the server stand-in: the Building's start, save and load, its admin functions, and the clock.
+// DorroFen through the server stand-in: the Building's start, save and load, its admin functions, and the clock.
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,4 +1,4 @@
-// DorroFen (004) content nodes through the server stand-in: media library, templates and colours, translations.
+// DorroFen content nodes through the server stand-in: media library, templates and colours, translations.
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;

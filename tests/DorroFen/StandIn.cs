@@ -1,4 +1,4 @@
-// Test helper for the DorroFen (004) tests: the server stand-in, started on a temp folder and a free 127.0.0.1 port.
+// Test helper for the DorroFen tests: the server stand-in, started on a temp folder and a free 127.0.0.1 port.
 using System;
 using System.Diagnostics;
 using System.IO;

@@ -1,4 +1,4 @@
-// DorroFen (004) time and sun: the Time node's day flags, the holiday kinds, the Sun node and a known sunrise.
+// DorroFen time and sun: the Time node's day flags, the holiday kinds, the Sun node and a known sunrise.
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,4 +1,4 @@
-// DorroFen (004) users through the server stand-in: accounts and their validators, events and mail, client devices.
+// DorroFen users through the server stand-in: accounts and their validators, events and mail, client devices.
 using System;
 using System.Collections.Generic;
 using System.Linq;

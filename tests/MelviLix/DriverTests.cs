@@ -1,4 +1,4 @@
-// Device driver bases of MelviLix (002), each driven by a small driver as a plugin writes one, on 127.0.0.1.
+// Device driver bases of MelviLix, each driven by a small driver as a plugin writes one, on 127.0.0.1.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;

@@ -1,4 +1,4 @@
-// Node tree runtime, references, undo/redo, configuration files, licence and translations of MelviLix (002).
+// Node tree runtime, references, undo/redo, configuration files, licence and translations of MelviLix.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,4 +1,4 @@
-// The server log database of MelviLix (002): SQLiteServerLog on Mono.Data.Sqlite.
+// The server log database of MelviLix: SQLiteServerLog on Mono.Data.Sqlite.
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

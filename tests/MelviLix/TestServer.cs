@@ -1,4 +1,4 @@
-// Test helpers for the MelviLix (002) tests: a minimal IServer over a temp folder, and a plugin node type.
+// Test helpers for the MelviLix tests: a minimal IServer over a temp folder, and a plugin node type.
 using System;
 using System.Collections.Generic;
 using System.IO;

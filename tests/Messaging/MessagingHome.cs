@@ -1,4 +1,4 @@
-// Test helpers for the messaging tests (004 Messaging): the outside parties' stand-ins from stubs/
+// Test helpers for the messaging tests (DorroFen Messaging): the outside parties' stand-ins from stubs/
 // as child processes on 127.0.0.1, and a small Building with Users and Messaging on a test server.
 using System;
 using System.Collections.Generic;

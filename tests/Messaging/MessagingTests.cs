@@ -1,4 +1,4 @@
-// Messaging (004): email through SMTP and the cloud bridge, SMS through the GSM modem, push, and a
+// Messaging: email through SMTP and the cloud bridge, SMS through the GSM modem, push, and a
 // user's alert forwarding, each against the stand-ins in stubs/ on 127.0.0.1.
 using System;
 using System.IO;

@@ -1,4 +1,4 @@
-// Alexa (001) through the server stand-in's Voice/Alexa route: discovery, then each directive kind.
+// Alexa through the server stand-in's Voice/Alexa route: discovery, then each directive kind.
 using System;
 using System.Linq;
 using System.Threading;

@@ -1,4 +1,4 @@
-// Google Smart Home (005) through the server stand-in: SYNC, QUERY and EXECUTE on the
+// Google Smart Home through the server stand-in: SYNC, QUERY and EXECUTE on the
 // Voice/GoogleSmartHome route, Request Sync to a cloud listener, then each trait Execute handles
 // and the colour conversion.
 using System;

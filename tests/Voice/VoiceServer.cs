@@ -1,4 +1,4 @@
-// Test helpers for the voice plugins (001 Alexa, 005 Google Smart Home): the server stand-in on a
+// Test helpers for the voice plugins (NORSAVANAlexa, NORSAVANGoogleSmartHome): the server stand-in on a
 // temp folder and a free 127.0.0.1 port, with a device node bound into an Alexa endpoint and a
 // Google device, and a POST to its routes.
 using System;
