@@ -38,8 +38,7 @@ namespace DorroFen {
         using (Stream stream = Assembly.Load("NORSAVANDefault").GetManifestResourceStream("NORSAVANDefault.Templates.norsavan")) {
           BinaryFormatter bformatter = new BinaryFormatter();
           bformatter.Binder = new TypeNameConverter();
-          var node = bformatter.Deserialize(stream);
-          var nh = node as NodeHost;
+          var nh = bformatter.Deserialize(stream) as NodeHost;
           // A deserialized object that is not a NodeHost is ignored.
           if (nh != null) {
             if (overwrite)

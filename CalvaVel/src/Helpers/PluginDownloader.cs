@@ -48,8 +48,7 @@ namespace CalvaVel.Helpers
                         if (plugin.FileName == Path.GetFileName(filePath))
                         {
                             pluginExists = true;
-                            var localPluginTime = new FileInfo(filePath);
-                            DateTime lastModifiedTime = localPluginTime.LastWriteTimeUtc;
+                            DateTime lastModifiedTime = new FileInfo(filePath).LastWriteTimeUtc;
 
                             if (plugin.CreationTime > lastModifiedTime) download = true;
                         }

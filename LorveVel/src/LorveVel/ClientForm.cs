@@ -257,8 +257,7 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
 
     if (!PointOnScreen.ThisPointIsOnOneOfTheConnectedScreens(Settings.Bounds.Location))
     {
-      Rectangle r = new Rectangle(0, 0, Settings.Bounds.Width, Settings.Bounds.Height);
-      Settings.Bounds = r;
+      Settings.Bounds = new Rectangle(0, 0, Settings.Bounds.Width, Settings.Bounds.Height);
     }
 
     ShowConnectionPanel(_argsProfile == null && Settings.AutoLogin, false);
@@ -333,8 +332,7 @@ public class ClientForm : Form, IConnectionPanelHost, IInstall
     mClientLogin.DeviceName = Settings.DeviceName;
 
     Install client = new Install(this);
-    bool instant = instantConnect;
-    ConnectionPanel = new ProfilePanel(mClientLogin, client, this, CurrentProfile, instant, reconnecting);
+    ConnectionPanel = new ProfilePanel(mClientLogin, client, this, CurrentProfile, instantConnect, reconnecting);
 
     ConnectionPanel.Width = mainPanel.Width;
     ConnectionPanel.Height = mainPanel.Height;
