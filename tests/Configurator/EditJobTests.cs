@@ -1,4 +1,4 @@
-// The jobs, each through the controls as the NORSAVANConfig stand-in joins them: undo/redo with the
+// Configurator jobs, each through the controls as the NORSAVANConfig stand-in joins them: undo/redo with the
 // Admin log and a node added from the type browser.
 using System;
 using System.Linq;
