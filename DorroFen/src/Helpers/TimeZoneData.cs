@@ -189,15 +189,19 @@ namespace DorroFen.Helpers
 
         private static string GetTimeZoneKeyName(string standardName)
         {
-            RegistryKey timeZoneKey = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Time Zones");
-            if (timeZoneKey != null)
+            using (RegistryKey timeZoneKey = Registry.LocalMachine.OpenSubKey("Software\\Microsoft\\Windows NT\\CurrentVersion\\Time Zones"))
             {
-                foreach (string subKeyName in timeZoneKey.GetSubKeyNames())
+                if (timeZoneKey != null)
                 {
-                    RegistryKey subKey = timeZoneKey.OpenSubKey(subKeyName);
-                    if (subKey != null && standardName == subKey.GetValue("Std") as string)
+                    foreach (string subKeyName in timeZoneKey.GetSubKeyNames())
                     {
-                        return subKeyName;
+                        using (RegistryKey subKey = timeZoneKey.OpenSubKey(subKeyName))
+                        {
+                            if (subKey != null && standardName == subKey.GetValue("Std") as string)
+                            {
+                                return subKeyName;
+                            }
+                        }
                     }
                 }
             }
