@@ -336,8 +336,8 @@ namespace DorroFen
                 FromEmail = EmailAddress,
                 Time = DateTime.Now
             };
-            // Recipients receive a separate copy. Setting To and Seen on userEvent below leaves their
-            // copies unchanged, so the mail stays unseen for them.
+            // Each recipient receives a separate copy. Setting To and Seen on userEvent below, or one
+            // recipient reading theirs, leaves the others' copies unchanged.
             Event internalMail = (Event)ByteArrayUtil.GetObjectClone(userEvent);
             List<string> nodeRemove = new List<string>();
            
@@ -391,7 +391,7 @@ namespace DorroFen
 
         private void MessageReceived(Event internalMail)
         {
-            SendEvent2(internalMail);
+            SendEvent2((Event)ByteArrayUtil.GetObjectClone(internalMail));
         }
 
         [FunctionInfo(DisplayName = "Send Alert", Description = "Send alert message to user.", FunctionTaskRun = true)]

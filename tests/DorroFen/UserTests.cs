@@ -92,6 +92,7 @@ namespace DorroFenTests
                 var me = (User)user.NodeObject;
                 var ann = (User)s.B.UsersHost.AddSubnode("Ann", typeof(User)).NodeObject;
                 ann.Host.SetSetting("FirstName", "Ann");
+                var bob = s.B.UsersHost.AddSubnode("Bob", typeof(User));
                 me.SendAlert(new CMString("Fire"));
                 me.SendEvent(new CMString("Door"));
                 ann.SendMessage("Hi", "a\nb", "", new object[0]);
@@ -104,6 +105,8 @@ namespace DorroFenTests
                     page.Select(e => (e.MessageType == EventType.EMail ? "EMail" : e.MessageType.ToString()) + " " + e.Message));
                 Assert.Equal("Ann", page[3].FromDisplay);
                 Assert.Equal(new object[] { 0, 0 }, new[] { user.GetValue("NewAlerts"), user.GetValue("NewMail") });
+                // Another recipient of the same mail still has it unread.
+                Assert.Equal(1, ((User)bob.NodeObject).NewMail);
                 Assert.Equal(new[] { "Everyone True", "User True" }, ann.Events.Select(e => e.To + " " + e.Seen));
 
                 s.B.UsersHost.CallFunction("SendAlert", new CMString("All"));
