@@ -27,6 +27,16 @@ namespace MessagingTests
                 home.Messaging.SetSetting("SMTPPort", StandIn.FreePort());
                 home.Node.SendEmail("ann@example.org", null, "plain");
                 Assert.NotNull(home.Message("The connection to the SMTP server 127.0.0.1 failed"));
+
+                // Stopped while a mail waits on a server that then drops it: the failure is reported.
+                var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                silent.Start();
+                home.Messaging.SetSetting("SMTPPort", ((System.Net.IPEndPoint)silent.LocalEndpoint).Port);
+                home.Node.SendEmail("bob@example.org", null, "late");
+                using (silent.AcceptSocket())
+                    home.Node.Stop();
+                silent.Stop();
+                Assert.NotNull(home.Message("Could not send the email message to: 'bob@example.org; '."));
             }
             Directory.Delete(box, true);
         }
@@ -78,6 +88,9 @@ namespace MessagingTests
                 modem.Send("sms +38641123123 Lights ON");
                 Assert.True(StandIn.Wait(() => ((DorroFen.User)home.User.NodeObject).ReceivedSMS == "lights on", 10));
                 Assert.NotNull(modem.Line("AT+CMGD=1"));
+                // A text with a word that the modem also sends is still the text.
+                modem.Send("sms +38641123123 RING ME ERROR");
+                Assert.True(StandIn.Wait(() => ((DorroFen.User)home.User.NodeObject).ReceivedSMS == "ring me error", 10));
 
                 modem.Send("call +38641123123");
                 Assert.NotNull(home.Message("[IncomingCallReceivedFrom] +38641123123."));

@@ -243,8 +243,9 @@ namespace DorroFen.Drivers
         public void ProcessCommand(string command)
         {
             // These replies acknowledge the current command, so they stop the acknowledgement
-            // timer and call Resume.
-            if (command == "OK\r\n" || command == "ATZ\r\r\n" || command == "ATE0\r\r\n" || command == "AT\r\r\n" || command.Contains("+CPMS") || command.Contains("+CMGL") || command.Contains("CSMS") || command == "OK\r\n" || command.Contains("RING") || command == "> ")
+            // timer and call Resume. While an SMS text is awaited, only the exact replies count,
+            // so a text containing RING, CSMS or ERROR is read as the text.
+            if (command == "OK\r\n" || command == "ATZ\r\r\n" || command == "ATE0\r\r\n" || command == "AT\r\r\n" || !mReceiveFlag && (command.Contains("+CPMS") || command.Contains("+CMGL") || command.Contains("CSMS")) || command == "OK\r\n" || !mReceiveFlag && command.Contains("RING") || command == "> ")
             {
                 mTimerAcknowledge.Stop();
                 Resume();
@@ -254,7 +255,7 @@ namespace DorroFen.Drivers
                 mDevice.OnSIMPresent(true);
                 mDevice.ConnectionEstablished();
             }
-            else if (command.Contains("ERROR"))
+            else if (!mReceiveFlag && command.Contains("ERROR"))
             {
                 if (mLastQueueItem != null)
                 {
