@@ -156,7 +156,7 @@ namespace DorroFen.Drivers
             }
             catch (SmtpException ex)
             {
-                mDevice.DeviceException("The connection to the SMTP server " + mSMTPClient.Host + " failed or the username and/or password for the SMTP server are incorrect.", ex);
+                mDevice.DeviceException("The connection to the SMTP server " + SMTPServer + " failed or the username and/or password for the SMTP server are incorrect.", ex);
                 mDevice.DeviceException("Could not send the email message to: '" + SMSandEmailPack.EmailRecipientsString + "'.");
             }
             catch (ArgumentOutOfRangeException ex)
