@@ -83,6 +83,11 @@ namespace DorroFenTests
             var holiday = new Holiday { Type = HolidayType.WeekOfMonth, Month5 = 12, WeekOfMonth = 1, DayOfWeek5 = DayOfWeek.Tuesday };
             holiday.Calculate(new DateTime(2026, 12, 14), new List<Holiday> { holiday });
             Assert.Equal(new DateTime(2027, 12, 7), holiday.Date);
+
+            // From the day after May 2024's last full-week Sunday (the 19th), next year's is the 25th.
+            holiday = new Holiday { Type = HolidayType.LastFullWeekOfMonth, Month3 = 5, DayOfWeek3 = DayOfWeek.Sunday };
+            holiday.Calculate(new DateTime(2024, 5, 20), new List<Holiday> { holiday });
+            Assert.Equal(new DateTime(2025, 5, 25), holiday.Date);
         }
 
         [Fact]

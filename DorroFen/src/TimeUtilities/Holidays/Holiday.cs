@@ -260,6 +260,9 @@ namespace DorroFen.TimeUtilities.Holidays
             else
             {
                 Date = dt.AddDays(-7);
+                // A week back can fall before the start; next year's month then holds the date.
+                if (Date < startingDate)
+                    HolidayLastFullWeekOfMonthCalculate(GetFirstDayOfMonth(startingDate).AddYears(1));
             }
         }
 
