@@ -7,6 +7,7 @@ namespace DorroFen.Drivers
     using System.Threading;
     using MelviLix;
     using MelviLix.NORSAVANService;
+    using MelviLix.Cloud;
     using MelviLix.Data;
     using MelviLix.Helpers;
     using DorroFen.Helpers;
@@ -106,8 +107,15 @@ namespace DorroFen.Drivers
                 string machineId = license.MachineID;
                 using (var norsavanService = new NORSAVANServiceSoapClient(BridgeUrl.GetBinding(5), new EndpointAddress(Building.BridgeUrl + "WebService/NORSAVANService.asmx")))
                 {
-                    // Only the first address in AddressBook is passed to the service.
-                    var res = norsavanService.SendEmail(id, machineId, queueObject.AddressBook[0], queueObject.Subject, queueObject.Text);
+                    // The service takes one address per call, so each address in AddressBook is sent
+                    // in turn; the first refusal is the result reported.
+                    SendMessageResult res = null;
+                    foreach (string address in queueObject.AddressBook)
+                    {
+                        var sent = norsavanService.SendEmail(id, machineId, address, queueObject.Subject, queueObject.Text);
+                        if (res == null || res.Success)
+                            res = sent;
+                    }
                     // A refusal from the service is reported with its Status. A thrown exception
                     // is only logged, and no Messaging callback runs.
                     if (res.Success)
