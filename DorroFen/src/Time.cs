@@ -767,7 +767,8 @@ namespace DorroFen
         {
             if (!OS.Mono)
             {
-                OS.StartProcessSync("cmd.exe", "/c date " + dateTime.ToString("dd-MM-yy"));
+                // "date" reads the date in the system's short date format, so it is written in that format.
+                OS.StartProcessSync("cmd.exe", "/c date " + dateTime.ToString("d"));
                 OS.StartProcessSync("cmd.exe", "/c time " + dateTime.ToString("HH:mm:ss"));
             }
             else
