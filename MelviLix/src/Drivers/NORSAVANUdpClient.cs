@@ -141,13 +141,13 @@ namespace MelviLix.Drivers
                     WritingComplete.WaitOne();
                     WritingComplete.Reset();
 
-                    // A queue item may carry its own target; it then replaces the stored remote
-                    // address for all later sends too.
+                    // A queue item may carry its own target, for that item only.
+                    var remoteAddress = mRemoteAddress;
                     if (!string.IsNullOrEmpty(item.RemoteIp))
-                        mRemoteAddress = item.RemoteIp;
+                        remoteAddress = item.RemoteIp;
 
                     // The gate taken above is released in OnSentComplete, not here.
-                    mClient.BeginSend(item.Data, item.Data.Length, mRemoteAddress, mRemotePort, OnSentComplete, item);
+                    mClient.BeginSend(item.Data, item.Data.Length, remoteAddress, mRemotePort, OnSentComplete, item);
                 }
             }
             catch (Exception ex)

@@ -16,7 +16,7 @@ namespace MelviLix.Drivers
         public virtual byte[] Data { get; }
 
         /// <summary>
-        /// Target address for a UDP driver; when set it replaces the driver's remote address.
+        /// Target address for a UDP driver; when set it replaces the driver's remote address for this item.
         /// </summary>
         public string RemoteIp { get; set; }
 
