@@ -245,7 +245,7 @@ namespace DorroFen.Drivers
             // These replies acknowledge the current command, so they stop the acknowledgement
             // timer and call Resume. While an SMS text is awaited, only the exact replies count,
             // so a text containing RING, CSMS or ERROR is read as the text.
-            if (command == "OK\r\n" || command == "ATZ\r\r\n" || command == "ATE0\r\r\n" || command == "AT\r\r\n" || !mReceiveFlag && (command.Contains("+CPMS") || command.Contains("+CMGL") || command.Contains("CSMS")) || command == "OK\r\n" || !mReceiveFlag && command.Contains("RING") || command == "> ")
+            if (command == "OK\r\n" || command == "ATZ\r\r\n" || command == "ATE0\r\r\n" || command == "AT\r\r\n" || command == "OK\r\n" || command == "> " || !mReceiveFlag && (command.Contains("+CPMS") || command.Contains("+CMGL") || command.Contains("CSMS") || command.Contains("RING")))
             {
                 mTimerAcknowledge.Stop();
                 Resume();
