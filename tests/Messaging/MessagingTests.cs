@@ -2,6 +2,8 @@
 // user's alert forwarding, each against the stand-ins in stubs/ on 127.0.0.1.
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using Xunit;
 
 namespace MessagingTests
@@ -29,9 +31,9 @@ namespace MessagingTests
                 Assert.NotNull(home.Message("The connection to the SMTP server 127.0.0.1 failed"));
 
                 // Stopped while a mail waits on a server that then drops it: the failure is reported.
-                var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                var silent = new TcpListener(IPAddress.Loopback, 0);
                 silent.Start();
-                home.Messaging.SetSetting("SMTPPort", ((System.Net.IPEndPoint)silent.LocalEndpoint).Port);
+                home.Messaging.SetSetting("SMTPPort", ((IPEndPoint)silent.LocalEndpoint).Port);
                 home.Node.SendEmail("bob@example.org", null, "late");
                 using (silent.AcceptSocket())
                     home.Node.Stop();
